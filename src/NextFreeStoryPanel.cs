@@ -1,0 +1,190 @@
+using UnityEngine;
+
+/// <summary>
+/// お試し無料読了ページ誘導のパネルクラス
+/// </summary>
+public class NextFreeStoryPanel : MonoBehaviour
+{
+	//タップ開始位置
+	Vector2 _tapStartPosition;
+	//タップ終了位置
+	Vector2 _tapEndPosition;
+	//フリック時間（秒）
+	float _flickTime = 0.1f;
+	//フリック量
+	float _flickMagnitude = 50.0f;
+	//タップタイマー
+	float _tapTimer;
+	//アニメーション再生フラグ
+	bool _animationPlayedFlag;
+	//スワイプを閉じ終わった後のイベント
+	System.Action _OnCloseCallback;
+
+	/// <summary>
+	/// データを反映する
+	/// </summary>
+	/// <param name="gstoryId">ストーリーID</param>
+	/// <param name="storyName">ストーリー名</param>
+	public void SetData(int gstoryId, int scenarioId, string storyName, string storyImg, System.Action callback = null)
+	{
+		GameObject nextStoryObject = transform.Find("NextFreeStory").gameObject;
+
+		//シナリオ名を取得
+		var _storyName = storyName;
+		transform.Find("NextFreeStory/Name").GetComponent<UILabel>().text = _storyName;
+
+		//該当のシナリオ画像を取得
+		var image = storyImg;
+		// Fade-in starts from alpha 0, so the tween must be enabled only after the texture and
+		// alpha are set.
+		nextStoryObject.AddComponent<LazyLoadTexture>().SetUrl(image
+			, (Texture2D texture) =>
+			{
+				//ローディング画像を消す
+				nextStoryObject.transform.Find("Texture/Loading").gameObject.SetActive(false);
+				//画像をロード
+				UITexture execUITexture = nextStoryObject.transform.Find("Texture").GetComponent<UITexture>();
+				execUITexture.mainTexture = texture;
+				execUITexture.alpha = 0.0f;
+				//Alphaのアニメーションを開始
+				nextStoryObject.transform.Find("Texture").GetComponent<TweenAlpha>().enabled = true;
+			});
+		//「続きから読む」ボタンを取得
+		var startButtonObj = transform.Find("NextFreeStory/StartButton").gameObject;
+		// The scenario comes from the caller, not from the saved resume point.
+		int next_scenario_id = scenarioId;
+		// NGUI binds by method name: renaming OnReadStory breaks the button. parameters[0] and [1]
+		// follow the method's argument order.
+		EventDelegate onClickEvent = new EventDelegate(this, "OnReadStory");
+		onClickEvent.parameters[0].value = gstoryId;
+		onClickEvent.parameters[1].value = next_scenario_id;
+		startButtonObj.GetComponent<UIEventTrigger>().onClick.Add(onClickEvent);
+
+		nextStoryObject.SetActive(true);
+
+		// A null callback keeps any earlier one rather than clearing it.
+		if (callback != null)
+		{
+			_OnCloseCallback = callback;
+		}
+	}
+
+	/// <summary>
+	/// 「閉じる」ボタンのコールバック
+	/// </summary>
+	public void OnCloseButton()
+	{
+		if (_OnCloseCallback != null)
+		{
+			// The callback runs before Destroy, while the panel still exists. Destroy takes effect
+			// at the end of the frame.
+			_OnCloseCallback();
+		}
+		Destroy(gameObject);
+	}
+
+	/// <summary>
+	/// 続きを読むイベントの実行処理
+	/// </summary>
+	public void OnReadStory(int gstoryId, int nextScenarioId = 0)
+	{
+
+		//シナリオセッションストレージを作成
+		StoryHelper.SetContinueSession(gstoryId, nextScenarioId);
+
+		// Both coroutines run on this panel, so they last only as long as this object is alive.
+		StartCoroutine(CommonSceneManager.LoadScene(SceneName.StoryScene));
+
+		//ストーリー進行ログ送信
+		StartCoroutine(LogCallDao.DoLogCallPostAPI(string.Format(Message.TapReadNextStoryFromHome, gstoryId), LogCallDao.LOG_TYPE.NEXT_STORY_RECOMMEND, 1f));
+	}
+	/// <summary>
+	/// Update is called once per frame
+	/// </summary>
+	void Update()
+	{
+		//タッチ入力の場合
+		if (0 < Input.touchCount)
+		{
+			if (Input.GetTouch(0).phase == TouchPhase.Began)
+			{
+				_tapStartPosition = Input.GetTouch(0).position;
+			}
+
+			if (Input.GetTouch(0).phase == TouchPhase.Ended)
+			{
+				_tapEndPosition = Input.GetTouch(0).position;
+				var _position = _tapEndPosition - _tapStartPosition;
+				// Swipe-down test: at least 50 px, pointing down (y grows upward), more vertical
+				// than horizontal. Example: delta (10,-70) has length 70.7 and closes.
+				if (_position.magnitude >= _flickMagnitude
+					&& _tapTimer <= _flickTime
+					&& _position.y <= 0
+					&& Mathf.Abs(_position.x) < Mathf.Abs(_position.y))
+				{
+					this.PlaySwipe();
+
+				}
+				_tapTimer = 0.0f;
+			}
+		}
+
+		//マウス入力の場合
+		if (Input.GetMouseButtonDown(0))
+		{
+			// マウスの位置をタッチ開始の位置へ代入
+			_tapStartPosition = Input.mousePosition;
+		}
+		// Mouse input is checked even when touch was handled. The flag in PlaySwipe stops a second
+		// close.
+		if (Input.GetMouseButtonUp(0))
+		{
+			// マウスの位置をタッチ終了の位置へ代入
+			_tapEndPosition = Input.mousePosition;
+			var _position = _tapEndPosition - _tapStartPosition;
+			if (_position.magnitude >= _flickMagnitude
+				&& _tapTimer <= _flickTime
+				&& _position.y <= 0
+				&& Mathf.Abs(_position.x) < Mathf.Abs(_position.y))
+			{
+				this.PlaySwipe();
+			}
+			_tapTimer = 0.0f;
+		}
+	}
+
+	/// <summary>
+	///「スワイプした時」の処理
+	/// </summary>
+	public void PlaySwipe()
+	{
+		// The guard makes repeated swipes during the fade add no second tween.
+		if (!_animationPlayedFlag)
+		{
+			this.CloseSwipe();
+			_animationPlayedFlag = true;
+		}
+	}
+
+	/// <summary>
+	///「スワイプで閉じる動作」の処理
+	/// </summary>
+	public void CloseSwipe()
+	{
+		TweenAlpha tween = gameObject.AddComponent<TweenAlpha>();
+		tween.from = 1;
+		tween.to = 0;
+		tween.duration = 0.30f;
+		tween.Play();
+		// Bound by name, so Finish must keep its name.
+		tween.onFinished.Add(new EventDelegate(this, "Finish"));
+	}
+
+	/// <summary>
+	///「アニメーション終了時」の処理
+	/// </summary>
+	void Finish()
+	{
+		this.OnCloseButton();
+	}
+}

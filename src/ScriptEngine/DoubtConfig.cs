@@ -1,0 +1,12 @@
+namespace ScriptEngine
+{
+	/// <summary>
+	/// Declares no members of its own; all behaviour comes from Config.
+	/// </summary>
+	public class DoubtConfig : Config
+	{
+		public DoubtConfig ()
+		{
+		}
+	}
+}
