@@ -73,8 +73,8 @@ public class AlbumDownloadPopup : MonoBehaviour
 		StartCoroutine(
 			CommonWebRequest.Download(
 				url: downloadUrl,
-				takeFilePath: filePath,
-				callBack: (bool info) =>
+				savePath: filePath,
+				callback: (bool info) =>
 				{
 					if (info)
 					{

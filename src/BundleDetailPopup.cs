@@ -361,7 +361,7 @@ public class BundleDetailPopup : MonoBehaviour
         int i = 0;
         foreach (BundleItemDto createItemData in BundleDetailDao.BundleItemList)
         {
-            if (createItemData.GetItemCategoryType == (int)Constant.ItemCategory.GSTORY)
+            if (createItemData.GetItemCategoryType == BundleDetailDao.GET_ITEM_TYPE_GSTORY)
             {
                 // ストーリー
                 if (BundleDetailDao.GetItemGstoryDic.ContainsKey(createItemData.GetItemId) == false)
@@ -385,7 +385,7 @@ public class BundleDetailPopup : MonoBehaviour
                 // それ以外（マイルームクローゼット）
                 ClosetItemDto mRoomItemDto = null;
                 MyRoomClosetPopup.TAB tab = MyRoomClosetPopup.TAB.DEFAULT;
-                if (createItemData.GetItemCategoryType == (int)Constant.ItemCategory.MY_ROOM_BGM)
+                if (createItemData.GetItemCategoryType == BundleDetailDao.GET_ITEM_TYPE_BGM)
                 {
                     if (BundleDetailDao.BgmDic.ContainsKey(createItemData.GetItemId) == false)
                     {
@@ -396,7 +396,7 @@ public class BundleDetailPopup : MonoBehaviour
                     mRoomItemDto = BundleDetailDao.BgmDic[createItemData.GetItemId];
                     tab = MyRoomClosetPopup.TAB.BACKGROUNDMUSIC_TAB;
                 }
-                else if (createItemData.GetItemCategoryType == (int)Constant.ItemCategory.MY_ROOM_DRESS)
+                else if (createItemData.GetItemCategoryType == BundleDetailDao.GET_ITEM_TYPE_ROOM_DRESS)
                 {
                     if (BundleDetailDao.DressDic.ContainsKey(createItemData.GetItemId) == false)
                     {
@@ -407,7 +407,7 @@ public class BundleDetailPopup : MonoBehaviour
                     mRoomItemDto = BundleDetailDao.DressDic[createItemData.GetItemId];
                     tab = MyRoomClosetPopup.TAB.DRESS_TAB;
                 }
-                else if (createItemData.GetItemCategoryType == (int)Constant.ItemCategory.MY_ROOM_COMMENT_PACK)
+                else if (createItemData.GetItemCategoryType == BundleDetailDao.GET_ITEM_TYPE_ROOM_COMMENT)
                 {
                     if (BundleDetailDao.CommentPackDic.ContainsKey(createItemData.GetItemId) == false)
                     {
@@ -418,7 +418,7 @@ public class BundleDetailPopup : MonoBehaviour
                     mRoomItemDto = BundleDetailDao.CommentPackDic[createItemData.GetItemId];
                     tab = MyRoomClosetPopup.TAB.COMMENT_PACK_TAB;
                 }
-                else if (createItemData.GetItemCategoryType == (int)Constant.ItemCategory.MY_ROOM_BG_IMAGE)
+                else if (createItemData.GetItemCategoryType == BundleDetailDao.GET_ITEM_TYPE_ROOM_BG_IMAGE)
                 {
                     if (BundleDetailDao.BgImageDic.ContainsKey(createItemData.GetItemId) == false)
                     {
@@ -736,7 +736,7 @@ public class BundleDetailPopup : MonoBehaviour
         int releaseFlg = createItemData.ReleaseFlag;
 
         // BGM タブ
-        if (getItemCategoryType == (int)Constant.ItemCategory.MY_ROOM_BGM)
+        if (getItemCategoryType == BundleDetailDao.GET_ITEM_TYPE_BGM)
         {
             // For BGM items the detail always opens as released, and the voice-pack argument
             // instead carries whether the item is not yet released.

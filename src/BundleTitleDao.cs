@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
-using Gallop;
 
 /// <summary>
 /// get_bundle_title_api通信用Dao

@@ -18,6 +18,8 @@ public class CampaignPopup : MonoBehaviour
     private const int DISPLAY_MODE_CURRENT = 1;
     // 表示モード：過去に開催中
     private const int DISPLAY_MODE_HISTORY = 2;
+    // 呼び出し側が指定する表示モード
+    public enum POPUP_MODE { CAMPAIGN = DISPLAY_MODE_CURRENT, HISTORY = DISPLAY_MODE_HISTORY }
 
     public void ShowCampaignPopup(int displayTitleId, int mode = DISPLAY_MODE_CURRENT)
     {

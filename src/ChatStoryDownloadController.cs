@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SolteDor;
-using SolteDor.VCDownloadUtility;
+using static SolteDor.VCDownloadUtility;
 using System.IO;
 
 /// <summary>

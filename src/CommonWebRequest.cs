@@ -19,7 +19,7 @@ public class CommonWebRequest
 	/// <summary>
 	/// WEB API
 	/// </summary>
-	public static IEnumerator Api(string apiPath, IDictionary<string, object> postDataMap, Action<string> callback, bool loading = true, Action errorCallback = null)
+	public static IEnumerator Api(string apiPath, IDictionary<string, object> postDataMap = null, Action<string> callback = null, bool loading = true, Action errorCallback = null)
 	{
 		// ローディングパネルを生成する
 		if (loading)
@@ -195,7 +195,7 @@ public class CommonWebRequest
 	/// <summary>
 	/// WEB API(非同期)
 	/// </summary>
-	public static IEnumerator AsynchronousAPI(string apiPath, IDictionary<string, object> postDataMap, IDictionary<string, object> getDataMap, Action<string> callback = null)
+	public static IEnumerator AsynchronousAPI(string apiPath, IDictionary<string, object> postDataMap, IDictionary<string, object> getDataMap = null, Action<string> callback = null)
 	{
 		// Unlike Api, this shows no loading panel or error dialog, never retries and does not send
 		// last_renew_data_time.
@@ -421,7 +421,7 @@ public class CommonWebRequest
 	/// <param name="errorInfo">Error info.</param>
 	/// <param name="doneCallback">Done callback.</param>
 	/// <param name="retryCount">Retry count.</param>
-	public static void CheckErrorInfoAction( ApiErrorInfo errorInfo, Action<bool> doneCallback, int retryCount )
+	public static void CheckErrorInfoAction( ApiErrorInfo errorInfo, Action<bool> doneCallback, int retryCount = 0 )
 	{
 		bool isRetry = false;
 		bool isInquiry = false;

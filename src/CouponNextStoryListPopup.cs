@@ -177,13 +177,13 @@ public class CouponNextStoryListPopup : MonoBehaviour {
             CommonPopupManager.ShowSmallPopupMessage(Message.CouponNotSelect, null, 20, format);
         } else {
             // 選択したクーポンIDを一時保存
-            SolteDor.VCPermanentData.SetData(ExchangePopup.SELECT_COUPON_ITEM_ID, selectId.ToString());
+            SolteDor.VCPermanentData.SetData(PrefsDataKey.SELECT_COUPON_ITEM_ID, selectId.ToString());
             // The coupon id is stored just before ShowPopupExchangeItem and deleted right after
             // it, so the exchange popup has to read it during that call.
             GameObject popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/ExchangePopup"), () => CommonPopupManager.ClosePopup());
             popup.GetComponent<ExchangePopup>().ShowPopupExchangeItem(itemId, 0);
             // クーポンIDを削除
-            SolteDor.VCPermanentData.Delete(ExchangePopup.SELECT_COUPON_ITEM_ID);
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.SELECT_COUPON_ITEM_ID);
         }
     }
     

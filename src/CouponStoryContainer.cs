@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using SolteDor;
-using SolteDor.Common;
 
 // クーポンで使用するタブ入力クラス
 public class CouponStoryContainer : MonoBehaviour {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SolteDor;
-using SolteDor.Common;
 
 
 /// <summary>
@@ -201,7 +200,7 @@ public class CouponStoryListPopup : MonoBehaviour {
             CommonPopupManager.ShowSmallPopupMessage(Message.CouponNotSelect, null, 20, format);
         } else {
             // 選択したクーポンIDを一時保存
-            VCPermanentData.SetData(ExchangePopup.SELECT_COUPON_ITEM_ID, selectId.ToString());
+            VCPermanentData.SetData(PrefsDataKey.SELECT_COUPON_ITEM_ID, selectId.ToString());
 
             // The stored coupon id is kept only for the length of ShowPopupExchangeItem and
             // deleted right after it, so it must be read during that call.
@@ -209,7 +208,7 @@ public class CouponStoryListPopup : MonoBehaviour {
             popup.GetComponent<ExchangePopup>().ShowPopupExchangeItem(itemId, 0);
 
             // クーポンIDを削除
-            VCPermanentData.Delete(ExchangePopup.SELECT_COUPON_ITEM_ID);
+            VCPermanentData.Delete(PrefsDataKey.SELECT_COUPON_ITEM_ID);
         }
     }
     

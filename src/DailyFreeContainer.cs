@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Scm.Common.MasterData;
 using System.Collections.Generic;
-using Scm.Common.Packet;
 
 /// <summary>
 /// Builds the daily free banner section: one banner and one page dot per list entry, each banner

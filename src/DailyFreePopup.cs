@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
-using CriWare;
 using System;
-using ScriptEngine.PlaySetting;
+using static ScriptEngine.PlaySetting;
 
 public class DailyFreePopup : MonoBehaviour
 {
@@ -212,11 +211,11 @@ public class DailyFreePopup : MonoBehaviour
         // イベントログAPI叩く
         StartCoroutine(
             EventLogDao.DoEventLogAPI(
-                eventType: EventLogDao.PopupView,
-                screenName: SessionData.Get<SceneName>(SessionDataKey.SCENE_NAME).ToString(),
-                popupName: this.GetType().Name,
-                targetName: string.Empty,
-                value: string.Empty));
+                EventLogDao.PopupView,
+                SessionData.Get<SceneName>(SessionDataKey.SCENE_NAME).ToString(),
+                this.GetType().Name,
+                string.Empty,
+                string.Empty));
     }
 
     // 情報欄の設定

@@ -1,5 +1,5 @@
 using UnityEngine;
-using SolteDor.VCDownloadUtility;
+using static SolteDor.VCDownloadUtility;
 
 /// <summary>
 /// DLCバージョンリストのデータを管理するクラス.

@@ -33,7 +33,7 @@ public class EventLogDao : MonoBehaviour
     /// <param name="button">ボタン.</param>
     /// <param name="value">値</param>
     /// <returns></returns>
-    public static IEnumerator DoEventLogAPI(string action, string screen, string popup, string button, string value)
+    public static IEnumerator DoEventLogAPI(string action, string screen, string popup = "", string button = "", string value = "")
     {
         // Every field is always sent, even when null or empty, so the server gets the same set of
         // keys each time.

@@ -446,7 +446,7 @@ public class EventWebviewPanel : MonoBehaviour
                         // タブID
                         if (queryParam.ContainsKey("tab_id") && queryParam["tab_id"] != null)
                         {
-                            SessionData.Set(SessionDataKey.BOOKSHELF_SELECT_TAB_FROM_WEBVIEW, Convert.ToInt32(queryParam["tab_id"]));
+                            SessionData.Set(SessionDataKey.BOOKSHELF_SELECT_TAB, Convert.ToInt32(queryParam["tab_id"]));
                         }
                         StartCoroutine(CommonSceneManager.LoadScene(SceneName.BookshelfScene));
                         break;

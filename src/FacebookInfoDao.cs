@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SolteDor;
-using DG.Tweening;
 
 public class FacebookInfoDao {
 	static bool isDone = false;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Scm.Common.MasterData;
 using System.Collections.Generic;
 
 

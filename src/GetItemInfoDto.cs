@@ -114,7 +114,7 @@ public class GetItemInfoDto
             if (this.itemType == 1) {
                 // If the master has no entry for mGstoryId, the next line depends on what GetDto
                 // returns for an unknown id.
-                GstoryDao gstoryMasterDao = MasterDao.MGstoryDao.GetDto(this.mGstoryId);
+                MGstoryDto gstoryMasterDao = MasterDao.MGstoryDao.GetDto(this.mGstoryId);
                 return gstoryMasterDao.ImgUrl;
             } else {
                 return MasterDao.SetPathUrl(this.itemImage, MasterDao.KEY.none, MasterDao.SUB_KEY.none, 0, 0, 0);

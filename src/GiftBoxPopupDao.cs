@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SolteDor;
-using CommonPopup;
 
 /// <summary>
 /// プレゼントボックス　DAO

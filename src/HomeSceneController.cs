@@ -44,6 +44,17 @@ public class HomeSceneController : MonoBehaviour {
 		pastReleaseLayoutType = 20
 	}
 
+	public enum E_HomeLayoutActionType{
+		none = 0,
+		URL = 1,
+		STORY_CHAPTER = 2,
+		TITLE_DETAIL = 3,
+		STORY_DETAIL = 4,
+		OPEN_EXTERNAL_BROWSER = 5,
+		WEBVIEW_BROWSER = 6,
+		POPUP_LIST = 7
+	}
+
 	private static HomeSceneController _Instance;
 	public static HomeSceneController Singleton() {
 		// This searches the scene once and caches the result. It returns null until a

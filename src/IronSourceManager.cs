@@ -217,7 +217,7 @@ public class IronSourceManager : MonoBehaviour
 			CommonWebRequest.GetLoadingPanel().Invisibul();
 			CommonPopupManager.ShowSmallPopupMessage (Message.RewardVideoNoMassage, () => {
 				CommonPopupManager.ClosePopup ();
-			},strOutLineColor:"[0e1438]");
+			},color:"[0e1438]");
 			return;
 		}
 

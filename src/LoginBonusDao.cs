@@ -5,7 +5,6 @@ using UnityEngine;
 
 //VCoDeフレームワークメインインポート
 using SolteDor;
-using CommonPopup;
 
 /// <summary>
 /// DAO：ログインボーナス

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Master;
 using SolteDor;
 
 public class MVoteHelpTopicDto

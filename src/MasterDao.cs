@@ -84,6 +84,7 @@ public class MasterDao
 		m_novel,
 		m_profile_image,
 		m_coupon,
+		m_ranking_image,
 	};
 	/// <summary>
 	/// Like KEY, these names become the config's second-level keys through ToString() and must
@@ -148,6 +149,7 @@ public class MasterDao
 	static private Dictionary<int, string> titleSchemeList;
 
 	static private int mShowCalbezoTransferButton;
+	static private int mCommonTitleId;
 	static private bool firstFlag;
 
 	public static MTitleDao MTitleDao
@@ -348,6 +350,15 @@ public class MasterDao
         }
     }
 
+	// 共通タイトル（m_title の common_flag 1）のID：キャンペーンで抽選（ロト）パネルを開く
+	public static int MCommonTitleId
+	{
+		get
+		{
+			return mCommonTitleId;
+		}
+	}
+
 	public static int MShowCalbezoTransferButton
 	{
 		get
@@ -458,6 +469,8 @@ public class MasterDao
 				
 				//Dao生成
 				if(data.ContainsKey("m_title"))						mTitleDao = new MTitleDao(data["m_title"] as IList);
+				// 共通タイトル（common_flag 1）のID
+				if(data.ContainsKey("m_title"))						foreach(IDictionary<string, object> t in (IList)data["m_title"]) if(System.Convert.ToInt32(t["common_flag"]) == 1) mCommonTitleId = System.Convert.ToInt32(t["tid"]);
 				// As with m_title above, each table is replaced only when its key is present.
 				// Absent keys keep the instance from an earlier call.
 				if(data.ContainsKey("m_title_layout"))				mTitlePageDao = new MTitleLayoutDao(data["m_title_layout"] as IList );

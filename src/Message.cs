@@ -31,6 +31,9 @@ public static class Message {
 	public static readonly string GachaEventCompleteSceneName = "Event";
 	public static readonly string AlbumSceneName = "Album";
 	public static readonly string SkinSceneName = "Skins";
+	public static readonly string SettingSceneName = "Settings";
+	public static readonly string BundleSceneName = "Discount Sets";
+	public static readonly string CampaignSceneName = "Campaigns";
 
 	/// <summary>
 	/// Entries holding {n} are composite format strings for string.Format. The caller must pass at
@@ -148,6 +151,9 @@ public static class Message {
 	public static readonly string Notificationsetting		= "Notifications";
 	public static readonly string Album						= "Album";
 	public static readonly string Skin						= "Change Skins";
+	public static readonly string AppVersion				= "App Version";
+	public static readonly string VolumeSettings			= "Volume Settings";
+	public static readonly string TitleListLabel			= "Title List";
 
 	public static readonly string SupportIdCopy				= "Copy";
 	public static readonly string SupportIdCopyMessage		= "Copied.";
@@ -240,6 +246,9 @@ public static class Message {
 	public static readonly string GachaEventAttention				= "Access the following from Received Gifts!";
 	public static readonly string GachaEventCouponBalloon			= "Coupons Valid";
 	public static readonly string GachaOdds							= "Event Item Drop Rate";
+	// 端末に保存する無料ガシャ開始日のキー（一覧画面が同じ名前で読む）
+	public static readonly string FreeGachaStartDateKey			= PrefsDataKey.FREE_GACHA_START_DATE;
+	public static readonly string GachaEventListKey				= "GACHA_EVENT_LIST_FREE_GACHA_START_DATE";
 
 	////////////////////////////////////////
 	//アカウント復旧系
@@ -700,6 +709,15 @@ public static class Message {
 	public static readonly string GiftRemind             = "Would you like to gift\n\"{0}\"\nto a friend?";
 	//ギフトで送れないストーリーが表示中にモーダル
 	public static readonly string GiftAttentionMesage    = "You cannot purchase this story as your friend has already sent it to you!\nGo to your Gift Box to claim it.";
+	public static readonly string GiftButtonLabel        = "Gift Box";
+	public static readonly string GiftBoxTitle           = "Gift Box";
+	public static readonly string GiftBoxNoGiftLabel     = "There are no gifts.";
+	public static readonly string GiftBoxTimeLimitLabel  = "Time limit";
+	public static readonly string GiftBoxAcquireAllButtonLabel = "Receive All";
+	public static readonly string AcquiredSuccessMessage = "Gifts received.";
+	public static readonly string NotAcquiredUnexpectedErrorMessage = "Could not receive the gifts.";
+	public static readonly string ExchangeHeartItemText  = "Exchange Hearts for {0}?";
+	public static readonly string ContinueReadingMessage = "Continue reading?";
 	public static readonly string ReturnTitleTopLabel    = "Return to Title top page";
 
 	////////////////////////////////////////////////////////

@@ -8,6 +8,10 @@ public class MessagePopup : MonoBehaviour
 {
 	private bool isClose;
 	public const int DEFAULT_FONT_SIZE = 20;
+	/// <summary>
+	/// 本文の文字サイズとして渡される、ボタン付き本文の標準サイズ
+	/// </summary>
+	public const int OK_AREA_HEIGHT = DEFAULT_FONT_SIZE;
 	private bool isActionDone;
 	private Format format;
 	

@@ -195,16 +195,16 @@ public class MyPageSceneController : MonoBehaviour {
         string pushIconTIme = defaultTime.ToString();
         int infoNewsBadgeFlag = 0;
 
-        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(VCPermanentData.KEY.FOOTER_INFO_BADGE_DATE))
+        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.FOOTER_INFO_BADGE_DATE))
         {
-            pushIconTIme = VCPermanentData.GetData(VCPermanentData.KEY.FOOTER_INFO_BADGE_DATE);
+            pushIconTIme = VCPermanentData.GetData(PrefsDataKey.FOOTER_INFO_BADGE_DATE);
         }
 
-        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(VCPermanentData.KEY.FOOTER_INFO_NEWS_POPUP_FLAG))
+        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.FOOTER_INFO_NEWS_POPUP_FLAG))
         {
             // A stored value that is not an integer makes int.Parse throw, which ends StartTask
             // before the screen is started.
-            infoNewsBadgeFlag = int.Parse(VCPermanentData.GetData(VCPermanentData.KEY.FOOTER_INFO_NEWS_POPUP_FLAG));
+            infoNewsBadgeFlag = int.Parse(VCPermanentData.GetData(PrefsDataKey.FOOTER_INFO_NEWS_POPUP_FLAG));
         }
 
         // キャンペーン情報が届けば、最終更新日の値を保存する
@@ -212,19 +212,19 @@ public class MyPageSceneController : MonoBehaviour {
         {
             // The footer badge date only moves forward to a newer campaign date. Otherwise, if the
             // news popup flag is still 1, the notification fetch time is stored instead.
-            VCPermanentData.SetData(VCPermanentData.KEY.FOOTER_INFO_BADGE_DATE, HomeDao.CampaignLatestDate);
+            VCPermanentData.SetData(PrefsDataKey.FOOTER_INFO_BADGE_DATE, HomeDao.CampaignLatestDate);
         }
         else if (infoNewsBadgeFlag == 1)
         {
-            VCPermanentData.SetData(VCPermanentData.KEY.FOOTER_INFO_BADGE_DATE, HomeDao.NotificationGetTime);
+            VCPermanentData.SetData(PrefsDataKey.FOOTER_INFO_BADGE_DATE, HomeDao.NotificationGetTime);
         }
 
         // NEW表示処理
         // (API結果とローカルのキーを比較)
         // 開いた際にローカルのキーにAPIの値をセット
-        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(VCPermanentData.KEY.NEW_DISPLAY_NEWS))
+        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.NEW_DISPLAY_NEWS))
         {
-            if (MyPageDao.NewsTopicsDate.CompareTo(VCPermanentData.GetData(VCPermanentData.KEY.NEW_DISPLAY_NEWS)) == 1 && MyPageDao.NewsTopicsDate != "0")
+            if (MyPageDao.NewsTopicsDate.CompareTo(VCPermanentData.GetData(PrefsDataKey.NEW_DISPLAY_NEWS)) == 1 && MyPageDao.NewsTopicsDate != "0")
             {
                 mNewButtonNews.SetActive(true);
             }
@@ -234,11 +234,11 @@ public class MyPageSceneController : MonoBehaviour {
             }
         }
 
-        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(VCPermanentData.KEY.NEW_DISPLAY_ENQUETE))
+        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.NEW_DISPLAY_ENQUETE))
         {
             // Unlike news and campaign, any difference from the stored date shows the badge,
             // including an older date.
-            if (MyPageDao.EnquateDate != VCPermanentData.GetData(VCPermanentData.KEY.NEW_DISPLAY_ENQUETE) && MyPageDao.EnquateDate != "0")
+            if (MyPageDao.EnquateDate != VCPermanentData.GetData(PrefsDataKey.NEW_DISPLAY_ENQUETE) && MyPageDao.EnquateDate != "0")
             {
                 mNewButtonEnquete.SetActive(true);
             }
@@ -248,11 +248,11 @@ public class MyPageSceneController : MonoBehaviour {
             }
         }
 
-        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(VCPermanentData.KEY.NEW_DISPLAY_CAMPAIGN))
+        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.NEW_DISPLAY_CAMPAIGN))
         {
             if (HomeDao.CampaignLatestDate != null)
             {
-                if (HomeDao.CampaignLatestDate.CompareTo(VCPermanentData.GetData(VCPermanentData.KEY.NEW_DISPLAY_CAMPAIGN)) == 1 && HomeDao.CampaignLatestDate != DateTime.MinValue.ToString())
+                if (HomeDao.CampaignLatestDate.CompareTo(VCPermanentData.GetData(PrefsDataKey.NEW_DISPLAY_CAMPAIGN)) == 1 && HomeDao.CampaignLatestDate != DateTime.MinValue.ToString())
                 {
                     mNewButtonCampaign.SetActive(true);
                 }
@@ -274,7 +274,7 @@ public class MyPageSceneController : MonoBehaviour {
                 {
                     mNewButtonCampaign.SetActive(false);
                 }
-                VCPermanentData.SetData(VCPermanentData.KEY.NEW_DISPLAY_CAMPAIGN, HomeDao.CampaignLatestDate);
+                VCPermanentData.SetData(PrefsDataKey.NEW_DISPLAY_CAMPAIGN, HomeDao.CampaignLatestDate);
             }
         }
 
@@ -338,9 +338,9 @@ public class MyPageSceneController : MonoBehaviour {
         var infoBadgeFlag = 0;
         // The flag is read again here because it may be 1 from an earlier session.
         // OnNewsTopicsButton writes "0", so the popup opens automatically only once.
-        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(VCPermanentData.KEY.FOOTER_INFO_NEWS_POPUP_FLAG))
+        if (VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.FOOTER_INFO_NEWS_POPUP_FLAG))
         {
-            infoBadgeFlag = int.Parse(VCPermanentData.GetData(VCPermanentData.KEY.FOOTER_INFO_NEWS_POPUP_FLAG));
+            infoBadgeFlag = int.Parse(VCPermanentData.GetData(PrefsDataKey.FOOTER_INFO_NEWS_POPUP_FLAG));
         }
         if (infoBadgeFlag == 1)
         {
@@ -504,8 +504,8 @@ public class MyPageSceneController : MonoBehaviour {
         mNewButtonNews.SetActive(false);
         // Storing the current date clears the news badge on later visits. Resetting the popup flag
         // stops StartTask from opening this popup automatically again.
-        VCPermanentData.SetData(VCPermanentData.KEY.NEW_DISPLAY_NEWS, MyPageDao.NewsTopicsDate);
-        VCPermanentData.SetData(VCPermanentData.KEY.FOOTER_INFO_NEWS_POPUP_FLAG, "0");
+        VCPermanentData.SetData(PrefsDataKey.NEW_DISPLAY_NEWS, MyPageDao.NewsTopicsDate);
+        VCPermanentData.SetData(PrefsDataKey.FOOTER_INFO_NEWS_POPUP_FLAG, "0");
     }
 
     /// <summary>
@@ -520,7 +520,7 @@ public class MyPageSceneController : MonoBehaviour {
         webViewPopup.GetComponent<WebViewPopup>().SetUrl("/webview/enquete.php");
 
         mNewButtonEnquete.SetActive(false);
-        VCPermanentData.SetData(VCPermanentData.KEY.NEW_DISPLAY_ENQUETE, MyPageDao.EnquateDate);
+        VCPermanentData.SetData(PrefsDataKey.NEW_DISPLAY_ENQUETE, MyPageDao.EnquateDate);
     }
 
     /// <summary>
@@ -696,9 +696,9 @@ public class MyPageSceneController : MonoBehaviour {
 
         // The stored campaign date only moves forward. An older or equal server date leaves it
         // unchanged.
-        if (HomeDao.CampaignLatestDate != null && HomeDao.CampaignLatestDate.CompareTo(VCPermanentData.GetData(VCPermanentData.KEY.NEW_DISPLAY_CAMPAIGN)) == 1)
+        if (HomeDao.CampaignLatestDate != null && HomeDao.CampaignLatestDate.CompareTo(VCPermanentData.GetData(PrefsDataKey.NEW_DISPLAY_CAMPAIGN)) == 1)
         {
-            VCPermanentData.SetData(VCPermanentData.KEY.NEW_DISPLAY_CAMPAIGN, HomeDao.CampaignLatestDate);
+            VCPermanentData.SetData(PrefsDataKey.NEW_DISPLAY_CAMPAIGN, HomeDao.CampaignLatestDate);
         }
     }
 

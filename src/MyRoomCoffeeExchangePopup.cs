@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using SolteDor;
 using System.Text.RegularExpressions;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Exchange pop-up opened from the break pop-up; the player enters how many break items to buy with

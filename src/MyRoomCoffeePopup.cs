@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SolteDor;
 using System;
-using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using lanveDex.common.dao;
 using System;
 using System.Collections;
 using System.Collections.Generic;

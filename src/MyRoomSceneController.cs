@@ -183,7 +183,7 @@ public class MyRoomSceneController : MonoBehaviour
         {
             GameObject tutorialObject = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Panel/Tutorial/TutorialIntroPanel"),() =>
             {
-                StartCoroutine(TutorialUpdateDao.Using(TutorialType.MyRoomFirstTime));
+                StartCoroutine(TutorialUpdateDao.Using(TutorialType.MyRoomFirstTime, true));
                 bool isCheckBgmFlag = false;
 
                 // A BGM check flag left in session data means the BGM setting is reset to 0 on the
@@ -195,7 +195,7 @@ public class MyRoomSceneController : MonoBehaviour
 
                     Dictionary<string, object> sendDic = new Dictionary<string, object>();
                     sendDic.Add("chara_id", MyRoomDao.CharaId);
-                    sendDic.Add("setting_type", (int)MyRoomSetting.CharaBgm);
+                    sendDic.Add("setting_type", MyRoomClosetPopup.CLOSET_ITEM_TYPE_BGM);
                     sendDic.Add("setting_id",0);
                     StartCoroutine(MyRoomSettingDao.Using("/api/myroom_setting_api.php",sendDic));
                 }
@@ -217,7 +217,7 @@ public class MyRoomSceneController : MonoBehaviour
                 }
             });
 
-            tutorialObject.GetComponent<TutorialIntroPanel>().ShowPopup(TutorialIntroPanel.ShowOption.MY_ROOM);
+            tutorialObject.GetComponent<TutorialIntroPanel>().ShowPopup((int)TutorialIntroPanel.TutorialIntroType.MYROOM);
         }
         else
         {
@@ -683,7 +683,7 @@ public class MyRoomSceneController : MonoBehaviour
         {
             LocalPushHelper.CancelLocalPush(1000 + charaId);
 
-            if (UserDao.pushFlag((int)LocalPushHelper.LocalPushType.MyRoomBreakEnd))
+            if (UserDao.pushFlag((int)PushNotificationType.COMP_BREAK))
             {
                 // Remaining break seconds at this moment, from the countdown pair set in
                 // SwitchLimitTimeLabel. For example, "00:30:00" schedules the reminder 1800 s
@@ -994,9 +994,9 @@ public class MyRoomSceneController : MonoBehaviour
         }
 
         DateTime? localFreeGachaStartDate = null;
-        if(VCPermanentData.HasKeyAndNullOrEmptyCheck(PortalConfig.FREE_GACHA_START_DATE))
+        if(VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.FREE_GACHA_START_DATE))
         {
-            localFreeGachaStartDate = DateTime.Parse(VCPermanentData.GetData(PortalConfig.FREE_GACHA_START_DATE));
+            localFreeGachaStartDate = DateTime.Parse(VCPermanentData.GetData(PrefsDataKey.FREE_GACHA_START_DATE));
         }
 
         if(dbFreeGachaStartDate != null && (localFreeGachaStartDate == null || (localFreeGachaStartDate != null && dbFreeGachaStartDate != null && localFreeGachaStartDate < dbFreeGachaStartDate)))

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
-using GameBase;
 
 public class NameInputPopup : MonoBehaviour
  {

@@ -95,7 +95,7 @@ public class PastReleaseStoryContainer : IHomeBanner
 		story2BaseLayout.transform.localScale = new Vector3(1, 1, 1);
 
 		// Every month is forced to the STORY_SERIES layout type, whatever layoutType is passed in.
-		yield return StartCoroutine(story2BaseLayout.GetComponent<Story2BaseContainer>().SetHomeBanner(layoutId, (int)Config.HomeLayoutType.STORY_SERIES, displayLabel, "", popupId, "", storyList));
+		yield return StartCoroutine(story2BaseLayout.GetComponent<Story2BaseContainer>().SetHomeBanner(layoutId, (int)HomeSceneController.E_HomeLayoutType.story2baseLayoutType, displayLabel, "", popupId, "", storyList));
 
 		story2BaseLayout.GetComponent<Story2BaseContainer>().SetLayoutData(homeLayoutDto);
 	}

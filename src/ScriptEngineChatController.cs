@@ -5,7 +5,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using SolteDor;
-using SolteDor.VCDownloadUtility;
+using static SolteDor.VCDownloadUtility;
 using ScriptEngine;
 using ScriptEngine.Site;
 

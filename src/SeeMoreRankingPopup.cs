@@ -204,7 +204,7 @@ public class SeeMoreRankingPopup : MonoBehaviour
 		string imgUrl = MasterDao.MGstoryDao.GetDto(id).ImgUrl;
 		string storyName = MasterDao.MGstoryDao.GetDto(id).Name;
 		string titleName = MasterDao.MTitleDao.GetDto(titleId).Name;
-		string storyCaption = HomeDao.RankingDao.GetStoryCaption(id);
+		string storyCaption = RankingTabDao.RankingDao.GetStoryCaption(id);
 		bool newStory = MasterDao.MGstoryDao.GetDto(id).NewStoryFlag;
 
 		double ratingAverage = rankingDto.RatingAverage;
@@ -283,7 +283,7 @@ public class SeeMoreRankingPopup : MonoBehaviour
 		int titleId = MasterDao.MCharaDao.GetDto(id).TitleId;
 		// The image and the tap target come from the story returned for this character, not from
 		// the character record.
-		int stortyId = HomeDao.RankingDao.GetCharaStory(id);
+		int stortyId = RankingTabDao.RankingDao.GetCharaStory(id);
 		string imgUrl = MasterDao.MGstoryDao.GetDto(stortyId).ImgUrl;
 		string chara = MasterDao.MCharaDao.GetDto(id).Name;
 		string titleName = MasterDao.MTitleDao.GetDto(titleId).Name;
@@ -388,7 +388,7 @@ public class SeeMoreRankingPopup : MonoBehaviour
 
 		// ポップアップの生成
 		GameObject popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/StoryDetailPopup"), null);
-		popup.GetComponent<StoryDetailPopup>().ShowStoryDetailPopup(gstoryId, 0,0);
+		popup.GetComponent<StoryDetailPopup>().ShowStoryDetailPopup(gstoryId);
 	}
 
 	/// <summary>

@@ -32,12 +32,12 @@ public class SettingSceneController : MonoBehaviour {
         mHeightGridButton.transform.Find("Inquiry/Label").GetComponent<UILabel>().text = Message.Inquiry;
         mHeightGridButton.transform.Find("Policy/Label").GetComponent<UILabel>().text = Message.Policy;
         mHeightGridButton.transform.Find("CacheClear/Label").GetComponent<UILabel>().text = Message.CacheClear;
-        mHeightGridButton.transform.Find("PrivacyPolicy/Label").GetComponent<UILabel>().text = Message.PrivacyPolicy;
+        mHeightGridButton.transform.Find("PrivacyPolicy/Label").GetComponent<UILabel>().text = Message.PlivacyPolicy;
         mHeightGridButton.transform.Find("SupportId/Label").GetComponent<UILabel>().text = Message.SupportId;
         mHeightGridButton.transform.Find("AppliVersion/Label").GetComponent<UILabel>().text = Message.AppVersion;
-        mHeightGridButton.transform.Find("TransferData/Label").GetComponent<UILabel>().text = Message.TransferData;
+        mHeightGridButton.transform.Find("TransferData/Label").GetComponent<UILabel>().text = Message.Transfer;
         mHeightGridButton.transform.Find("VolumeSettings/Label").GetComponent<UILabel>().text = Message.VolumeSettings;
-        mHeightGridButton.transform.Find("PushNotifications/Label").GetComponent<UILabel>().text = Message.PushNotificaitons;
+        mHeightGridButton.transform.Find("PushNotifications/Label").GetComponent<UILabel>().text = Message.Notificationsetting;
 
         // The support ID shows the decoded UID, while the inquiry link below sends the stored
         // value as it is, without decoding.

@@ -7,7 +7,7 @@ using System;
 using System.Text;
 using ScriptEngine;
 using SolteDor;
-using SolteDor.VCDownloadUtility;
+using static SolteDor.VCDownloadUtility;
 using UnityEngine.SceneManagement;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ScriptEngine;
 using SolteDor;
-using WWWSecurity;
 
 /// <summary>
 /// Every caller shares the single static DTO, so a second Using overwrites the send and response

@@ -199,7 +199,7 @@ public class StoryTimeSalePopup : MonoBehaviour {
 				CloseCheck ();
 				OnCloseButton ();
 			});
-			gstoryExchangeCouponPopup.GetComponent<GstoryExchangeCouponPopup> ().SetLayout (exchangeItemId, gstoryId, couponPromotionTypeId);
+			gstoryExchangeCouponPopup.GetComponent<GstoryExchangeCouponPopup> ().SetLayout (exchangeItemId, gstoryId, couponPromotionTypeId, 0, true);
 		} else {
 			OnExchangePopup(exchangeItemId);
 		}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ScriptEngine;
 using SolteDor;
-using WWWSecurity;
 
 public class SubscribeHistoryDao {
 	/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ScriptEngine;
-using WWWSecurity;
 
 public class SubscribeHistoryDto {
 	private string planname;

@@ -280,7 +280,7 @@ public class TimeReleasePopupController : MonoBehaviour
         LocalPushHelper.CancelLocalPush(100000 + gstoryId);
 
         // プッシュ通知利用するか
-        if (UserDao.pushFlag(UserTable.LocalPushFlag.LOCALPUSH_LOVE_CHOICE))
+        if (UserDao.pushFlag((int)PortalConfig.LOCALPUSH_TYPE.LoveChoice))
         {
             //ローカルプッシュ予約
             string storyName = MasterDao.MGstoryDao.GetDto(gstoryId).Name;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using SolteDor;
-using WWWSecurity;
 
 public class TimeReleaseRequestDao {
 	/// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SolteDor;
-using WWWSecurity;
 
 public class TimeReleaseResetDao {
 	/// <summary>

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Extensions;
-using SdUnity;
 
 /// <summary>
 /// タイトル　コントローラ
@@ -365,7 +363,7 @@ public class TitleSceneController : MonoBehaviour
 		};
 
 		// The API call finishes before the master lookup below.
-		yield return StartCoroutine(CommonWebRequest.Api("/api/title_top_api.php", sendDic, null, authorize:true));
+		yield return StartCoroutine(CommonWebRequest.Api("/api/title_top_api.php", sendDic, null, loading:true));
 
 		MTitleDto titleDto = MasterDao.MTitleDao.GetDto(titleId);
 		// On failure the tabs keep their uncoloured defaults and no tab is selected.

@@ -776,6 +776,10 @@ public class TopSceneController : MonoBehaviour {
 	/// デバッグ用設定
 	/// </summary>
 	public void CreateDebugObject() {
+		if(GameObject.Find("DebugPanel") == null) {
+			GameObject obj = Instantiate(Resources.Load<GameObject>("Prefabs/Debug/DebugPanel"));
+			obj.name = "DebugPanel";
+		}
 	}
 
 	private IEnumerator LoginTask() {

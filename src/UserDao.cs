@@ -50,6 +50,7 @@ public class UserDao
 
 	public static IDictionary<string, object> showTutorialTitleList;
 	public static IDictionary<string, object> purchaseTitleDic;
+	public static IDictionary<string, object> LoginBonusItem = new Dictionary<string, object>();
     private static IDictionary<string, object> titleFavoriteList;
 
     private static IDictionary<string, object> titleContinueScenarioList;

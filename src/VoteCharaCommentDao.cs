@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CommonCollection;
-using Master;
 using SolteDor;
 
 /// <summary>

@@ -255,7 +255,7 @@ public class VoteHomeSceneController : MonoBehaviour {
         CommonPopupManager.ShowSmallPopupMessage(Message.VoteStatusNotVote, delegate
         {
             StartCoroutine(CommonSceneManager.LoadScene(SceneName.HomeScene));
-        }, mesFormat: mesFormat);
+        }, format: mesFormat);
     }
 
     /// <summary>
@@ -932,7 +932,7 @@ public class VoteHomeSceneController : MonoBehaviour {
                 // Closing with the finish button shows a second message.
                 UnlimitedTicketFinishMessagePopup();
             });
-            CommonPopupManager.ShowSmallPopupMessage(formatMessage, mesFormat: mesFormat);
+            CommonPopupManager.ShowSmallPopupMessage(formatMessage, format: mesFormat);
         }
     }
 
@@ -946,7 +946,7 @@ public class VoteHomeSceneController : MonoBehaviour {
         {
             CommonPopupManager.ClosePopup();
         });
-        CommonPopupManager.ShowSmallPopupMessage(Message.UnlimitedTicketFinishMessage, mesFormat: mesFormat);
+        CommonPopupManager.ShowSmallPopupMessage(Message.UnlimitedTicketFinishMessage, format: mesFormat);
     }
     /// <summary>
     /// 選挙チケットポップアップ表示
@@ -972,7 +972,7 @@ public class VoteHomeSceneController : MonoBehaviour {
             CommonPopupManager.ShowSmallPopupMessage(title + message, delegate
             {
                 SessionData.Set<int>(SessionDataKey.NO_POPUP_WEBVIW, 1);
-            }, mesFormat: mesFormat);
+            }, format: mesFormat);
         }
         else
         {

@@ -189,31 +189,31 @@ public class VoteRankingSceneController : MonoBehaviour
         // missing from storage or differs from the stored one, every saved menu, popup, tab and
         // group choice is deleted before it can be read, and the new ID is stored. That way a tab
         // or group ID from an earlier vote is never restored into this one.
-        if (SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck(PermanentKey.VOTE_ID) == false ||
-            voteId != Convert.ToInt32(SolteDor.VCPermanentData.GetData(PermanentKey.VOTE_ID)))
+        if (SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.VOTE_ID) == false ||
+            voteId != Convert.ToInt32(SolteDor.VCPermanentData.GetData(PrefsDataKey.VOTE_ID)))
         {
-            SolteDor.VCPermanentData.Delete(PermanentKey.VOTEOFFICE_SELECT_MENU_SORT_MULTI);
-            SolteDor.VCPermanentData.Delete(PermanentKey.VOTEOFFICE_SELECT_MENU_SORT_GROUP);
-            SolteDor.VCPermanentData.Delete(PermanentKey.VOTEOFFICE_SELECT_GROUP_SORT);
-            SolteDor.VCPermanentData.Delete(PermanentKey.VOTEOFFICE_POPUP_TITLE_SORT_MULTI);
-            SolteDor.VCPermanentData.Delete(PermanentKey.VOTEOFFICE_POPUP_TITLE_SORT_GROUP);
-            SolteDor.VCPermanentData.Delete(PermanentKey.VOTERANKING_SELECT_TAB);
-            SolteDor.VCPermanentData.Delete(PermanentKey.VOTERANKING_SELECT_GROUP_SORT);
-            SolteDor.VCPermanentData.SetData(PermanentKey.VOTE_ID, voteId.ToString());
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.VOTEOFFICE_SELECT_MENU_SORT_MULTI);
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.VOTEOFFICE_SELECT_MENU_SORT_GROUP);
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.VOTEOFFICE_SELECT_GROUP_SORT);
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.VOTEOFFICE_POPUP_TITLE_SORT_MULTI);
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.VOTEOFFICE_POPUP_TITLE_SORT_GROUP);
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.VOTERANKING_SELECT_TAB);
+            SolteDor.VCPermanentData.Delete(PrefsDataKey.VOTERANKING_SELECT_GROUP_SORT);
+            SolteDor.VCPermanentData.SetData(PrefsDataKey.VOTE_ID, voteId.ToString());
         }
         // 選択されたタブ
-        if (SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck(PermanentKey.VOTERANKING_SELECT_TAB))
+        if (SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.VOTERANKING_SELECT_TAB))
         {
-            currentTabId = Convert.ToInt32(SolteDor.VCPermanentData.GetData(PermanentKey.VOTERANKING_SELECT_TAB));
+            currentTabId = Convert.ToInt32(SolteDor.VCPermanentData.GetData(PrefsDataKey.VOTERANKING_SELECT_TAB));
         }
         else
         {
             currentTabId = (int)TAB.MULTI;
         }
         // 選択されたグループID
-        if (SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck(PermanentKey.VOTERANKING_SELECT_GROUP_SORT))
+        if (SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck(PrefsDataKey.VOTERANKING_SELECT_GROUP_SORT))
         {
-            currentGroupId = Convert.ToInt32(SolteDor.VCPermanentData.GetData(PermanentKey.VOTERANKING_SELECT_GROUP_SORT));
+            currentGroupId = Convert.ToInt32(SolteDor.VCPermanentData.GetData(PrefsDataKey.VOTERANKING_SELECT_GROUP_SORT));
         }
         else
         {
@@ -922,7 +922,7 @@ public class VoteRankingSceneController : MonoBehaviour
         resetMoreDisplayCount(TAB.MULTI);
 
         currentTabId = Convert.ToInt32(TAB.MULTI);
-        SolteDor.VCPermanentData.SetData(PermanentKey.VOTERANKING_SELECT_TAB, currentTabId.ToString());
+        SolteDor.VCPermanentData.SetData(PrefsDataKey.VOTERANKING_SELECT_TAB, currentTabId.ToString());
         StartCoroutine(StartTask(false));
     }
 
@@ -936,7 +936,7 @@ public class VoteRankingSceneController : MonoBehaviour
         resetMoreDisplayCount(TAB.GROUP);
 
         currentTabId = Convert.ToInt32(TAB.GROUP);
-        SolteDor.VCPermanentData.SetData(PermanentKey.VOTERANKING_SELECT_TAB, currentTabId.ToString());
+        SolteDor.VCPermanentData.SetData(PrefsDataKey.VOTERANKING_SELECT_TAB, currentTabId.ToString());
         StartCoroutine(StartTask(false));
     }
 
@@ -977,7 +977,7 @@ public class VoteRankingSceneController : MonoBehaviour
         groupPanel.transform.Find("ContentsTable/Description/DescriptionLabel").GetComponent<UILabel>().text = group.Description;
 
         // The chosen group is saved so it is restored on the next visit during the same vote.
-        SolteDor.VCPermanentData.SetData(PermanentKey.VOTERANKING_SELECT_GROUP_SORT, group.VoteGroupId.ToString());
+        SolteDor.VCPermanentData.SetData(PrefsDataKey.VOTERANKING_SELECT_GROUP_SORT, group.VoteGroupId.ToString());
         StartCoroutine(StartTask(false));
     }
 
@@ -1006,9 +1006,7 @@ public class VoteRankingSceneController : MonoBehaviour
 
         yield return StartCoroutine(VoteSelectNumberDao.Using(sendDic));
 
-        // The status checked here is VoteRankingMasterDao's, read after the select-number request
-        // returns.
-        switch (VoteRankingMasterDao.ActiveStatus)
+        switch (VoteSelectNumberDao.VoteActiveStatusDto.ActiveStatus)
         {
             case (int)STATUS.NOTVOTE:
                 MessagePopup.Format notVoteFormat = new MessagePopup.Format();

@@ -107,8 +107,8 @@ public class VoteTicketConfirmPopup : MonoBehaviour
 
         // No（×）ボタン
         EventDelegate closeBtnDel = new EventDelegate(this, "OnTapCloseButton");
-        // This trigger gets no listener, so the No button has no handler added here.
         UIEventTrigger closeBtnTrigger = mCloseButton.GetComponent<UIEventTrigger>();
+        closeBtnTrigger.onClick.Add(closeBtnDel);
 
         // 完了ポップアップの閉じるボタン
         EventDelegate messageBtnDel = new EventDelegate(this, "OnTapMessageCloseButton");

@@ -123,7 +123,7 @@ public class VoteTitleSortPopup : MonoBehaviour {
     /// <param name="titleDto">タイトルData Transfer Object</param>
     private void CreateTitleButton(int titleId, MVoteTitleDto titleDto) {
         // ボタン生成
-        GameObject titleObj = Instantiate(titleButton, titleGrid);
+        GameObject titleObj = Instantiate(this.titleButton, titleGrid);
         // The object name is the title id, and OnTapTitleButton uses it to find this button.
         titleObj.name = titleId.ToString();
 

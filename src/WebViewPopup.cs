@@ -317,7 +317,7 @@ public class WebViewPopup : MonoBehaviour
                     case "BookshelfScene":
                         if (param.ContainsKey("tab_id") && (param["tab_id"] != null))
                         {
-                            SessionData.Set(SessionDataKey.BOOKSHELF_SELECT_TAB_FROM_WEBVIEW, Convert.ToInt32(param["tab_id"]));
+                            SessionData.Set(SessionDataKey.BOOKSHELF_SELECT_TAB, Convert.ToInt32(param["tab_id"]));
                         }
                         StartCoroutine(CommonSceneManager.LoadScene(SceneName.BookshelfScene));
                         break;
@@ -500,7 +500,7 @@ public class WebViewPopup : MonoBehaviour
                     pId = Convert.ToInt32(param["popup_id"]);
                 }
                 GameObject seek_popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/SeeMorePopup"), null);
-                seek_popup.GetComponent<SeeMorePopup>().ShowSeeMoreBundlPopup(Convert.ToInt32(param["layout_id"]), pId);
+                seek_popup.GetComponent<SeeMorePopup>().ShowSeeMoreBundlPopup(Convert.ToInt32(param["layout_id"]), pId, null);
             }
         }
         else if (splitPath[0].Equals("DetailBundlePopup"))

@@ -75,7 +75,7 @@ namespace SolteDor
 			this.ctrl				= null;
 		}
 
-		public void SetRequestParam(Dictionary<string,object> postDataMap, Dictionary<string,object> getDataMap)
+		public void SetRequestParam(Dictionary<string,object> postDataMap, Dictionary<string,object> getDataMap = null)
 		{
 			this.apiRequestInfo.postDataMap	= postDataMap;
 			this.apiRequestInfo.getDataMap	= getDataMap;

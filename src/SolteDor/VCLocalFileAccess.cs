@@ -42,7 +42,7 @@ namespace SolteDor
 		/// <summary>
 		/// Call this after each MoveNext on a WriteAsync enumerator.
 		/// </summary>
-		public static Result GetWriteResult(IEnumerator enumerator)
+		public static Result GetWriteResult(this IEnumerator enumerator)
 		{
 			var res = enumerator.Current;
 
@@ -121,7 +121,7 @@ namespace SolteDor
 					};
 
 					// 6, 以下を行う非同期メソッド呼び出し
-					action.BeginInvoke(ac =>
+					System.Threading.Tasks.Task.Run(action).ContinueWith(ac =>
 					{
 						// This callback runs off the main thread and releases the path lock and
 						// the slot.
@@ -129,7 +129,7 @@ namespace SolteDor
 						--writeCounter;
 
 						completed = true;
-					}, null);
+					});
 
 					while(!completed) yield return null;
 				}
@@ -166,7 +166,7 @@ namespace SolteDor
 		/// Yields null while the read runs and then the bytes. A missing file yields nothing. If
 		/// ReadAllBytes throws, the callback still runs and the last value yielded is null.
 		/// </summary>
-		public static IEnumerator<byte[]> ReadAsync(string path)
+		public static IEnumerable<byte[]> ReadAsync(string path)
 		{
 			if(!File.Exists(path))
 			{
@@ -187,10 +187,10 @@ namespace SolteDor
 				}
 			};
 
-			action.BeginInvoke(ac =>
+			System.Threading.Tasks.Task.Run(action).ContinueWith(ac =>
 			{
 				completed = true;
-			}, null);
+			});
 
 			while(!completed) yield return null;
 

@@ -12,6 +12,7 @@ namespace SolteDor
 		{
 			SE, // Sound Effect
 			BGM, // Back Ground Music
+			ME, // Music Effect
 		}
 
 		// BGMオプション

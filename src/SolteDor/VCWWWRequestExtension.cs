@@ -110,7 +110,7 @@ namespace SolteDor
         /// WithTimeout()や、WithTimeoutAndTries()が返したIEnumeratorを入れて下さい.
         /// </param>
         /// <returns></returns>
-        public static Result GetResult( IEnumerator enumerator )
+        public static Result GetResult( this IEnumerator enumerator )
         {
             // The result reflects the last value yielded, so read it after iteration ends.
             object obj = enumerator.Current;

@@ -1,0 +1,285 @@
+// Stand-in for the game's API and download server: answers the client's envelope from api/<name>.json and serves files/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+	public static class Server
+	{
+		static HttpListener listener;
+		static string baseUrl;
+		static readonly object gate = new object();
+
+		/// <summary>Registered users: dlap_uid -> install_token (kept in memory).</summary>
+		static readonly Dictionary<string, string> users = new Dictionary<string, string>();
+		/// <summary>Remaining forced failures per api name (GAME_SERVER_FAIL).</summary>
+		static readonly Dictionary<string, (int times, int code)> failures = new Dictionary<string, (int, int)>();
+
+		/// <summary>The folder holding api/ and files/.</summary>
+		public static string Root = FindRoot();
+
+		/// <summary>Starts the server once on a free port of 127.0.0.1 and returns its base URL.</summary>
+		public static string Start()
+		{
+			lock (gate) {
+				if (listener != null) return baseUrl;
+				ReadFailures(Environment.GetEnvironmentVariable("GAME_SERVER_FAIL"));
+				for (int attempt = 0; ; attempt++) {
+					var probe = new TcpListener(IPAddress.Loopback, 0);
+					probe.Start();
+					int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+					probe.Stop();
+					var l = new HttpListener();
+					l.Prefixes.Add("http://127.0.0.1:" + port + "/");
+					try {
+						l.Start();
+					} catch (HttpListenerException) when (attempt < 5) {
+						continue;
+					}
+					listener = l;
+					baseUrl = "http://127.0.0.1:" + port;
+					break;
+				}
+				new Thread(Loop) { IsBackground = true, Name = "GameServer" }.Start();
+				return baseUrl;
+			}
+		}
+
+		static string FindRoot()
+		{
+			foreach (var dir in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(typeof(Server).Assembly.Location) }) {
+				if (!string.IsNullOrEmpty(dir) && Directory.Exists(Path.Combine(dir, "api"))) return dir;
+			}
+			return AppContext.BaseDirectory;
+		}
+
+		/// <summary>GAME_SERVER_FAIL = name[:times[:code]],...  (times 0 or none: always).</summary>
+		static void ReadFailures(string spec)
+		{
+			if (string.IsNullOrEmpty(spec)) return;
+			foreach (var item in spec.Split(',', StringSplitOptions.RemoveEmptyEntries)) {
+				var p = item.Trim().Split(':');
+				int times = p.Length > 1 ? int.Parse(p[1]) : 0;
+				int code = p.Length > 2 ? int.Parse(p[2]) : 500;
+				failures[p[0]] = (times <= 0 ? int.MaxValue : times, code);
+			}
+		}
+
+		static void Loop()
+		{
+			while (listener.IsListening) {
+				HttpListenerContext ctx;
+				try {
+					ctx = listener.GetContext();
+				} catch (Exception) {
+					return;
+				}
+				Task.Run(() => Handle(ctx));
+			}
+		}
+
+		static void Handle(HttpListenerContext ctx)
+		{
+			try {
+				string path = ctx.Request.Url.AbsolutePath;
+				if (path.EndsWith(".php", StringComparison.OrdinalIgnoreCase)) {
+					Api(ctx, Path.GetFileNameWithoutExtension(path));
+				} else {
+					Download(ctx, path);
+				}
+			} catch (Exception e) {
+				Console.Error.WriteLine("[GameServer] " + ctx.Request.Url + " : " + e);
+				try { Reply(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message)); } catch (Exception) { }
+			}
+		}
+
+		// ------------------------------------------------------------------ API
+
+		static void Api(HttpListenerContext ctx, string name)
+		{
+			var form = ReadParams(ctx.Request);
+			if (!form.TryGetValue("param", out string param)) {
+				// 平打ち: the file as it stands, no envelope.
+				string plain = LoadApi(name);
+				Console.Error.WriteLine("[GameServer] plain " + name + (plain == null ? " (no file)" : ""));
+				if (plain == null) Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
+				else Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes(Fill(plain, new Dictionary<string, string>(), form)));
+				return;
+			}
+
+			form.TryGetValue("dlap_uid", out string uid);
+			var request = Envelope.Open(param, uid);
+			if (request == null) {
+				Console.Error.WriteLine("[GameServer] " + name + ": param does not decrypt");
+				Reply(ctx, 200, "application/json", Envelope.Error(9999, "param could not be read"));
+				return;
+			}
+			foreach (var q in form) {
+				if (q.Key != "param" && !request.ContainsKey(q.Key)) request[q.Key] = q.Value;
+			}
+
+			lock (gate) {
+				if (failures.TryGetValue(name, out var f) && f.times > 0) {
+					failures[name] = (f.times - 1, f.code);
+					Console.Error.WriteLine("[GameServer] " + name + ": forced error " + f.code);
+					Reply(ctx, 200, "application/json", Envelope.Error(f.code, string.Empty));
+					return;
+				}
+			}
+
+			var vars = new Dictionary<string, string>();
+			vars["uid"] = request.TryGetValue("dlap_uid", out string u) ? u : string.Empty;
+			if (name == "user_registration_api") {
+				Register(vars);
+			}
+			string text = LoadApi(name);
+			if (text == null) {
+				Console.Error.WriteLine("[GameServer] " + name + ": no api/" + name + ".json");
+				Reply(ctx, 200, "application/json", Envelope.Error(404, string.Empty));
+				return;
+			}
+			var data = JsonNode.Parse(Fill(text, vars, request), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+			if (name == "download_api") {
+				DlcList(data, request);
+			}
+			Console.Error.WriteLine("[GameServer] " + name + " ok (uid " + vars["uid"] + ")");
+			Reply(ctx, 200, "application/json", Envelope.Ok(data));
+		}
+
+		/// <summary>A new user: uid, install token and the AES key the client uses from now on.</summary>
+		static void Register(Dictionary<string, string> vars)
+		{
+			string uid = RandomNumberGenerator.GetInt32(100000000, 999999999).ToString();
+			string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+			lock (gate) users[uid] = token;
+			vars["uid"] = uid;
+			vars["install_token"] = token;
+			vars["secret_key"] = Envelope.UserKey(uid);
+		}
+
+		/// <summary>Keeps the dlc_list items of the asked download groups and fills each empty hash with the file's MD5.</summary>
+		static void DlcList(JsonNode data, Dictionary<string, string> request)
+		{
+			if (data?["dlc_list"] is not JsonArray list) return;
+			var groups = new HashSet<string>();
+			if (request.TryGetValue("download_group_list", out string g) && g.StartsWith("[")) {
+				foreach (var e in JsonNode.Parse(g).AsArray()) groups.Add(e.ToString());
+			}
+			foreach (var item in list.ToList()) {
+				if (groups.Count > 0 && !groups.Contains(item["download_group"]?.ToString())) {
+					list.Remove(item);
+					continue;
+				}
+				if (string.IsNullOrEmpty(item["hash"]?.ToString())) {
+					string rel = "/dlc/" + item["file_dir"] + item["file_path"];
+					byte[] bytes = FileBytes(rel);
+					item["hash"] = bytes == null ? string.Empty : Convert.ToHexString(MD5.HashData(bytes));
+				}
+			}
+		}
+
+		static string LoadApi(string name)
+		{
+			string file = Path.Combine(Root, "api", name + ".json");
+			return File.Exists(file) ? File.ReadAllText(file) : null;
+		}
+
+		/// <summary>{{name}} in the file: uid, install_token, secret_key, now (unix seconds), today (yyyy-MM-dd HH:mm:ss) or a request parameter.</summary>
+		static string Fill(string text, Dictionary<string, string> vars, Dictionary<string, string> request)
+		{
+			if (!text.Contains("{{")) return text;
+			var sb = new StringBuilder();
+			int pos = 0;
+			while (true) {
+				int start = text.IndexOf("{{", pos, StringComparison.Ordinal);
+				int end = start < 0 ? -1 : text.IndexOf("}}", start, StringComparison.Ordinal);
+				if (end < 0) { sb.Append(text, pos, text.Length - pos); break; }
+				sb.Append(text, pos, start - pos);
+				string key = text.Substring(start + 2, end - start - 2).Trim();
+				string value;
+				if (!vars.TryGetValue(key, out value) && !request.TryGetValue(key, out value)) {
+					value = key == "now" ? DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString()
+						: key == "today" ? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") : string.Empty;
+				}
+				string escaped = JsonSerializer.Serialize(value ?? string.Empty);
+				sb.Append(escaped, 1, escaped.Length - 2);
+				pos = end + 2;
+			}
+			return sb.ToString();
+		}
+
+		static Dictionary<string, string> ReadParams(HttpListenerRequest req)
+		{
+			var map = new Dictionary<string, string>();
+			AddQuery(map, req.Url.Query.TrimStart('?'));
+			if (!req.HasEntityBody) return map;
+			string body;
+			using (var reader = new StreamReader(req.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
+			if ((req.ContentType ?? string.Empty).Contains("json")) {
+				foreach (var p in JsonNode.Parse(body).AsObject()) map[p.Key] = Envelope.Text(p.Value);
+			} else {
+				AddQuery(map, body);
+			}
+			return map;
+		}
+
+		static void AddQuery(Dictionary<string, string> map, string query)
+		{
+			foreach (var pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries)) {
+				int eq = pair.IndexOf('=');
+				string k = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
+				map[k] = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
+			}
+		}
+
+		// ------------------------------------------------------------------ downloads
+
+		static void Download(HttpListenerContext ctx, string path)
+		{
+			byte[] bytes = FileBytes(path);
+			Console.Error.WriteLine("[GameServer] file " + path + (bytes == null ? " 404" : ""));
+			if (bytes == null) Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
+			else Reply(ctx, 200, "application/octet-stream", bytes);
+		}
+
+		/// <summary>files/&lt;path&gt;, or a blank placeholder for an image or sound that has no file.</summary>
+		static byte[] FileBytes(string path)
+		{
+			string rel = Uri.UnescapeDataString(path).TrimStart('/');
+			if (rel.Contains("..")) return null;
+			string file = Path.Combine(Root, "files", rel);
+			if (File.Exists(file)) return File.ReadAllBytes(file);
+			switch (Path.GetExtension(rel).ToLowerInvariant()) {
+			case ".png":
+			case ".jpg":
+			case ".jpeg":
+				return Placeholder.Png;
+			case ".wav":
+			case ".ogg":
+			case ".mp3":
+				return Placeholder.Wav;
+			default:
+				return null;
+			}
+		}
+
+		static void Reply(HttpListenerContext ctx, int status, string type, byte[] body)
+		{
+			ctx.Response.StatusCode = status;
+			ctx.Response.ContentType = type;
+			ctx.Response.ContentLength64 = body.Length;
+			ctx.Response.OutputStream.Write(body, 0, body.Length);
+			ctx.Response.Close();
+		}
+	}
+}

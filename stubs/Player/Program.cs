@@ -1,0 +1,318 @@
+// The host's part, standing in for the phone's player: starts the server stand-in, loads the first scene, runs frames
+// and reads typed commands (show, tap, call, type, wait, scene, quit); each command's output ends with "#done".
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public static class Program
+	{
+		// Each scene and the controller its scene file held (type names, resolved at run time).
+		static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
+		{
+			{ "TopScene", "TopSceneController" },
+			{ "UserRestoreScene", "UserRestoreSceneController" },
+			{ "HomeScene", "HomeSceneController" },
+			{ "TitleScene", "TitleSceneController" },
+			{ "StoryScene", "StoryDownloadController" },
+			{ "StorySceneNovel", "StoryDownloadController" },
+			{ "PlayScene", "ScriptEngineNovelController" },
+			{ "PlaySceneChatMode", "ScriptEngineChatController" },
+			{ "PlaySceneComicMode", "ComicController" },
+			{ "PlaySceneNovelMode", "PlayNovelController" },
+			{ "ClearPopupScene", "ClearPopupSceneController" },
+			{ "MovieScene", "MovieSceneController" },
+			{ "BookshelfScene", "BookshelfSceneController" },
+			{ "MyPageScene", "MyPageSceneController" },
+			{ "MyRoomScene", "MyRoomSceneController" },
+			{ "SkinScene", "SkinSceneController" },
+			{ "AlbumListScene", "AlbumListSceneController" },
+			{ "SearchTop", "SearchTop.SearchTopSceneController" },
+			{ "SearchResultScene", "SearchResultSceneController" },
+			{ "BundleScene", "BundleSceneController" },
+			{ "CampaignScene", "CampaignSceneController" },
+			{ "SettingScene", "SettingSceneController" },
+			{ "GachaEventTopScene", "GachaEventTopSceneController" },
+			{ "GachaEventListScene", "GachaEventListSceneController" },
+			{ "GachaEventItemListScene", "GachaEventItemListSceneController" },
+			{ "GachaEventPlayScene", "GachaPlayEffectController" },
+			{ "GachaEventResultScene", "GachaEventResultSceneController" },
+			{ "VoteHomeScene", "VoteHomeSceneController" },
+			{ "VoteOfficeScene", "VoteOfficeSceneController" },
+			{ "VoteRankingScene", "VoteRankingSceneController" },
+		};
+
+		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
+		const double WaitCapSeconds = 30;     // real-time cap of a default wait
+
+		public static int Main(string[] args)
+		{
+			Console.OutputEncoding = new UTF8Encoding(false);
+			foreach (var kv in SceneTable)
+			{
+				var t = FindType(kv.Value);
+				if (t != null) EngineHost.SceneControllers[kv.Key] = t;
+			}
+			EngineHost.SceneBuilt += OnSceneBuilt;
+			Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) lock (exceptions) exceptions.Add(message); };
+			new System.Threading.Thread(Watchdog) { IsBackground = true }.Start();
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("API_SERVER")))
+				Safe(() => Environment.SetEnvironmentVariable("API_SERVER", GameServer.Server.Start()));
+
+			string first = args.Length > 0 ? args[0] : "TopScene";
+			Safe(() => { SceneManager.LoadScene(first); EngineHost.RunFrame(); });
+			Safe(() => Wait(null));
+			Console.WriteLine("started " + SceneManager.GetActiveScene().name);
+			Done();
+
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0) continue;
+				int sp = line.IndexOf(' ');
+				string cmd = sp < 0 ? line : line.Substring(0, sp);
+				string rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+				if (cmd == "quit") { Console.WriteLine("bye"); Done(); return 0; }
+				System.Threading.Interlocked.Exchange(ref commandStarted, Stopwatch.GetTimestamp());
+				Safe(() => Run(cmd, rest));
+				Done();
+			}
+			return 0;
+		}
+
+		// Exceptions the game's code threw while the command ran (the engine log on stderr has their stacks).
+		static readonly List<string> exceptions = new List<string>();
+		static long commandStarted = Stopwatch.GetTimestamp();
+		const int StuckSeconds = 120;
+
+		static void Done()
+		{
+			lock (exceptions)
+			{
+				foreach (var m in exceptions.Distinct().Take(10)) Console.WriteLine("exception: " + m);
+				exceptions.Clear();
+			}
+			Console.WriteLine("#done");
+			Console.Out.Flush();
+			System.Threading.Interlocked.Exchange(ref commandStarted, 0);
+		}
+
+		// A command that never returns (a loop in the game's code) ends the Player instead of hanging it.
+		static void Watchdog()
+		{
+			while (true)
+			{
+				System.Threading.Thread.Sleep(1000);
+				long t = System.Threading.Interlocked.Read(ref commandStarted);
+				if (t != 0 && Stopwatch.GetElapsedTime(t).TotalSeconds > StuckSeconds)
+				{
+					Console.WriteLine("error: the command has run for " + StuckSeconds + " s; the Player stops");
+					Console.WriteLine("#done");
+					Console.Out.Flush();
+					Environment.Exit(3);
+				}
+			}
+		}
+
+		static void Safe(Action a)
+		{
+			try { a(); }
+			catch (Exception e)
+			{
+				while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+				Console.WriteLine("error: " + e.GetType().FullName + ": " + e.Message);
+				Console.Error.WriteLine(e);
+			}
+		}
+
+		static void Run(string cmd, string rest)
+		{
+			switch (cmd)
+			{
+				case "show": Show(); break;
+				case "scene": Console.WriteLine(SceneManager.GetActiveScene().name); break;
+				case "wait": Wait(rest.Length > 0 ? int.Parse(rest, CultureInfo.InvariantCulture) : (int?)null); break;
+				case "tap": Tap(rest); break;
+				case "call": Call(rest); break;
+				case "type": TypeText(rest); break;
+				default: Console.WriteLine("unknown command: " + cmd + " (show, tap <path>, call <Component>.<Method> [args], type <path> <text>, wait [frames], scene, quit)"); break;
+			}
+		}
+
+		// ---- scene set-up ----
+		static void OnSceneBuilt(string scene, GameObject root)
+		{
+			var uiRoot = GameObject.Find("UIRoot");
+			if (uiRoot == null) return;
+			var uiRootType = FindType("UIRoot");
+			if (uiRootType != null && uiRoot.GetComponent(uiRootType) == null) uiRoot.AddComponent(uiRootType);
+			var cam = uiRoot.transform.Find("MainCamera");
+			var uiCameraType = FindType("UICamera");
+			if (cam != null && uiCameraType != null && cam.gameObject.GetComponent(uiCameraType) == null) cam.gameObject.AddComponent(uiCameraType);
+		}
+
+		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
+		internal static Type FindType(string name)
+		{
+			if (typeCache.TryGetValue(name, out var t)) return t;
+			foreach (var asmName in new[] { "Game", "NGUI", "Plugins" }) { try { Assembly.Load(asmName); } catch { } }
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				t = asm.GetType(name, false);
+				if (t != null) break;
+			}
+			return typeCache[name] = t;
+		}
+
+		// ---- wait ----
+		static void Wait(int? frames)
+		{
+			if (frames.HasValue)
+			{
+				EngineHost.RunFrames(frames.Value);
+				Console.WriteLine("waited " + frames.Value + " frames");
+				return;
+			}
+			var sw = Stopwatch.StartNew();
+			int quiet = 0, n = 0;
+			while (quiet < QuietFrames)
+			{
+				if (sw.Elapsed.TotalSeconds > WaitCapSeconds) { Console.WriteLine("wait: still busy after " + WaitCapSeconds + " s (" + EngineHost.HttpInFlight + " request(s) running)"); break; }
+				EngineHost.RunFrame();
+				n++;
+				if (System.Threading.Volatile.Read(ref EngineHost.HttpInFlight) > 0) { quiet = 0; System.Threading.Thread.Sleep(2); }
+				else quiet++;
+			}
+			Console.WriteLine("waited " + n + " frames");
+		}
+
+		// ---- show ----
+		static void Show()
+		{
+			Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+			foreach (var root in EngineHost.Roots().ToList())
+				if (root.activeSelf) Print(root, 0);
+		}
+
+		static void Print(GameObject g, int depth)
+		{
+			var sb = new StringBuilder();
+			sb.Append(' ', depth * 2).Append(g.name);
+			foreach (var c in g.GetComponents<Component>())
+			{
+				var t = c.GetType();
+				if (Is(t, "UILabel")) sb.Append(" [label \"").Append(Prop(c, "text")).Append("\"]");
+				else if (Is(t, "UITexture")) sb.Append(" [texture ").Append(Prop(Prop<object>(c, "mainTexture"), "name")).Append(']');
+				else if (Is(t, "UISprite")) sb.Append(" [sprite ").Append(Prop(c, "spriteName")).Append(']');
+				else if (Is(t, "UIInput")) sb.Append(" [input \"").Append(Prop(c, "value")).Append("\"]");
+				else if (Is(t, "UIButton")) sb.Append(" [button]");
+			}
+			Console.WriteLine(sb.ToString().Replace("\n", "\\n"));
+			foreach (Transform ch in g.transform)
+				if (ch.gameObject.activeSelf) Print(ch.gameObject, depth + 1);
+		}
+
+		static bool Is(Type t, string name) { for (; t != null; t = t.BaseType) if (t.Name == name) return true; return false; }
+		static T Prop<T>(object o, string name) where T : class
+		{
+			if (o == null) return null;
+			try { return o.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance)?.GetValue(o) as T; }
+			catch { return null; }
+		}
+		static string Prop(object o, string name) { return Prop<object>(o, name)?.ToString() ?? ""; }
+
+		// ---- tap / type: objects by path, never built ----
+		static GameObject Resolve(string path)
+		{
+			var parts = path.Trim('/').Split('/');
+			foreach (var start in FindAll(parts[0]))
+			{
+				var t = start.transform;
+				for (int i = 1; i < parts.Length && t != null; i++)
+				{
+					Transform next = null;
+					foreach (Transform ch in t) if (ch.name == parts[i] && ch.gameObject.activeInHierarchy) { next = ch; break; }
+					t = next;
+				}
+				if (t != null) return t.gameObject;
+			}
+			Console.WriteLine("no active object " + path);
+			return null;
+		}
+
+		static IEnumerable<GameObject> FindAll(string name)
+		{
+			var all = EngineHost.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == name).ToList();
+			return all.OrderBy(g => g.transform.parent == null ? 0 : 1);
+		}
+
+		static void Tap(string path)
+		{
+			var go = Resolve(path);
+			if (go == null) return;
+			var tap = FindType("UICamera")?.GetMethod("Tap", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(GameObject) }, null);
+			if (tap != null) tap.Invoke(null, new object[] { go });
+			else go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Console.WriteLine("tapped " + path);
+			EngineHost.RunFrame();
+		}
+
+		static void TypeText(string rest)
+		{
+			int sp = rest.IndexOf(' ');
+			string path = sp < 0 ? rest : rest.Substring(0, sp);
+			string text = sp < 0 ? "" : rest.Substring(sp + 1);
+			var go = Resolve(path);
+			if (go == null) return;
+			var input = go.GetComponents<Component>().FirstOrDefault(c => Is(c.GetType(), "UIInput"));
+			if (input == null) { Console.WriteLine("no UIInput on " + path); return; }
+			input.GetType().GetProperty("value").SetValue(input, text);
+			input.GetType().GetMethod("Submit", Type.EmptyTypes)?.Invoke(input, null);
+			Console.WriteLine("typed " + path);
+			EngineHost.RunFrame();
+		}
+
+		// ---- call ----
+		static void Call(string rest)
+		{
+			var words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].LastIndexOf('.') < 0) { Console.WriteLine("usage: call <Component>.<Method> [args]"); return; }
+			int dot = words[0].LastIndexOf('.');
+			string typeName = words[0].Substring(0, dot), method = words[0].Substring(dot + 1);
+			var args = words.Skip(1).ToArray();
+			var comps = EngineHost.Roots().SelectMany(r => r.GetComponentsInChildren<Component>(true))
+				.Where(c => c.GetType().Name == typeName || c.GetType().FullName == typeName)
+				.OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
+			if (comps.Count == 0) { Console.WriteLine("no live component " + typeName); return; }
+			var target = comps[0];
+			var m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+			if (m == null) { Console.WriteLine("no public method " + typeName + "." + method + " with " + args.Length + " argument(s)"); return; }
+			var ps = m.GetParameters();
+			var values = new object[args.Length];
+			for (int i = 0; i < args.Length; i++) values[i] = Parse(args[i], ps[i].ParameterType);
+			object r;
+			try { r = m.Invoke(target, values); }
+			catch (TargetInvocationException e) { EngineHost.LogException(e.InnerException); Console.WriteLine("error: " + e.InnerException.GetType().FullName + ": " + e.InnerException.Message); r = null; }
+			if (r is IEnumerator e2 && target is MonoBehaviour mb) mb.StartCoroutine(e2);
+			Console.WriteLine("called " + typeName + "." + method + (m.ReturnType != typeof(void) && !(r is IEnumerator) ? " -> " + r : ""));
+			EngineHost.RunFrame();
+		}
+
+		static object Parse(string s, Type t)
+		{
+			if (t == typeof(string)) return s;
+			if (t.IsEnum) return Enum.Parse(t, s, true);
+			return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+		}
+	}
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The Player host (Player.dll, next to this test assembly) as its own process with its own GAME_DATA_DIR:
+	/// <c>using var p = PlayerSession.Start("TopScene"); string s = p.Run("show");</c>
+	/// </summary>
+	public sealed class PlayerSession : IDisposable
+	{
+		readonly Process process;
+		readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+		readonly StringBuilder errors = new StringBuilder();
+
+		/// <summary>The folder of this run's PlayerPrefs and files (give it to a second Start to test a second launch).</summary>
+		public string DataDir { get; }
+		/// <summary>What the Player printed while loading its first scene.</summary>
+		public string StartOutput { get; }
+		/// <summary>The engine's log (stderr) so far.</summary>
+		public string Log { get { lock (errors) return errors.ToString(); } }
+
+		PlayerSession(string scene, string dataDir, IDictionary<string, string> env, int timeoutSeconds)
+		{
+			DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataDir);
+			var psi = new ProcessStartInfo("dotnet")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+				StandardOutputEncoding = Encoding.UTF8,
+				StandardErrorEncoding = Encoding.UTF8,
+				WorkingDirectory = AppContext.BaseDirectory,
+			};
+			psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+			if (!string.IsNullOrEmpty(scene)) psi.ArgumentList.Add(scene);
+			psi.Environment["GAME_DATA_DIR"] = DataDir;
+			if (env != null) foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
+			process = new Process { StartInfo = psi };
+			process.OutputDataReceived += (s, e) => { if (e.Data == null) lines.CompleteAdding(); else lines.Add(e.Data); };
+			process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
+			process.Start();
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			StartOutput = ReadToDone(timeoutSeconds);
+		}
+
+		public static PlayerSession Start(string scene = null, string dataDir = null, IDictionary<string, string> env = null, int timeoutSeconds = 120)
+		{
+			return new PlayerSession(scene, dataDir, env, timeoutSeconds);
+		}
+
+		/// <summary>Sends one command and returns what the Player printed for it (up to its "#done" line).</summary>
+		public string Run(string command, int timeoutSeconds = 90)
+		{
+			process.StandardInput.WriteLine(command);
+			process.StandardInput.Flush();
+			return ReadToDone(timeoutSeconds);
+		}
+
+		string ReadToDone(int timeoutSeconds)
+		{
+			var sb = new StringBuilder();
+			var until = DateTime.UtcNow.AddSeconds(timeoutSeconds);
+			while (true)
+			{
+				var left = until - DateTime.UtcNow;
+				if (left <= TimeSpan.Zero || !lines.TryTake(out var line, left))
+				{
+					if (lines.IsCompleted) throw new InvalidOperationException("The Player ended.\n" + sb + "\n--- log ---\n" + Log);
+					throw new TimeoutException("No #done from the Player within " + timeoutSeconds + " s.\n" + sb + "\n--- log ---\n" + Log);
+				}
+				if (line == "#done") return sb.ToString();
+				sb.AppendLine(line);
+			}
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				if (!process.HasExited)
+				{
+					process.StandardInput.WriteLine("quit");
+					process.StandardInput.Flush();
+					if (!process.WaitForExit(5000)) process.Kill(true);
+				}
+			}
+			catch (Exception) { }
+			process.Dispose();
+		}
+	}
+}
