@@ -194,6 +194,8 @@ public static class Message {
 	public static readonly string CommingSoonLabel		= "Coming soon!\n Lots more titles forthcoming!";
 	public static readonly string IntroductionLabel		= "Introduction";
 	public static readonly string PrologueLabel			= "Read the Prologue";
+	public static readonly string ShowCaption			= "Show Details";
+	public static readonly string HideCaption			= "Hide Details";
 
 	////////////////////////////////////////
 	//イベント系

@@ -27,7 +27,7 @@ public class SearchResultSceneController : MonoBehaviour
 
 	void Awake()
 	{
-		CommonSceneManager.AwakeScene(Message.SearchResultSceneName, SelectedFooterButtonType.TITLE_LIST);
+		CommonSceneManager.AwakeScene(Message.SearchScenename, SelectedFooterButtonType.TITLE_LIST);
 		mContentsButtonBase = mScrollPanel.Find ("TitleBase").gameObject;
 		mGrid = mScrollPanel.Find ("Grid");
 		mTagPanel = mScrollPanel.Find ("TagPanel");
@@ -308,7 +308,7 @@ public class SearchResultSceneController : MonoBehaviour
 		{
 			// Keywords are checked only when the name misses, so an id is added at most once.
 			if(regex.IsMatch(titleDto.Name.Replace( "　", " " ))) matchIdList.Add (titleDto.TitleId);
-			else if(regex.IsMatch(titleDto.Keywords.Replace( "　", " " ))) matchIdList.Add (titleDto.TitleId);
+			else if(regex.IsMatch(titleDto.Kana.Replace( "　", " " ))) matchIdList.Add (titleDto.TitleId);
 		}
 	}
 

@@ -227,6 +227,7 @@ namespace SearchTop
                     recommendObject.SetActive(false);
                 }
             }
+            if (list_count >= SearchResultDao._LIMIT_MAX_DEFAULT) AddSeeMoreButton();
             _Grid.Reposition();
 
             // Waits one frame after Reposition so the grid layout is settled before listeners read
@@ -342,7 +343,8 @@ namespace SearchTop
 
         public void Button_SeeMore()
         {
-            StartCoroutine(ReadMore());
+            var popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>(PREFAB_PATH), null);
+            popup.GetComponent<SearchResultListPopup>().Show(_category);
         }
 
         private void SearchTopResultListContainer_OnScrollDown()

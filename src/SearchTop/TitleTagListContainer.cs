@@ -66,7 +66,7 @@ namespace SearchTop
 							_lineCount++;
 						}
 						
-						EventDelegate del = new EventDelegate(TitleListSceneController.Singleton(), "OnTapTagButton");
+						EventDelegate del = new EventDelegate(UIController.Singleton(), "Tab_SwithToSearchTitle");
 						// The tag id is bound as the tap handler's first argument.
 						del.parameters[0].value = pos;
 						UIEventTrigger trigger = tagItemObj.transform.Find("Btn").GetComponent<UIEventTrigger>();		

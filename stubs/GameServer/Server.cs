@@ -110,7 +110,7 @@ namespace GameServer
 			var form = ReadParams(ctx.Request);
 			if (!form.TryGetValue("param", out string param)) {
 				// 平打ち: the file as it stands, no envelope.
-				string plain = LoadApi(name);
+				string plain = LoadApi(name, form);
 				Console.Error.WriteLine("[GameServer] plain " + name + (plain == null ? " (no file)" : ""));
 				if (plain == null) Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
 				else Reply(ctx, 200, "application/json", Encoding.UTF8.GetBytes(Fill(plain, new Dictionary<string, string>(), form)));
@@ -142,7 +142,7 @@ namespace GameServer
 			if (name == "user_registration_api") {
 				Register(vars);
 			}
-			string text = LoadApi(name);
+			string text = LoadApi(name, request);
 			if (text == null) {
 				Console.Error.WriteLine("[GameServer] " + name + ": no api/" + name + ".json");
 				Reply(ctx, 200, "application/json", Envelope.Error(404, string.Empty));
@@ -188,10 +188,28 @@ namespace GameServer
 			}
 		}
 
-		static string LoadApi(string name)
+		/// <summary>api/&lt;name&gt;@k=v[&amp;k2=v2].json when every k=v matches the request (the most pairs win), else api/&lt;name&gt;.json.</summary>
+		static string LoadApi(string name, Dictionary<string, string> request)
 		{
-			string file = Path.Combine(Root, "api", name + ".json");
-			return File.Exists(file) ? File.ReadAllText(file) : null;
+			string dir = Path.Combine(Root, "api");
+			string best = null;
+			int bestCount = 0;
+			if (Directory.Exists(dir)) {
+				foreach (string file in Directory.GetFiles(dir, name + "@*.json")) {
+					string spec = Path.GetFileNameWithoutExtension(file).Substring(name.Length + 1);
+					var pairs = spec.Split('&');
+					bool all = pairs.All(pair => {
+						int eq = pair.IndexOf('=');
+						return eq > 0 && request.TryGetValue(pair.Substring(0, eq), out string v) && v == pair.Substring(eq + 1);
+					});
+					if (all && pairs.Length > bestCount) {
+						best = file;
+						bestCount = pairs.Length;
+					}
+				}
+			}
+			best = best ?? Path.Combine(dir, name + ".json");
+			return File.Exists(best) ? File.ReadAllText(best) : null;
 		}
 
 		/// <summary>{{name}} in the file: uid, install_token, secret_key, now (unix seconds), today (yyyy-MM-dd HH:mm:ss) or a request parameter.</summary>

@@ -36,6 +36,7 @@ public class UIInput : MonoBehaviour
 			if (value == null) value = "";
 			if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
 			if (mValue == value) return;
+			if (label == null) label = GetComponent<UILabel>();
 			if (mDefaultText == null && label != null) mDefaultText = label.text;
 			mValue = value;
 			UpdateLabel();

@@ -50,6 +50,14 @@ namespace Player
 			{ "VoteRankingScene", "VoteRankingSceneController" },
 		};
 
+		// Prefabs whose component is named otherwise than the prefab.
+		static readonly Dictionary<string, string> PrefabTable = new Dictionary<string, string>
+		{
+			{ "TransferSelectionPopup", "TrasferSelectionPopup" },
+			{ "VoteTicketExchangePopup", "VoteTicketPopup" },
+			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
+		};
+
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
 		const double WaitCapSeconds = 30;     // real-time cap of a default wait
 
@@ -61,6 +69,7 @@ namespace Player
 				var t = FindType(kv.Value);
 				if (t != null) EngineHost.SceneControllers[kv.Key] = t;
 			}
+			foreach (var kv in PrefabTable) EngineHost.PrefabComponents[kv.Key] = kv.Value;
 			EngineHost.SceneBuilt += OnSceneBuilt;
 			Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) lock (exceptions) exceptions.Add(message); };
 			new System.Threading.Thread(Watchdog) { IsBackground = true }.Start();
@@ -311,6 +320,14 @@ namespace Player
 		static object Parse(string s, Type t)
 		{
 			if (t == typeof(string)) return s;
+			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+			{
+				// an object argument is a path: its last part is found, or built on an object built on demand
+				int slash = s.LastIndexOf('/');
+				var go = slash < 0 ? Resolve(s) : Resolve(s.Substring(0, slash))?.transform.Find(s.Substring(slash + 1))?.gameObject;
+				if (go == null || t == typeof(GameObject)) return go;
+				return t == typeof(Transform) ? go.transform : go.GetComponent(t);
+			}
 			if (t.IsEnum) return Enum.Parse(t, s, true);
 			return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 		}

@@ -16,6 +16,23 @@ namespace UnityEngine
 
 		public static long FrameCount;
 		public static Dictionary<string, Type> SceneControllers = new Dictionary<string, Type>();
+		// A prefab carries the game's component of its own name (Prefabs/Popup/PolicyPopup -> PolicyPopup); the Player
+		// names here the prefabs whose component is named otherwise.
+		public static Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
+		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
+
+		internal static Type PrefabComponent(string prefabName)
+		{
+			if (prefabTypes.TryGetValue(prefabName, out var t)) return t;
+			string typeName = PrefabComponents.TryGetValue(prefabName, out var n) ? n : prefabName;
+			try { System.Reflection.Assembly.Load("Game"); } catch { }
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				if (asm.GetName().Name != "Game") continue;
+				t = asm.GetTypes().FirstOrDefault(x => (x.FullName == typeName || x.Name == typeName) && typeof(MonoBehaviour).IsAssignableFrom(x) && CanAutoAdd(x));
+			}
+			return prefabTypes[prefabName] = t;
+		}
 		public static event Action<string, GameObject> SceneBuilt;
 		public static int HttpInFlight;
 

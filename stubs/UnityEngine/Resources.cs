@@ -19,7 +19,12 @@ namespace UnityEngine
 			if (cache.TryGetValue(key, out var o) && !Object.IsNull(o)) return o;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (type == typeof(GameObject))
-				o = new GameObject(name) { autoBuild = true, isAsset = true };
+			{
+				var go = new GameObject(name) { autoBuild = true, isAsset = true };
+				var carried = EngineHost.PrefabComponent(name);
+				if (carried != null) go.AddComponent(carried);
+				o = go;
+			}
 			else if (typeof(Component).IsAssignableFrom(type) && EngineHost.CanAutoAdd(type))
 				o = new GameObject(name) { autoBuild = true, isAsset = true }.AddComponent(type);
 			else
