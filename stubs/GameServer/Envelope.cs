@@ -56,8 +56,10 @@ namespace GameServer
 		{
 			if (node == null) return string.Empty;
 			if (node is JsonValue v && v.TryGetValue(out string s)) return s;
-			return node.ToJsonString();
+			return node.ToJsonString(Relaxed);
 		}
+
+		static readonly JsonSerializerOptions Relaxed = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 		public static byte[] Ok(JsonNode data)
 		{

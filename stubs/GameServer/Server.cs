@@ -139,14 +139,15 @@ namespace GameServer
 
 			var vars = new Dictionary<string, string>();
 			vars["uid"] = request.TryGetValue("dlap_uid", out string u) ? u : string.Empty;
-			if (name == "user_registration_api") {
-				Register(vars);
-			}
 			string text = LoadApi(name, request);
 			if (text == null) {
 				Console.Error.WriteLine("[GameServer] " + name + ": no api/" + name + ".json");
 				Reply(ctx, 200, "application/json", Envelope.Error(404, string.Empty));
 				return;
+			}
+			// A reply that hands out a secret key hands out an account (registration, a transfer that matched).
+			if (text.Contains("{{secret_key}}")) {
+				Register(vars);
 			}
 			var data = JsonNode.Parse(Fill(text, vars, request), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
 			if (name == "download_api") {
@@ -159,7 +160,8 @@ namespace GameServer
 		/// <summary>A new user: uid, install token and the AES key the client uses from now on.</summary>
 		static void Register(Dictionary<string, string> vars)
 		{
-			string uid = RandomNumberGenerator.GetInt32(100000000, 999999999).ToString();
+			// The client keeps the uid as handed out and decodes it (Base64) where it needs the number.
+			string uid = Convert.ToBase64String(Encoding.UTF8.GetBytes(RandomNumberGenerator.GetInt32(100000000, 999999999).ToString()));
 			string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 			lock (gate) users[uid] = token;
 			vars["uid"] = uid;

@@ -15,7 +15,8 @@ namespace Player
 {
 	public static class Program
 	{
-		// Each scene and the controller its scene file held (type names, resolved at run time).
+		// Each scene and the controller its scene file held (type names, resolved at run time). "A+B+Name:C": the scene's
+		// other components, B on the controller object, C on a child object called Name.
 		static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
 		{
 			{ "TopScene", "TopSceneController" },
@@ -24,10 +25,10 @@ namespace Player
 			{ "TitleScene", "TitleSceneController" },
 			{ "StoryScene", "StoryDownloadController" },
 			{ "StorySceneNovel", "StoryDownloadController" },
-			{ "PlayScene", "ScriptEngineNovelController" },
-			{ "PlaySceneChatMode", "ScriptEngineChatController" },
+			{ "PlayScene", "ScriptEngineController+PlayNovelController" },
+			{ "PlaySceneChatMode", "ScriptEngineChatController+ChatController+ChatDialog:ChatDialog+ChatMenuDialog:ChatMenuDialog+ChatSelectController:ChatSelectController" },
 			{ "PlaySceneComicMode", "ComicController" },
-			{ "PlaySceneNovelMode", "PlayNovelController" },
+			{ "PlaySceneNovelMode", "ScriptEngineNovelController+NovelController+NovelDialog:NovelDialog+NovelMenuDialog:NovelMenuDialog+NovelSelectController:NovelSelectController" },
 			{ "ClearPopupScene", "ClearPopupSceneController" },
 			{ "MovieScene", "MovieSceneController" },
 			{ "BookshelfScene", "BookshelfSceneController" },
@@ -50,12 +51,20 @@ namespace Player
 			{ "VoteRankingScene", "VoteRankingSceneController" },
 		};
 
-		// Prefabs whose component is named otherwise than the prefab.
+		// Prefabs whose component is named otherwise than the prefab ("A+B+child/path:C(field=value,...)", see EngineHost.PrefabComponents).
 		static readonly Dictionary<string, string> PrefabTable = new Dictionary<string, string>
 		{
 			{ "TransferSelectionPopup", "TrasferSelectionPopup" },
 			{ "VoteTicketExchangePopup", "VoteTicketPopup" },
 			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
+			{ "FreeTab", "FreeTabContainer" }, { "NewTab", "NewTabController" }, { "FeatureTab", "FeatureTabContainer" },
+			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
+			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver"
+				+ "+_Panel_Search:SearchTop.SearchFormUI(_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
+				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)"
+				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)"
+				+ "+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)" },
+			{ "Comment", "SearchCommentControllor" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
@@ -66,7 +75,7 @@ namespace Player
 			Console.OutputEncoding = new UTF8Encoding(false);
 			foreach (var kv in SceneTable)
 			{
-				var t = FindType(kv.Value);
+				var t = FindType(kv.Value.Split('+')[0]);
 				if (t != null) EngineHost.SceneControllers[kv.Key] = t;
 			}
 			foreach (var kv in PrefabTable) EngineHost.PrefabComponents[kv.Key] = kv.Value;
@@ -160,6 +169,14 @@ namespace Player
 		// ---- scene set-up ----
 		static void OnSceneBuilt(string scene, GameObject root)
 		{
+			if (SceneTable.TryGetValue(scene, out var parts))
+				foreach (var part in parts.Split('+').Skip(1))
+				{
+					int colon = part.IndexOf(':');
+					var t = FindType(part.Substring(colon + 1));
+					var host = colon < 0 ? root : root.transform.Find(part.Substring(0, colon)).gameObject;
+					if (t != null && host.GetComponent(t) == null) host.AddComponent(t);
+				}
 			var uiRoot = GameObject.Find("UIRoot");
 			if (uiRoot == null) return;
 			var uiRootType = FindType("UIRoot");

@@ -17,21 +17,56 @@ namespace UnityEngine
 		public static long FrameCount;
 		public static Dictionary<string, Type> SceneControllers = new Dictionary<string, Type>();
 		// A prefab carries the game's component of its own name (Prefabs/Popup/PolicyPopup -> PolicyPopup); the Player
-		// names here the prefabs whose component is named otherwise.
+		// names here the prefabs whose components are named otherwise, as its scene table does: "A+B+child/path:C", and
+		// a part may end in "(field=value,field.sub=value)", values the prefab file held (enums, numbers, strings).
 		public static Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
-		static readonly Dictionary<string, Type> prefabTypes = new Dictionary<string, Type>();
 
 		internal static Type PrefabComponent(string prefabName)
 		{
-			if (prefabTypes.TryGetValue(prefabName, out var t)) return t;
-			string typeName = PrefabComponents.TryGetValue(prefabName, out var n) ? n : prefabName;
+			string typeName = PrefabComponents.TryGetValue(prefabName, out var n) ? n.Split('+')[0] : prefabName;
+			return GameType(typeName.Split('(')[0]);
+		}
+
+		// The prefab's components, each put on its object (children built on demand) with its field values.
+		internal static void AddPrefabComponents(GameObject go, string prefabName)
+		{
+			if (!PrefabComponents.TryGetValue(prefabName, out var spec)) { var t = PrefabComponent(prefabName); if (t != null) go.AddComponent(t); return; }
+			foreach (var part in spec.Split('+'))
+			{
+				int paren = part.IndexOf('('), colon = part.LastIndexOf(':', paren < 0 ? part.Length - 1 : paren);
+				var t = GameType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
+				var host = colon < 0 ? go : go.transform.Find(part.Substring(0, colon)).gameObject;
+				if (t == null) continue;
+				var c = host.GetComponent(t) ?? host.AddComponent(t);
+				if (paren < 0) continue;
+				foreach (var set in part.Substring(paren + 1).TrimEnd(')').Split(','))
+				{
+					int eq = set.IndexOf('=');
+					SetPath(c, set.Substring(0, eq).Split('.'), 0, set.Substring(eq + 1));
+				}
+			}
+		}
+
+		static object SetPath(object o, string[] names, int i, string value)
+		{
+			var f = o.GetType().GetField(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			object v = i + 1 < names.Length ? SetPath(f.GetValue(o), names, i + 1, value)
+				: f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value, true) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture);
+			f.SetValue(o, v);
+			return o;
+		}
+
+		static readonly Dictionary<string, Type> gameTypes = new Dictionary<string, Type>();
+		static Type GameType(string typeName)
+		{
+			if (gameTypes.TryGetValue(typeName, out var t)) return t;
 			try { System.Reflection.Assembly.Load("Game"); } catch { }
 			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				if (asm.GetName().Name != "Game") continue;
 				t = asm.GetTypes().FirstOrDefault(x => (x.FullName == typeName || x.Name == typeName) && typeof(MonoBehaviour).IsAssignableFrom(x) && CanAutoAdd(x));
 			}
-			return prefabTypes[prefabName] = t;
+			return gameTypes[typeName] = t;
 		}
 		public static event Action<string, GameObject> SceneBuilt;
 		public static int HttpInFlight;
@@ -212,6 +247,22 @@ namespace UnityEngine
 					else if (ft == typeof(Transform)) f.SetValue(c, ChildFor(g, f.Name).transform);
 					else if (CanAutoAdd(ft)) { var comp = ChildFor(g, f.Name).GetComponent(ft); if (!c.destroyed) f.SetValue(c, comp); }
 				}
+				else if (IsOwnSerializable(ft))
+				{
+					// a [Serializable] struct/class of the game's: its object fields are children of a child named after the field
+					var holder = ChildFor(g, f.Name);
+					holder.autoDepth = g.autoDepth;
+					object v = cur ?? Activator.CreateInstance(ft);
+					foreach (var sf in SerializedFields(ft, false))
+					{
+						var st = sf.FieldType;
+						if (sf.GetValue(v) is Object so && !Object.IsNull(so)) continue;
+						if (st == typeof(GameObject)) sf.SetValue(v, ChildFor(holder, sf.Name));
+						else if (st == typeof(Transform)) sf.SetValue(v, ChildFor(holder, sf.Name).transform);
+						else if (typeof(Component).IsAssignableFrom(st) && CanAutoAdd(st)) sf.SetValue(v, ChildFor(holder, sf.Name).GetComponent(st));
+					}
+					f.SetValue(c, v);
+				}
 				else if (cur == null)
 				{
 					if (ft == typeof(string)) f.SetValue(c, "");
@@ -340,6 +391,12 @@ namespace UnityEngine
 			}
 		}
 
+		static bool IsOwnSerializable(Type t)
+		{
+			return !t.IsPrimitive && !t.IsEnum && !t.IsArray && !t.IsGenericType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+				&& (t.Attributes & TypeAttributes.Serializable) != 0 && t.Assembly.GetName().Name == "Game";
+		}
+
 		static bool IsCopyable(Type t)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
@@ -355,6 +412,12 @@ namespace UnityEngine
 			{
 				var copy = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
 				for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map), i);
+				return copy;
+			}
+			if (v != null && IsOwnSerializable(v.GetType()))
+			{
+				var copy = v.GetType().IsValueType ? v : Activator.CreateInstance(v.GetType(), true);
+				foreach (var f in SerializedFields(v.GetType(), false)) f.SetValue(copy, CopyValue(f.GetValue(v), map));
 				return copy;
 			}
 			if (v != null && IsList(v.GetType()))

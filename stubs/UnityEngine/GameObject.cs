@@ -138,7 +138,9 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(name)) return null;
 			string path = name.TrimStart('/');
 			int slash = path.IndexOf('/');
-			if (slash < 0) return EngineHost.LiveObjects().FirstOrDefault(g => g.name == path && g.activeInHierarchy);
+			// a child built on demand carries its field's name (progressBar), which the scene object's name (ProgressBar) may differ from in case
+			if (slash < 0) return EngineHost.LiveObjects().FirstOrDefault(g => g.name == path && g.activeInHierarchy)
+				?? EngineHost.LiveObjects().FirstOrDefault(g => g.autoBuild && g.activeInHierarchy && string.Equals(g.name, path, StringComparison.OrdinalIgnoreCase));
 			string first = path.Substring(0, slash), rest = path.Substring(slash + 1);
 			var starts = EngineHost.LiveObjects().Where(g => g.name == first && g.activeInHierarchy)
 				.OrderBy(g => g.tr.parentTr == null ? 0 : 1).ToList();

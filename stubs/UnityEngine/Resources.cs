@@ -21,8 +21,7 @@ namespace UnityEngine
 			if (type == typeof(GameObject))
 			{
 				var go = new GameObject(name) { autoBuild = true, isAsset = true };
-				var carried = EngineHost.PrefabComponent(name);
-				if (carried != null) go.AddComponent(carried);
+				EngineHost.AddPrefabComponents(go, name);
 				o = go;
 			}
 			else if (typeof(Component).IsAssignableFrom(type) && EngineHost.CanAutoAdd(type))

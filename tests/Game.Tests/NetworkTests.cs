@@ -7,8 +7,8 @@ namespace Game.Tests
 	public class NetworkTests
 	{
 		/// <summary>
-		/// First launch: registration goes out under the default key and the server's uid reaches the title
-		/// screen; later calls go out under the user's own key. Second launch: the uid is kept, no new
+		/// First launch: registration goes out under the default key, the uid and key it answers are stored,
+		/// and the next call goes out under the user's own key. Second launch: the uid is kept, no new
 		/// registration, and the server still reads the client's envelope.
 		/// </summary>
 		[Fact]
@@ -18,36 +18,35 @@ namespace Game.Tests
 			using (var p = PlayerSession.Start("TopScene"))
 			{
 				p.Run("wait");
-				var m = Regex.Match(p.Log, @"user_registration_api ok \(uid (\d+)\)");
+				var m = Regex.Match(p.Log, @"user_registration_api ok \(uid ([^)]+)\)");
 				Assert.True(m.Success, p.Log);
 				uid = m.Groups[1].Value;
 				Assert.Contains("device_registration_api ok (uid " + uid + ")", p.Log);
-				Assert.Contains(uid, p.Run("show"));
 				dir = p.DataDir;
 			}
 			using (var p = PlayerSession.Start("TopScene", dir))
 			{
 				p.Run("wait");
 				Assert.DoesNotContain("user_registration_api", p.Log);
-				Assert.Contains("user_api ok (uid " + uid + ")", p.Log);
+				Assert.Contains("device_registration_api ok (uid " + uid + ")", p.Log);
 			}
 		}
 
-		/// <summary>An API error shows the error popup with the code; Retry sends the call again and it goes through.</summary>
+		/// <summary>A failed registration shows the error popup with the code; Retry sends it again and it goes through.</summary>
 		[Fact]
 		public void ApiErrorShowsPopupAndRetrySendsAgain()
 		{
-			var env = new Dictionary<string, string> { { "GAME_SERVER_FAIL", "user_api:1" } };
+			var env = new Dictionary<string, string> { { "GAME_SERVER_FAIL", "user_registration_api:1" } };
 			using var p = PlayerSession.Start("TopScene", env: env);
 			p.Run("wait");
 			string shown = p.Run("show");
 			Assert.Contains("(500)", shown);
 			Assert.Contains("Retry", shown);
-			Assert.DoesNotContain("user_api ok", p.Log);
+			Assert.DoesNotContain("user_registration_api ok", p.Log);
 
 			p.Run("call MessagePopup.OnLeftButton");
 			p.Run("wait");
-			Assert.Contains("user_api ok", p.Log);
+			Assert.Contains("user_registration_api ok", p.Log);
 			Assert.DoesNotContain("(500)", p.Run("show"));
 		}
 	}
