@@ -319,8 +319,10 @@ public class UIProgressBar : MonoBehaviour
 	/// <summary>The bar whose onChange delegates are running.</summary>
 	public static UIProgressBar current;
 
-	public UIWidget foregroundWidget;
-	public UIWidget backgroundWidget;
+	// the bar's sprites; unset, its children "Foreground"/"Background" (a bar built on demand builds them)
+	[SerializeField] UIWidget mFG, mBG;
+	public UIWidget foregroundWidget { get { return mFG ?? (mFG = transform.Find("Foreground")?.GetComponent<UISprite>()); } set { mFG = value; } }
+	public UIWidget backgroundWidget { get { return mBG ?? (mBG = transform.Find("Background")?.GetComponent<UISprite>()); } set { mBG = value; } }
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected float mValue = 1f;

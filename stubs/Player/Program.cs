@@ -16,13 +16,14 @@ namespace Player
 	public static class Program
 	{
 		// Each scene and the controller its scene file held (type names, resolved at run time). "A+B+Name:C": the scene's
-		// other components, B on the controller object, C on a child object called Name.
+		// other components, B on the controller object, C on a child object called Name (or at "UIRoot/..." under the canvas);
+		// "C(field=value,...)" also sets the values the scene file held for C.
 		static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
 		{
 			{ "TopScene", "TopSceneController" },
 			{ "UserRestoreScene", "UserRestoreSceneController" },
 			{ "HomeScene", "HomeSceneController" },
-			{ "TitleScene", "TitleSceneController" },
+			{ "TitleScene", "TitleSceneController+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/TopContainer:TitleTopContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/MainContainer:TitleMainContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/SubContainer:TitleSubContainer" },
 			{ "StoryScene", "StoryDownloadController" },
 			{ "StorySceneNovel", "StoryDownloadController" },
 			{ "PlayScene", "ScriptEngineController+PlayNovelController" },
@@ -43,7 +44,7 @@ namespace Player
 			{ "SettingScene", "SettingSceneController" },
 			{ "GachaEventTopScene", "GachaEventTopSceneController" },
 			{ "GachaEventListScene", "GachaEventListSceneController" },
-			{ "GachaEventItemListScene", "GachaEventItemListSceneController" },
+			{ "GachaEventItemListScene", "GachaEventItemListSceneController+scrollPanel/Grid:UIGrid(maxPerLine=3)" },
 			{ "GachaEventPlayScene", "GachaPlayEffectController" },
 			{ "GachaEventResultScene", "GachaEventResultSceneController" },
 			{ "VoteHomeScene", "VoteHomeSceneController" },
@@ -59,12 +60,14 @@ namespace Player
 			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
 			{ "FreeTab", "FreeTabContainer" }, { "NewTab", "NewTabController" }, { "FeatureTab", "FeatureTabContainer" },
 			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
+			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)" },
 			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver"
 				+ "+_Panel_Search:SearchTop.SearchFormUI(_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
-				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)"
-				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)"
-				+ "+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)" },
+				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
+				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
+				+ "+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer" },
 			{ "Comment", "SearchCommentControllor" },
+			{ "SearchResultListPopup", "SearchTop.SearchResultListPopup+_ItemPrefab:SearchTop.SearchResultItemContainer" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
@@ -172,10 +175,18 @@ namespace Player
 			if (SceneTable.TryGetValue(scene, out var parts))
 				foreach (var part in parts.Split('+').Skip(1))
 				{
-					int colon = part.IndexOf(':');
-					var t = FindType(part.Substring(colon + 1));
-					var host = colon < 0 ? root : root.transform.Find(part.Substring(0, colon)).gameObject;
-					if (t != null && host.GetComponent(t) == null) host.AddComponent(t);
+					int colon = part.IndexOf(':'), paren = part.IndexOf('(');
+					var t = FindType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
+					string path = colon < 0 ? null : part.Substring(0, colon);
+					var host = path == null ? root : path.StartsWith("UIRoot/") ? GameObject.Find(path) : root.transform.Find(path).gameObject;
+					if (t == null) continue;
+					var c = host.GetComponent(t) ?? host.AddComponent(t);
+					// "(field=value,...)": values the scene file held for that component
+					if (paren >= 0) foreach (var set in part.Substring(paren + 1).TrimEnd(')').Split(','))
+					{
+						var f = t.GetField(set.Substring(0, set.IndexOf('=')), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						f.SetValue(c, Convert.ChangeType(set.Substring(set.IndexOf('=') + 1), f.FieldType, CultureInfo.InvariantCulture));
+					}
 				}
 			var uiRoot = GameObject.Find("UIRoot");
 			if (uiRoot == null) return;
@@ -320,9 +331,13 @@ namespace Player
 				.OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
 			if (comps.Count == 0) { Console.WriteLine("no live component " + typeName); return; }
 			var target = comps[0];
+			// a public method is a handler the scene file would have wired; a non-public one, an event the missing
+			// animation clip would have sent (the engine's animation events call methods of any visibility)
 			var m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
+				?? target.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
 				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-			if (m == null) { Console.WriteLine("no public method " + typeName + "." + method + " with " + args.Length + " argument(s)"); return; }
+			if (m == null) { Console.WriteLine("no method " + typeName + "." + method + " with " + args.Length + " argument(s)"); return; }
 			var ps = m.GetParameters();
 			var values = new object[args.Length];
 			for (int i = 0; i < args.Length; i++) values[i] = Parse(args[i], ps[i].ParameterType);

@@ -1,4 +1,4 @@
-// Stand-in for the store billing Java plug-in (com.voltage.purchase.unity.PurchasePlugin): answers unpaid; only a test's own call to BillingStandIn.TestPaid lets a purchase go through.
+// Stand-in for the store billing Java plug-in (the PurchasePlugin class that SolteDor/PurchasePlugin reaches): answers unpaid; only a test's own call to BillingStandIn.TestPaid lets a purchase go through.
 using System;
 using UnityEngine;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Java HTTP plug-in com.voltage.VHttpPlugin that VHttp reaches through AndroidJavaObject: real HTTP with HttpClient on a thread.
+// Stand-in for the Java HTTP plug-in (VHttpPlugin) that VHttp reaches through AndroidJavaObject: real HTTP with HttpClient on a thread.
 using System;
 using System.Collections.Generic;
 using System.IO;

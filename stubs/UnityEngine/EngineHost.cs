@@ -18,7 +18,8 @@ namespace UnityEngine
 		public static Dictionary<string, Type> SceneControllers = new Dictionary<string, Type>();
 		// A prefab carries the game's component of its own name (Prefabs/Popup/PolicyPopup -> PolicyPopup); the Player
 		// names here the prefabs whose components are named otherwise, as its scene table does: "A+B+child/path:C", and
-		// a part may end in "(field=value,field.sub=value)", values the prefab file held (enums, numbers, strings).
+		// a part may end in "(field=value,field.sub=value)", values the prefab file held (enums, numbers, strings;
+		// "@" the prefab's root, "@a/b" an object of it).
 		public static Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
 
 		internal static Type PrefabComponent(string prefabName)
@@ -37,12 +38,22 @@ namespace UnityEngine
 				var t = GameType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
 				var host = colon < 0 ? go : go.transform.Find(part.Substring(0, colon)).gameObject;
 				if (t == null) continue;
+				host.autoDepth = 0;   // an object the table names is filled as a prefab's root is
 				var c = host.GetComponent(t) ?? host.AddComponent(t);
 				if (paren < 0) continue;
 				foreach (var set in part.Substring(paren + 1).TrimEnd(')').Split(','))
 				{
 					int eq = set.IndexOf('=');
-					SetPath(c, set.Substring(0, eq).Split('.'), 0, set.Substring(eq + 1));
+					string v = set.Substring(eq + 1);
+					if (v.StartsWith("@"))
+					{
+						// a reference the prefab held: "@" its root, "@a/b" one of its objects
+						var f = c.GetType().GetField(set.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						var target = v.Length > 1 ? go.transform.Find(v.Substring(1)).gameObject : go;
+						f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType));
+						continue;
+					}
+					SetPath(c, set.Substring(0, eq).Split('.'), 0, v);
 				}
 			}
 		}

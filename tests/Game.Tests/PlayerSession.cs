@@ -41,6 +41,7 @@ namespace Game.Tests
 			psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
 			if (!string.IsNullOrEmpty(scene)) psi.ArgumentList.Add(scene);
 			psi.Environment["GAME_DATA_DIR"] = DataDir;
+			psi.Environment.Remove("API_SERVER");   // each Player starts its own server stand-in (RunInProcess sets it here)
 			if (env != null) foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
 			process = new Process { StartInfo = psi };
 			process.OutputDataReceived += (s, e) => { if (e.Data == null) lines.CompleteAdding(); else lines.Add(e.Data); };
@@ -78,6 +79,30 @@ namespace Game.Tests
 				}
 				if (line == "#done") return sb.ToString();
 				sb.AppendLine(line);
+			}
+		}
+
+		static readonly object inProcess = new object();
+
+		/// <summary>Runs the Player (Player.Program.Main) in this process on the given commands (a "quit" ends them) and
+		/// returns its stdout followed by its stderr, for a test that must set a stand-in's switch in this process.</summary>
+		public static string RunInProcess(string[] args, params string[] commands)
+		{
+			lock (inProcess)
+			{
+				TextReader oldIn = Console.In; TextWriter oldOut = Console.Out, oldErr = Console.Error;
+				var output = new StringWriter();
+				var log = new StringWriter();
+				Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N")));
+				try
+				{
+					Console.SetIn(new StringReader(string.Join("\n", commands) + "\nquit\n"));
+					Console.SetOut(TextWriter.Synchronized(output));
+					Console.SetError(TextWriter.Synchronized(log));
+					Player.Program.Main(args);
+				}
+				finally { Console.SetIn(oldIn); Console.SetOut(oldOut); Console.SetError(oldErr); }
+				return output + "\n--- log ---\n" + log;
 			}
 		}
 

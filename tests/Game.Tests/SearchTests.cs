@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The search tab of the home screen (issue 14), on the server stand-in's data.</summary>
+	public class SearchTests
+	{
+		// A data folder where TopScene has run once (registration done); each test gets its own copy.
+		static readonly Lazy<string> registered = new Lazy<string>(() =>
+		{
+			using var p = PlayerSession.Start("TopScene");
+			p.Run("wait");
+			return p.DataDir;
+		});
+
+		static PlayerSession OpenSearchTab()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			foreach (var f in Directory.GetFiles(registered.Value)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+			var p = PlayerSession.Start("HomeScene", dir);
+			p.Run("call HomeSceneController.OnSelectTab 1");
+			p.Run("wait");
+			return p;
+		}
+
+		const string Form = "Search/_Panel_Search/";
+
+		[Fact]
+		public void SearchTopShowsTagsAndTitleTab()
+		{
+			using var p = OpenSearchTab();
+			string shown = p.Run("show");
+			Assert.Contains("get_search_tags_api ok", p.Log);
+			Assert.Contains("_label [label \"#Sweet\"]", shown);
+			Assert.Contains("_label [label \"#Comedy\"]", shown);
+			Assert.Matches(@"_Tab_Title\s+TabActive", shown);
+			Assert.Matches(@"_Tab_Search\s+TabInActive", shown);
+		}
+
+		[Fact]
+		public void KeywordSearchListsStoriesThenTitles()
+		{
+			using var p = OpenSearchTab();
+			p.Run("call UIController.Tab_SwithToSearch");
+			p.Run("type " + Form + "_InputField Leon");
+			p.Run("call SearchFormUI.Button_Search");
+			p.Run("wait");
+			Assert.Contains("get_search_result_api ok", p.Log);
+			Assert.Contains("Title [label \"Leon's Route\"]", p.Run("show"));
+			p.Run("call SearchFormUI.OnTitleTabSelected");
+			p.Run("wait");
+			Assert.Contains("Title [label \"Castle of Roses\"]", p.Run("show"));
+		}
+
+		[Fact]
+		public void EmptyWordSendsNoSearch()
+		{
+			using var p = OpenSearchTab();
+			p.Run("call UIController.Tab_SwithToSearch");
+			p.Run("call SearchFormUI.Button_Search");
+			p.Run("wait");
+			Assert.DoesNotContain("get_search_result_api", p.Log);
+			Assert.Contains("No matching stories found.", p.Run("show"));
+		}
+
+		[Fact]
+		public void TagSearchListsTaggedStoriesAndSeeMoreOpensPopup()
+		{
+			using var p = OpenSearchTab();
+			p.Run("call UIController.Tab_SwithToSearch");
+			p.Run("call TagButtonItem.Button_Tap");
+			p.Run("wait");
+			Assert.Contains("get_search_result_api ok", p.Log);
+			Assert.Contains("_SeeMoreButton", p.Run("show"));
+			p.Run("call SearchTopResultListContainer.Button_SeeMore");
+			p.Run("wait");
+			string shown = p.Run("show");
+			int popup = shown.IndexOf("SearchResultListPopup(Clone)", StringComparison.Ordinal);
+			Assert.True(popup >= 0, shown);
+			Assert.Contains("Title [label \"Leon's Route\"]", shown.Substring(popup));
+		}
+
+		[Fact]
+		public void CommentSearchListsReviewsAndNewestTabReloads()
+		{
+			using var p = OpenSearchTab();
+			p.Run("call UIController.Tab_SwithToComment");
+			Assert.Contains("review_search_api ok", p.Log);
+			Assert.Matches(@"RecommendGrid\s+1\s+ReviewComment \[label ""The first chapter", p.Run("show"));
+			p.Run("tap Comment/ReviewBannerTable/Tab/NewTab");
+			p.Run("wait");
+			string shown = p.Run("show");
+			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(p.Log, "review_search_api ok").Count);
+			Assert.DoesNotContain("RecommendGrid", shown);
+			Assert.Matches(@"NewGrid\s+1\s+ReviewComment \[label ""The festival chapter", shown);
+		}
+
+		[Fact]
+		public void ResultsOpenStoryDetailAndTitleScene()
+		{
+			using var p = OpenSearchTab();
+			p.Run("call UIController.Tab_SwithToSearch");
+			p.Run("type " + Form + "_InputField Leon");
+			p.Run("call SearchFormUI.Button_Search");
+			p.Run("wait");
+			p.Run("tap " + Form + "_tab_story/container/_Grid/_ItemPrefab(Clone)/Background");
+			p.Run("wait");
+			Assert.Contains("StoryDetailPopup(Clone)", p.Run("show"));
+			p.Run("call SearchFormUI.OnTitleTabSelected");
+			p.Run("wait");
+			p.Run("tap " + Form + "_tab_title/container/_Grid/_ItemPrefab(Clone)/Background");
+			p.Run("wait");
+			Assert.Equal("TitleScene", p.Run("scene").Trim());
+			Assert.Contains("title_top_api ok", p.Log);
+		}
+	}
+}

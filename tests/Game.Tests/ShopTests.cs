@@ -1,0 +1,122 @@
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class ShopTests
+	{
+		// From the Player start: agree to the policies, tap the title, reach HomeScene.
+		static readonly string[] ToHome =
+		{
+			"wait",
+			"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton", "call PolicyAgreePopup.OnAgreeButton", "wait",
+			"call TopSceneController.OnTapBackground", "wait",
+		};
+
+		static PlayerSession Home()
+		{
+			var p = PlayerSession.Start("TopScene");
+			foreach (var c in ToHome) p.Run(c);
+			Assert.Equal("HomeScene", p.Run("scene").Trim());
+			return p;
+		}
+
+		static string Do(PlayerSession p, params string[] commands)
+		{
+			string s = "";
+			foreach (var c in commands) s = p.Run(c);
+			return s;
+		}
+
+		[Fact]
+		public void ShopListsItemsUnpaidPurchaseAddsNothingAndRestoreFindsNothing()
+		{
+			using var p = Home();
+			string shown = Do(p, "call HeaderFooterPanel.OnPointClick", "wait", "show");
+			Assert.Contains("[label \"600 Coins\"]", shown);
+			Assert.Contains("[label \"Free+30 Coins\"]", shown);
+			Assert.Contains("PointLabel [label \"100 Coins\"]", shown);
+			Assert.Contains("[GameServer] get_shop_api ok", p.Log);
+
+			shown = Do(p, "call ShopPopup.OnHeartButton", "call ShopPopup.OnTapPoint point_600", "wait", "show");
+			Assert.Contains("PointLabel [label \"100 Coins\"]", shown);
+			Assert.DoesNotContain("purchase_aos_api", p.Log);
+
+			shown = Do(p, "call ShopPopup.OnRestore", "call MessagePopup.OnLeftButton", "wait", "show");
+			Assert.Contains("You do not have a Monthly Access Pass to restore.", shown);
+		}
+
+		[Fact]
+		public void PaidPurchasePostsTheReceiptAndTheBalanceRises()
+		{
+			AndroidStandIns.BillingStandIn.TestPaid = true;
+			string output;
+			try
+			{
+				output = PlayerSession.RunInProcess(new[] { "TopScene" },
+					ToHome.Concat(new[] { "call HeaderFooterPanel.OnPointClick", "wait", "call ShopPopup.OnTapPoint point_120", "wait", "show" }).ToArray());
+			}
+			finally { AndroidStandIns.BillingStandIn.TestPaid = false; }
+			Assert.Contains("[billing] purchase point_120 paid", output);
+			Assert.Contains("[GameServer] purchase_aos_api ok", output);
+			Assert.Contains("PointLabel [label \"220 Coins\"]", output);
+		}
+
+		[Fact]
+		public void HistoriesListTheirEntries()
+		{
+			using var p = Home();
+			string shown = Do(p, "call HeaderFooterPanel.OnPointClick", "wait", "call ShopPopup.OnHistoryTab", "wait", "show");
+			Assert.Contains("ReasonLabel [label \"Purchased 600 Coins\"]", shown);
+			Assert.Contains("PointLabel [label \"-300 Coins\"]", shown);
+			Assert.Contains("HeartLabel [label \"+5 Hearts\"]", Do(p, "call ShopPopup.OnHeartHistoryButton", "wait", "show"));
+			Assert.Contains("PointLabel [label \"Renewed\"]", Do(p, "call ShopPopup.OnSubscribeHistoryButton", "wait", "show"));
+			Assert.Contains("NameLabel [label \"Free Unlimited Ticket\"]", Do(p, "call ShopPopup.OnUnlimitedTicketHistoryButton", "wait", "show"));
+		}
+
+		[Fact]
+		public void GiftBoxReceivesOneThenAll()
+		{
+			using var p = Home();
+			string shown = Do(p, "call CampaignPanel.OntapCampaignButton", "wait", "call CampaignPanel.OnTapGiftTab", "wait", "show");
+			Assert.Contains("GiftLabel [label \"New Year Present\"]", shown);
+			shown = Do(p, "tap GiftGrid/5001/GetButton", "wait", "show");
+			Assert.Contains("PointLabel [label \"Coins: 100\\n\"]", shown);
+			Assert.DoesNotContain("New Year Present", shown);
+			shown = Do(p, "call GiftGetPopup.OnCloseButton", "tap GiftGetAllPanel/Button", "wait", "show");
+			Assert.Contains("PointLabel [label \"Coins: 50\\nHearts: 5\"]", shown);
+			Assert.Contains("[label \"No Coins/Hearts available.\"]", shown);
+			Assert.Contains("[GameServer] stock_receive_api", p.Log);
+		}
+
+		[Fact]
+		public void CouponListOpensADetailWithItsStories()
+		{
+			using var p = Home();
+			string shown = Do(p, "call CampaignPanel.OntapCampaignButton", "wait", "tap CampaignPanel/CouponButton", "wait", "show");
+			Assert.Contains("Name [label \"Chapter Coupon\"]", shown);
+			Assert.Contains("Name [label \"Gacha Coupon\"]", shown);
+			shown = Do(p, "tap CouponGrid/2/Coupon/Button", "wait", "show");
+			Assert.Contains("Name [label \"Claude's Route\"]", shown);
+			shown = Do(p, "call CouponDetailPopup.OnCloseButton", "wait", "tap CouponGrid/1/Coupon/Button", "wait", "show");
+			Assert.Contains("TargetLabel [label \"Check VIP Room Events\"]", shown);
+			Assert.Contains("[GameServer] get_coupon_detail_api ok", p.Log);
+			Do(p, "tap GachaGrid/0001", "wait");
+			Assert.Equal("GachaEventTopScene", p.Run("scene").Trim());
+		}
+
+		[Fact]
+		public void ChallengesListAndATapChallengeShowsTheThanksPopup()
+		{
+			using var p = Home();
+			string shown = Do(p, "call HeaderFooterPanel.OnChallengeButton", "wait", "show");
+			Assert.Contains("Label [label \"Say Hello\"]", shown);
+			Assert.Contains("Label [label \"First Login\"]", Do(p, "call ChallengePopup.OnClearChallengeButton", "wait", "show"));
+			shown = Do(p, "call ChallengePopup.OnNormalChallengeButton", "wait", "tap NormalChallengeContainer/Grid/00001", "wait", "show");
+			Assert.Contains("Thank you for playing! Claim your reward?", shown);
+			shown = Do(p, "call MessagePopup.OnCenterButton", "wait", "show");
+			Assert.Contains("ChallengeThanksPopup(Clone)", shown);
+			Assert.Contains("[GameServer] check_challenge_api", p.Log);
+		}
+	}
+}
