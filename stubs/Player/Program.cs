@@ -56,6 +56,7 @@ namespace Player
 		static readonly Dictionary<string, string> PrefabTable = new Dictionary<string, string>
 		{
 			{ "TransferSelectionPopup", "TrasferSelectionPopup" },
+			{ "RewardPopup", "RewardStoryPopup" },
 			{ "VoteTicketExchangePopup", "VoteTicketPopup" },
 			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
 			{ "FreeTab", "FreeTabContainer" }, { "NewTab", "NewTabController" }, { "FeatureTab", "FeatureTabContainer" },

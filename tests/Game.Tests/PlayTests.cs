@@ -16,8 +16,11 @@ namespace Game.Tests
 			p.Run("call DebugPanel.OnTapSceneButton StoryScene");
 			p.Run("wait");
 			p.Run("wait 300");
+			p.Run("wait");
+			Assert.Contains("NameInputPopup", p.Run("show"));
 			p.Run("call NameInputPopup.OnPressSampleButton");
-			p.Run("call NameInputPopup.OnPressOkButton");
+			Assert.Contains("called", p.Run("call NameInputPopup.OnPressOkButton"));
+			p.Run("wait");
 			p.Run("wait");
 			Assert.Equal("PlaySceneNovelMode", p.Run("scene").Trim());
 			string shown = p.Run("show");

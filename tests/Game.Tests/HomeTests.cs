@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Part home: home tabs, footer, title screen, title recommend, tutorial intro (issue 7).</summary>
+	public class HomeTests
+	{
+		// A new user's first start: agree to the policy, tap the top screen, reach HomeScene.
+		static PlayerSession Home(IDictionary<string, string> env = null)
+		{
+			var p = PlayerSession.Start("TopScene", env: env);
+			p.Run("tap ButtonPolicyCheck");
+			p.Run("tap ButtonPrivacyPolicyCheck");
+			p.Run("tap ButtonAgree");
+			p.Run("wait");
+			p.Run("call TopSceneController.OnTapBackground");
+			p.Run("wait");
+			Assert.Equal("HomeScene", p.Run("scene").Trim());
+			return p;
+		}
+
+		[Fact]
+		public void HomeTabsListServerDataAndSeeMoreOpens()
+		{
+			using var p = Home();
+			string free = p.Run("show");
+			Assert.Contains("Castle of Roses: Prologue", free);
+			Assert.Contains("[GameServer] home_common_api ok", p.Log);
+			p.Run("call HomeSceneController.OnNewTab"); p.Run("wait");
+			Assert.Contains("The story of Midnight Detective begins.", p.Run("show"));
+			p.Run("call HomeSceneController.OnFeatureTab"); p.Run("wait");
+			Assert.Contains("Sweet Romance", p.Run("show"));
+			p.Run("call HomeSceneController.OnRankingTab"); p.Run("wait");
+			Assert.Contains("Sota's Route", p.Run("show"));
+			Assert.Contains("[GameServer] home_ranking_api ok", p.Log);
+			p.Run("call HomeSceneController.OnFreeTab"); p.Run("wait");
+			p.Run("tap Free/contentsTable/0001/MoreStory/Label"); p.Run("wait");
+			string more = p.Run("show");
+			Assert.Contains("SeeMorePopup(Clone)", more);
+			Assert.Contains("New chapter of Starlight Office: Prologue", more);
+			Assert.Contains("[GameServer] home_caption_api ok", p.Log);
+		}
+
+		[Fact]
+		public void FooterButtonsMoveToTheirScenes()
+		{
+			using var p = Home();
+			foreach (var (button, scene, api) in new[] {
+				("OnMypageButton", "MyPageScene", "get_mypage_api"), ("OnVipButton", "MyRoomScene", "myroom_top_api"),
+				("OnBookshelfButton", "BookshelfScene", "bookshelf_api"), ("OnHomeButton", "HomeScene", "home_common_api"),
+				("OnListButton", "SearchTop", "get_search_tags_api") })
+			{
+				p.Run("call HeaderFooterPanel." + button); p.Run("wait");
+				Assert.Equal(scene, p.Run("scene").Trim());
+				Assert.Contains("[GameServer] " + api + " ok", p.Log);
+			}
+		}
+
+		[Fact]
+		public void TitleTapOpensTitleSceneAndTabsSwitch()
+		{
+			using var p = Home();
+			p.Run("call HomeSceneController.OnNewTab"); p.Run("wait");
+			p.Run("tap TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/1"); p.Run("wait");
+			Assert.Equal("TitleScene", p.Run("scene").Trim());
+			Assert.Contains("[GameServer] title_top_api ok", p.Log);
+			string top = p.Run("show");
+			Assert.Contains("SceneNameLabel [label \"Castle of Roses\"]", top);
+			Assert.Contains("[label \"Characters\"]", top);
+			p.Run("call TitleSceneController.OnTab MAIN"); p.Run("wait");
+			Assert.Contains("Name [label \"Leon's Route\"]", p.Run("show"));
+			p.Run("call TitleSceneController.OnTab SUB"); p.Run("wait");
+			Assert.Contains("Name [label \"Castle of Roses: Side Story\"]", p.Run("show"));
+		}
+
+		[Fact]
+		public void TitleRecommendWalksQuestionsToTheTitle()
+		{
+			using var p = Home();
+			p.Run("call TutorialIntroPanel.OnStartTitleButton"); p.Run("wait");
+			p.Run("call SelectStoryTutorialPanel.OnTitleRecommendButton"); p.Run("wait");
+			Assert.Contains("Which kind of story do you like?", p.Run("show"));
+			p.Run("call TitleRecommendQuestion.OnTitleRecommendQuestionButton"); p.Run("wait");
+			Assert.Contains("Sweet it is! Which hero makes your heart race?", p.Run("show"));
+			p.Run("call TitleRecommendQuestion.OnTitleRecommendQuestionButton"); p.Run("wait");
+			string result = p.Run("show");
+			Assert.Contains("ResultDisplay", result);
+			Assert.Contains("A prince's romance in the Castle of Roses.", result);
+			Assert.Contains("[GameServer] get_title_recommend_api ok", p.Log);
+		}
+
+		[Fact]
+		public void TutorialIntroPagesThenStorySelectRecordsTheStep()
+		{
+			using var p = Home();
+			Assert.Contains("TutorialIntroPanel(Clone)", p.Run("show"));
+			Assert.Contains("[GameServer] get_tutorial_introduction_api ok", p.Log);
+			p.Run("call TutorialIntroPanel.OnNextButton"); p.Run("wait 40");
+			p.Run("call TutorialIntroPanel.OnNextButton"); p.Run("wait 40");
+			p.Run("call TutorialIntroPanel.OnStartTitleButton"); p.Run("wait");
+			string select = p.Run("show");
+			Assert.DoesNotContain("TutorialIntroPanel(Clone)", select);
+			Assert.Contains("SelectStoryTutorialPanel(Clone)", select);
+			Assert.Contains("[GameServer] get_tutorial_title_list_api ok", p.Log);
+			Assert.Contains("[GameServer] tutorial_regist_api ok", p.Log);
+		}
+
+		[Fact]
+		public void TitleTopFailureShowsErrorThenRetryLoads()
+		{
+			using var p = Home(new Dictionary<string, string> { { "GAME_SERVER_FAIL", "title_top_api:1" } });
+			p.Run("call HomeSceneController.OnNewTab"); p.Run("wait");
+			p.Run("tap TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/1"); p.Run("wait");
+			string error = p.Run("show");
+			Assert.Contains("MessagePopup(Clone)", error);
+			Assert.Contains("[label \"Retry\"]", error);
+			Assert.Contains("[GameServer] title_top_api: forced error", p.Log);
+			p.Run("tap MessagePopup(Clone)/Buttons/LeftButton"); p.Run("wait");
+			Assert.Contains("[GameServer] title_top_api ok", p.Log);
+			Assert.Contains("SceneNameLabel [label \"Castle of Roses\"]", p.Run("show"));
+		}
+	}
+}
