@@ -64,9 +64,6 @@ public class NameInputPopup : MonoBehaviour
 
     void Start()
     {
-        // 入力欄のラベル（プレハブでの結び付け）
-        firstNameInput.label = firstName;
-        lastNameInput.label = lastName;
         firstName.text = string.Empty;
         firstName.color = NameTextColor;
         lastName.text = string.Empty;

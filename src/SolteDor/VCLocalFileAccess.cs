@@ -61,16 +61,14 @@ namespace SolteDor
 
 			// A path that is already being written is not queued. The enumerator yields null once
 			// and then ends, which GetWriteResult reads as Loading.
-			bool locked;
-			lock(lockFilePath) locked = lockFilePath.Contains(path);
-			if(!locked)
+			if(!lockFilePath.Contains(path))
 			{
 				// 1. 同時に書きこめるのは by writeCounter
 				while(writeCounter > maxWriteNum) yield return null;
 				// The wait only loops while the counter exceeds maxWriteNum (2). A write therefore
 				// starts at 0, 1 or 2, which allows up to three at once.
-				lock(lockFilePath) lockFilePath.Add(path);
-				System.Threading.Interlocked.Increment(ref writeCounter);
+				lockFilePath.Add(path);
+				++writeCounter;
 
 				// 2, 親のディレクトリが存在しない場合は作る
 				System.Exception createDirectoryError = null;
@@ -127,9 +125,8 @@ namespace SolteDor
 					{
 						// This callback runs off the main thread and releases the path lock and
 						// the slot.
-						// the pool thread and the main thread both change these, so each change is atomic
-						lock(lockFilePath) lockFilePath.Remove(path);
-						System.Threading.Interlocked.Decrement(ref writeCounter);
+						lockFilePath.Remove(path);
+						--writeCounter;
 
 						completed = true;
 					});
@@ -140,8 +137,8 @@ namespace SolteDor
 				{
 					// Failure paths never start the background write, so the lock and the slot are
 					// released here.
-					lock(lockFilePath) lockFilePath.Remove(path);
-					System.Threading.Interlocked.Decrement(ref writeCounter);
+					lockFilePath.Remove(path);
+					--writeCounter;
 				}
 			}
 

@@ -71,11 +71,13 @@ namespace UnityEngine
 		static Type GameType(string typeName)
 		{
 			if (gameTypes.TryGetValue(typeName, out var t)) return t;
-			try { System.Reflection.Assembly.Load("Game"); } catch { }
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			// the game's components first, then the toolkit's (a prefab's UIInput wired to its label, ...)
+			foreach (var asmName in new[] { "Game", "NGUI" })
 			{
-				if (asm.GetName().Name != "Game") continue;
+				System.Reflection.Assembly asm;
+				try { asm = System.Reflection.Assembly.Load(asmName); } catch { continue; }
 				t = asm.GetTypes().FirstOrDefault(x => (x.FullName == typeName || x.Name == typeName) && typeof(MonoBehaviour).IsAssignableFrom(x) && CanAutoAdd(x));
+				if (t != null) break;
 			}
 			return gameTypes[typeName] = t;
 		}

@@ -116,7 +116,7 @@ namespace Game.Tests
 			Assert.Contains("MessagePopup(Clone)", error);
 			Assert.Contains("[label \"Retry\"]", error);
 			Assert.Contains("[GameServer] title_top_api: forced error", p.Log);
-			p.Run("tap MessagePopup(Clone)/Buttons/LeftButton"); p.Run("wait");
+			p.Run("call MessagePopup.OnLeftButton"); p.Run("wait");
 			Assert.Contains("[GameServer] title_top_api ok", p.Log);
 			Assert.Contains("SceneNameLabel [label \"Castle of Roses\"]", p.Run("show"));
 		}

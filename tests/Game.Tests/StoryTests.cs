@@ -79,6 +79,7 @@ namespace Game.Tests
 			using var p = OpenDetail(101);
 			p.Run("tap StoryGrid/02");
 			p.Run("wait");
+			p.Run("wait 300");
 			p.Run("type lastNameInput Smith");
 			p.Run("type firstNameInput Anna");
 			p.Run("call NameInputPopup.OnPressOkButton");
