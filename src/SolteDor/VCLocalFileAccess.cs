@@ -61,14 +61,16 @@ namespace SolteDor
 
 			// A path that is already being written is not queued. The enumerator yields null once
 			// and then ends, which GetWriteResult reads as Loading.
-			if(!lockFilePath.Contains(path))
+			bool locked;
+			lock(lockFilePath) locked = lockFilePath.Contains(path);
+			if(!locked)
 			{
 				// 1. 同時に書きこめるのは by writeCounter
 				while(writeCounter > maxWriteNum) yield return null;
 				// The wait only loops while the counter exceeds maxWriteNum (2). A write therefore
 				// starts at 0, 1 or 2, which allows up to three at once.
-				lockFilePath.Add(path);
-				++writeCounter;
+				lock(lockFilePath) lockFilePath.Add(path);
+				System.Threading.Interlocked.Increment(ref writeCounter);
 
 				// 2, 親のディレクトリが存在しない場合は作る
 				System.Exception createDirectoryError = null;
@@ -125,8 +127,9 @@ namespace SolteDor
 					{
 						// This callback runs off the main thread and releases the path lock and
 						// the slot.
-						lockFilePath.Remove(path);
-						--writeCounter;
+						// the pool thread and the main thread both change these: each change is atomic, or the counter drifts and later writes wait forever
+						lock(lockFilePath) lockFilePath.Remove(path);
+						System.Threading.Interlocked.Decrement(ref writeCounter);
 
 						completed = true;
 					});
@@ -137,8 +140,8 @@ namespace SolteDor
 				{
 					// Failure paths never start the background write, so the lock and the slot are
 					// released here.
-					lockFilePath.Remove(path);
-					--writeCounter;
+					lock(lockFilePath) lockFilePath.Remove(path);
+					System.Threading.Interlocked.Decrement(ref writeCounter);
 				}
 			}
 

@@ -35,7 +35,7 @@ namespace Player
 			{ "BookshelfScene", "BookshelfSceneController" },
 			{ "MyPageScene", "MyPageSceneController" },
 			{ "MyRoomScene", "MyRoomSceneController" },
-			{ "SkinScene", "SkinSceneController" },
+			{ "SkinScene", "SkinSceneController+UIRoot/WindowMargin:WindowMargin" },
 			{ "AlbumListScene", "AlbumListSceneController" },
 			{ "SearchTop", "SearchTop.SearchTopSceneController" },
 			{ "SearchResultScene", "SearchResultSceneController" },

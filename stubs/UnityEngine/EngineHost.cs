@@ -600,14 +600,14 @@ namespace UnityEngine
 			}
 		}
 
-		static void CallOnAll(string message)
+		static void CallOnAll(string message, Func<Component, bool> only = null)
 		{
 			foreach (var c in awake.ToArray())
 			{
 				if (c.destroyed || !c.started) continue;
 				if (c is Behaviour b && !b.enabledFlag) continue;
 				if (!c.go.activeInHierarchy) continue;
-				if (FindMethod(c.GetType(), message, 0) != null) CallMessage(c, message);
+				if (FindMethod(c.GetType(), message, 0) != null && (only == null || only(c))) CallMessage(c, message);
 			}
 		}
 
@@ -624,6 +624,8 @@ namespace UnityEngine
 				RunInvokes();
 				StepCoroutines(false);
 				CallOnAll("LateUpdate");
+				// the camera renders every active object that has an enabled renderer
+				CallOnAll("OnWillRenderObject", c => c.go.GetComponents<Renderer>().Any(r => r.enabled));
 				StepCoroutines(true);
 				ProcessDestroys();
 				if (pendingScene != null) { var s = pendingScene; pendingScene = null; LoadSceneNow(s); }
