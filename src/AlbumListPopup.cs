@@ -133,9 +133,9 @@ public class AlbumListPopup : MonoBehaviour
 		// the "all" entry and character names follow from 1, so a saved index larger than the
 		// character count here throws.
 		name = charaNameFilterList[currentFilter];
-		// The value is set with notify true. This runs before SetEventDelegate attaches the onChange
+		// The value is set with off: true. This runs before SetEventDelegate attaches the onChange
 		// handlers, so restoring the saved choice does not trigger a rebuild.
-		sortCharaName.Set(name, true);
+		sortCharaName.Set(name, off: true);
 
         sortPosseesionName = PosseesionPullDownBase.GetComponent<UIPopupList>();
         sortPosseesionName.Clear();
@@ -149,7 +149,7 @@ public class AlbumListPopup : MonoBehaviour
 		// Relies on the SORT values matching sortNameSet positions: ALL = 0 is the first name and
 		// POSSEESION = 1 is the second.
 		name = sortNameList[(int)currentSort];
-		sortPosseesionName.Set(name, true);
+		sortPosseesionName.Set(name, off: true);
 	}
     public void OnTapStory(int storyId ,int ID = 0) {
 		SessionData.Set<int>(SessionDataKey.ALBUM_SELECT_GSTORY_ID, storyId);

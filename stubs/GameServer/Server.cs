@@ -24,6 +24,8 @@ namespace GameServer
 		static readonly Dictionary<string, string> users = new Dictionary<string, string>();
 		/// <summary>Remaining forced failures per api name (GAME_SERVER_FAIL).</summary>
 		static readonly Dictionary<string, (int times, int code)> failures = new Dictionary<string, (int, int)>();
+		/// <summary>Parameters added to every API request (GAME_SERVER_PARAMS = k=v[&amp;k2=v2]), for a test's variant files.</summary>
+		static readonly Dictionary<string, string> extraParams = new Dictionary<string, string>();
 
 		/// <summary>The folder holding api/ and files/.</summary>
 		public static string Root = FindRoot();
@@ -34,6 +36,10 @@ namespace GameServer
 			lock (gate) {
 				if (listener != null) return baseUrl;
 				ReadFailures(Environment.GetEnvironmentVariable("GAME_SERVER_FAIL"));
+				foreach (var pair in (Environment.GetEnvironmentVariable("GAME_SERVER_PARAMS") ?? "").Split('&', StringSplitOptions.RemoveEmptyEntries)) {
+					int eq = pair.IndexOf('=');
+					if (eq > 0) extraParams[pair.Substring(0, eq)] = pair.Substring(eq + 1);
+				}
 				for (int attempt = 0; ; attempt++) {
 					var probe = new TcpListener(IPAddress.Loopback, 0);
 					probe.Start();
@@ -126,6 +132,9 @@ namespace GameServer
 			}
 			foreach (var q in form) {
 				if (q.Key != "param" && !request.ContainsKey(q.Key)) request[q.Key] = q.Value;
+			}
+			foreach (var e in extraParams) {
+				if (!request.ContainsKey(e.Key)) request[e.Key] = e.Value;
 			}
 
 			lock (gate) {

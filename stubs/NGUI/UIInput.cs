@@ -92,12 +92,12 @@ public class UIPopupList : MonoBehaviour
 		}
 	}
 
-	/// <summary>Chooses the item; with notify, onChange runs when the choice changed.</summary>
-	public void Set (string value, bool notify = true)
+	/// <summary>Chooses the item; onChange runs when the choice changed (the callers name the flag "off").</summary>
+	public void Set (string value, bool off = true)
 	{
 		if (mSelectedItem == value) return;
 		mSelectedItem = value;
-		if (!notify) return;
+		if (!off) return;
 		UIPopupList prev = current;
 		current = this;
 		try { EventDelegate.Execute(onChange); }

@@ -28,7 +28,7 @@ namespace Player
 			{ "StorySceneNovel", "StoryDownloadController" },
 			{ "PlayScene", "ScriptEngineController+PlayNovelController" },
 			{ "PlaySceneChatMode", "ScriptEngineChatController+ChatController+ChatDialog:ChatDialog+ChatMenuDialog:ChatMenuDialog+ChatSelectController:ChatSelectController" },
-			{ "PlaySceneComicMode", "ComicController" },
+			{ "PlaySceneComicMode", "ScriptEngineChatController+ComicController+ChatDialog:ChatDialog+ChatMenuDialog:ChatMenuDialog" },
 			{ "PlaySceneNovelMode", "ScriptEngineNovelController+NovelController+NovelDialog:NovelDialog+NovelMenuDialog:NovelMenuDialog+NovelSelectController:NovelSelectController" },
 			{ "ClearPopupScene", "ClearPopupSceneController" },
 			{ "MovieScene", "MovieSceneController" },
@@ -57,6 +57,7 @@ namespace Player
 		{
 			{ "TransferSelectionPopup", "TrasferSelectionPopup" },
 			{ "RewardPopup", "RewardStoryPopup" },
+			{ "NovelUrgeNext", "NovelUrgeButton" }, { "ChatUrgeNext", "ChatUrgeButton" },
 			{ "VoteTicketExchangePopup", "VoteTicketPopup" },
 			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
 			{ "FreeTab", "FreeTabContainer" }, { "NewTab", "NewTabController" }, { "FeatureTab", "FeatureTabContainer" },
@@ -70,6 +71,9 @@ namespace Player
 			{ "Comment", "SearchCommentControllor" },
 			{ "NameInputPopup", "NameInputPopup+firstNameInput:UIInput(label=@firstName)+lastNameInput:UIInput(label=@lastName)" },
 			{ "SearchResultListPopup", "SearchTop.SearchResultListPopup+_ItemPrefab:SearchTop.SearchResultItemContainer" },
+			{ "LoginBonusPopup", "LoginBonusPopup+mCellBase:LoginBonusStampCell(backgroundObjList=@mCellBase/Normal|@mCellBase/Special,dayLabelList=@mCellBase/Normal/Day|@mCellBase/Special/Day)" },
+			{ "ComeBackBonusPopup", "ComeBackBonusPopup(cellBase=@CellPoint|@CellItem)" },
+			{ "DaiiyFreeExchangeComfirmPopup", "DailyFreeExchangeComfirmPopup" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request

@@ -19,7 +19,7 @@ namespace UnityEngine
 		// A prefab carries the game's component of its own name (Prefabs/Popup/PolicyPopup -> PolicyPopup); the Player
 		// names here the prefabs whose components are named otherwise, as its scene table does: "A+B+child/path:C", and
 		// a part may end in "(field=value,field.sub=value)", values the prefab file held (enums, numbers, strings;
-		// "@" the prefab's root, "@a/b" an object of it).
+		// "@" the prefab's root, "@a/b" an object of it, "@a|@b" an array of them).
 		public static Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
 
 		internal static Type PrefabComponent(string prefabName)
@@ -49,6 +49,20 @@ namespace UnityEngine
 					{
 						// a reference the prefab held: "@" its root, "@a/b" one of its objects
 						var f = c.GetType().GetField(set.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						if (f.FieldType.IsArray)
+						{
+							// an array the prefab held: "@a|@b"
+							var refs = v.Split('|');
+							var et = f.FieldType.GetElementType();
+							var arr = Array.CreateInstance(et, refs.Length);
+							for (int i = 0; i < refs.Length; i++)
+							{
+								var o = refs[i].Length > 1 ? go.transform.Find(refs[i].Substring(1)).gameObject : go;
+								arr.SetValue(et == typeof(GameObject) ? o : (object)o.GetComponent(et), i);
+							}
+							f.SetValue(c, arr);
+							continue;
+						}
 						var target = v.Length > 1 ? go.transform.Find(v.Substring(1)).gameObject : go;
 						f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType));
 						continue;

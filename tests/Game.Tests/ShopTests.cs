@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -13,9 +14,9 @@ namespace Game.Tests
 			"call TopSceneController.OnTapBackground", "wait",
 		};
 
-		static PlayerSession Home()
+		static PlayerSession Home(string serverParams = null)
 		{
-			var p = PlayerSession.Start("TopScene");
+			var p = PlayerSession.Start("TopScene", env: serverParams == null ? null : new Dictionary<string, string> { { "GAME_SERVER_PARAMS", serverParams } });
 			foreach (var c in ToHome) p.Run(c);
 			Assert.Equal("HomeScene", p.Run("scene").Trim());
 			return p;
@@ -117,6 +118,57 @@ namespace Game.Tests
 			shown = Do(p, "call MessagePopup.OnCenterButton", "wait", "show");
 			Assert.Contains("ChallengeThanksPopup(Clone)", shown);
 			Assert.Contains("[GameServer] check_challenge_api", p.Log);
+		}
+			[Fact]
+		public void LoginBonusShowsItsStampCardOnceTheFirstLaunchTutorialIsDone()
+		{
+			using var p = Home();
+			Assert.DoesNotContain("LoginBonusPopup", p.Run("show"));
+			string shown = Do(p, "call TutorialIntroPanel.OnSkipButton", "wait", "call SelectStoryTutorialPanel.OnTapTitleChoice", "wait",
+				"call HeaderFooterPanel.OnHomeButton", "wait", "show");
+			Assert.Contains("[GameServer] tutorial_regist_api ok", p.Log);
+			Assert.Contains("LoginBonusPopup(Clone)", shown);
+			Assert.Contains("Special\n              Day [label \"7\"]", shown.Replace("\r\n", "\n"));
+			Assert.Contains("mItemLabel [label \"10 Coins\"]", shown);
+			Assert.Contains("mPointLabel [label \"110\"]", shown);
+		}
+
+		[Fact]
+		public void ComebackBonusPlaysItsEffectThenStampsTheFirstDay()
+		{
+			using var p = Home("comeback=1");
+			Assert.Contains("ComeBackEffectPopup(Clone)", p.Run("show"));
+			string shown = Do(p, "call ComeBackEffectPopup.Anim_End", "wait", "show");
+			Assert.Contains("dayLabel [label \"Day 3\"]", shown);
+			Assert.Contains("getPointHeartLabel [label \"50 Coins\"]", shown);
+			Assert.Contains("termLabel [label \"2025-01-01 ~ 2025-01-07\"]", shown);
+			shown = Do(p, "call ComeBackBonusStampCell.Anim_End", "wait", "show");
+			Assert.Contains("paramLabel [label \"150\"]", shown);
+			Assert.DoesNotContain("ComeBackBonusPopup", Do(p, "call ComeBackBonusPopup.OnCloseButton", "wait", "show"));
+		}
+
+		[Fact]
+		public void DailyFreeShowsItsStoryAndHeartsShortenTheWait()
+		{
+			using var p = Home();
+			string shown = Do(p, "call HomeSceneController.ShowPopupDailyFree 1", "wait", "show");
+			Assert.Contains("StoryLabel [label \"Leon's Route\"]", shown);
+			Assert.Contains("Label [label \"Chapter 2\"]", shown);
+			shown = Do(p, "call DailyFreePopup.OnTapNextCharaGacha", "wait", "show");
+			Assert.Contains("[label \"[000000]Use ♡ ×3[-] to meet your next boyfriend.\"]", shown);
+			shown = Do(p, "call DailyFreeExchangeComfirmPopup.OnExchangeButton", "wait", "show");
+			Assert.Contains("You used ♡ × 3. Go meet your next boyfriend!", shown);
+			Assert.Contains("[GameServer] use_daily_free_heart_exchange_api ok", p.Log);
+		}
+
+		[Fact]
+		public void DailyFreeExchangeWithTooFewHeartsShowsTheCodesMessage()
+		{
+			using var p = Home("hearts=0");
+			string shown = Do(p, "call HomeSceneController.ShowPopupDailyFree 1", "wait", "call DailyFreePopup.OnTapNextCharaGacha", "wait",
+				"call DailyFreeExchangeComfirmPopup.OnExchangeButton", "wait", "show");
+			Assert.DoesNotContain("Go meet your next boyfriend!", shown);
+			Assert.Contains("MessageLabel [label \"" + "HEARTLACK" + "\"]", shown);
 		}
 	}
 }

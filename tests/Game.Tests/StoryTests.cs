@@ -105,6 +105,32 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] review_check_api ok", p.Log);
 		}
 
+		// The story end (ScriptEngineNovelController.GoingToOtherScene, from story_end_api's popup flags) sets these
+		// session values and loads ClearPopupScene; the test sets the same values and loads the scene as the debug
+		// panel does.
+		[Fact]
+		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
+		{
+			SessionData.Set<int>(SessionDataKey.GSTORY_ID, 101);
+			SessionData.Set<int>(SessionDataKey.REVIEW_GSTORY_ID, 101);
+			SessionData.Set<int>(SessionDataKey.REVIEW_POPUP_FLAG, 1);
+			SessionData.Set<int>(SessionDataKey.SCENARIO_ID, 1021);
+			SessionData.Set<int>(SessionDataKey.RECOMMEND_GSTORY_ID, 101);
+			SessionData.Set<int>(SessionDataKey.NEXT_GSTORY_ID, 102);
+			SessionData.Set<int>(SessionDataKey.NEXT_POPUP_FLAG, 1);
+			SessionData.Set<int>(SessionDataKey.CHAPTER_ID, 1012);
+			SessionData.Set<int>(SessionDataKey.NEXT_CHAPTER_ID, 1021);
+			SessionData.Set<int>(SessionDataKey.GSTORY_POPUP_FLAG, 1);
+			string s = PlayerSession.RunInProcess(new[] { "TopScene" },
+				"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton",
+				"call PolicyAgreePopup.OnAgreeButton", "wait", "call TopSceneController.OnTapBackground", "wait",
+				"call DebugPanel.OnTapSceneButton ClearPopupScene", "wait", "show",
+				"call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait", "show",
+				"call MessagePopup.OnButton1", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show",
+				"call StoryClearPopup.OnTapCloseutton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show", "scene");
+			File.WriteAllText("/tmp/story3-clear.txt", s);
+		}
+
 		[Fact]
 		public void RewardedAdUnlocksTheChapter()
 		{

@@ -1,0 +1,214 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MyRoomTests
+	{
+		const string Room = "UIRoot/MainCamera/ScrollPanel/";
+
+		/// <summary>Job 1: the room shows the server's character, level, score and hearts; a tap on him shows a comment and his face.</summary>
+		[Fact]
+		public void RoomShowsCharaAndTapPlaysReaction()
+		{
+			using var p = OpenMyRoom();
+			string shown = p.Run("show");
+			Assert.Matches("Name\\s+Label \\[label \"Leon\"\\]", shown);
+			Assert.Contains("LevelLabel [label \"2\"]", shown);
+			Assert.Contains("[label \"90/100\"]", shown);
+			Assert.Contains("HeartLabel [label \"5\"]", shown);
+			Assert.Contains("Touch him x 1", shown);
+			p.Run("tap " + Room + "CharaTexture");
+			p.Run("wait 5");
+			Assert.Matches("RandomComment \\[label \"(Welcome back, \\.|The roses bloomed just for you\\.)\"\\]", p.Run("show"));
+			Assert.Matches(@"file /img/myroom/chara/11_[23]\.png", p.Log);
+		}
+
+		/// <summary>Job 2: the coffee popup shows the check's counts, serving one posts its use and ends the break; the buy button offers the exchange.</summary>
+		[Fact]
+		public void CoffeeIsServedAndExchangeOffersMore()
+		{
+			using var p = OpenMyRoom();
+			p.Run("tap " + Room + "Info/LimitTime");
+			p.Run("wait");
+			Assert.Contains("myroom_coffee_check_api ok", p.Log);
+			string shown = p.Run("show");
+			Assert.Contains("BeforeLabel [label \"00:29:30\"]", shown);
+			Assert.Contains("Acquire with 100 Coins", shown);
+			p.Run("tap MyRoomCoffeePopup(Clone)/Panel/UseButton");
+			p.Run("wait");
+			Assert.Contains("myroom_coffee_use_api ok", p.Log);
+			Assert.Contains("Recovery time shortened!", p.Run("show"));
+			p.Run("call MessagePopup.OnCenterButton");
+			p.Run("wait");
+			Assert.Contains("Touch him x 5", p.Run("show"));
+			p.Run("tap " + Room + "Info/LimitTime");
+			p.Run("wait");
+			p.Run("tap MyRoomCoffeePopup(Clone)/Panel/BuyButton");
+			p.Run("wait");
+			p.Run("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
+			p.Run("wait");
+			Assert.Contains("get_exchange_item_api ok", p.Log);
+			Assert.Contains("Exchange Coins for Coffee?", p.Run("show"));
+		}
+
+		/// <summary>Zero coffees to buy: the exchange popup shows its own input error and asks the server nothing.</summary>
+		[Fact]
+		public void ZeroCoffeesShowsInputError()
+		{
+			using var p = OpenMyRoom();
+			p.Run("tap " + Room + "Info/LimitTime");
+			p.Run("wait");
+			p.Run("tap MyRoomCoffeePopup(Clone)/Panel/BuyButton");
+			p.Run("wait");
+			p.Run("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 0");
+			p.Run("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
+			p.Run("wait");
+			Assert.Contains("There was a problem with the number you input.", p.Run("show"));
+			Assert.DoesNotContain("get_exchange_item_api", p.Log);
+		}
+
+		/// <summary>Job 3: the chara list lists the characters; changing one saves it and reloads the room; a key releases another and shows the success popup.</summary>
+		[Fact]
+		public void CharaListChangesAndReleasesCharacters()
+		{
+			using var p = OpenMyRoom();
+			p.Run("call MyRoomSceneController.OnTapCharaChangeButton");
+			p.Run("wait");
+			string shown = p.Run("show");
+			foreach (var name in new[] { "Leon", "Claude", "Ren", "Haruto" }) Assert.Contains("CharaLabel [label \"" + name + "\"]", shown);
+			p.Run("tap MyRoomCharaListPopup(Clone)/mItemGrid/002");
+			p.Run("wait");
+			Assert.Contains("Would you like to use a room key to visit this character?", p.Run("show"));
+			p.Run("call MyRoomCharaReleasePopup.OnTapUseButton");
+			p.Run("wait");
+			Assert.Contains("myroom_chara_release_api ok", p.Log);
+			Assert.Contains("You can now visit this character!", p.Run("show"));
+			p.Run("call MyRoomCharaReleaseSuccessPopup.OnCloseButton");
+			p.Run("wait");
+			p.Run("tap MyRoomCharaListPopup(Clone)/mItemGrid/001");
+			p.Run("tap MyRoomCharaListPopup(Clone)/CharaChangeButton/Button");
+			Assert.Contains("Change to Claude?", p.Run("show"));
+			p.Run("call MessagePopup.OnLeftButton");
+			p.Run("wait");
+			Assert.Contains("myroom_setting_api ok", p.Log);
+			Assert.Equal(2, Regex.Matches(p.Log, "myroom_top_api ok").Count);
+		}
+
+		/// <summary>Job 4: the closet lists the outfits, the "Acquired" filter hides the unowned one, and a chosen outfit is saved.</summary>
+		[Fact]
+		public void ClosetFiltersAndSavesItem()
+		{
+			using var p = OpenMyRoom();
+			const string c = "MyRoomClosetPopup(Clone)/";
+			p.Run("call MyRoomSceneController.OnTapClosetButton");
+			p.Run("wait");
+			string shown = p.Run("show");
+			Assert.Contains("ItemName [label \"Ball Tuxedo\"]", shown);
+			Assert.Contains("PossessionNumber [label \"2/3\"]", shown);
+			p.Run("tap " + c + "FilterButtonPanel/OwnButton");
+			p.Run("wait");
+			shown = p.Run("show");
+			Assert.Contains("ItemName [label \"Casual Shirt\"]", shown);
+			Assert.DoesNotContain("Ball Tuxedo", shown);
+			p.Run("tap " + c + "ScrollPanel/DressContainer/Table/Grid/00001");
+			p.Run("tap " + c + "SettingButton/Button");
+			Assert.Contains("Are you sure you would like Casual Shirt?", p.Run("show"));
+			p.Run("call MessagePopup.OnCenterButton");
+			p.Run("wait");
+			Assert.Contains("myroom_setting_api ok", p.Log);
+			Assert.DoesNotContain("MyRoomClosetPopup", p.Run("show"));
+		}
+
+		/// <summary>Job 5: the memory popup's album lists stills and voices; "Acquired" hides the locked one.</summary>
+		[Fact]
+		public void MemoryAlbumListsAndFilters()
+		{
+			using var p = OpenMyRoom();
+			const string m = "MyRoomMemoryPopup(Clone)/";
+			p.Run("call MyRoomSceneController.OnTapHistoryButton");
+			p.Run("wait");
+			Assert.Contains("myroom_memory_api ok", p.Log);
+			Assert.Contains("Details [label \"Level 2 reward\"]", p.Run("show"));
+			p.Run("tap " + m + "TabPanel/AlbumTab");
+			p.Run("wait");
+			string shown = p.Run("show");
+			Assert.Contains("Good Morning Voice", shown);
+			Assert.Contains("Moonlit Balcony Still", shown);
+			p.Run("tap " + m + "FilterButtonPanel/OwnButton");
+			p.Run("wait");
+			shown = p.Run("show");
+			Assert.Contains("Rose Garden Still", shown);
+			Assert.DoesNotContain("Moonlit Balcony Still", shown);
+		}
+
+		/// <summary>Job 6: the trial notice shows from the entrance data; a scoring tap levels up and the level-up popup lists the rewards; the notice popup posts a push setting.</summary>
+		[Fact]
+		public void LevelUpAndNoticePopupsShow()
+		{
+			using var p = OpenMyRoom();
+			Assert.Contains("Try out the VIP Room until", p.Run("show"));
+			p.Run("tap " + Room + "CharaTexture");
+			p.Run("wait 5");
+			p.Run("call MyRoomHeartGetEffectController.OnFinished");
+			p.Run("wait");
+			Assert.Contains("myroom_appeal_api ok", p.Log);
+			string shown = p.Run("show");
+			Assert.Contains("MyRoomLevelUpPopup(Clone)", shown);
+			Assert.Contains("Label [label \"Background: Rose Garden\"]", shown);
+			Assert.Contains("LevelLabel [label \"3\"]", shown);
+			Assert.Contains("[label \"5/150\"]", shown);
+			p.Run("call MyRoomLevelUpPopup.OnCloseButton");
+			p.Run("wait");
+			p.Run("call MyRoomSceneController.OnTapNoticeButton False");
+			Assert.Contains("Turn VIP Room notifications ON/OFF", p.Run("show"));
+			p.Run("call MyRoomNoticePopup.OnTapEndofBreakNoticeChangeButton");
+			p.Run("wait");
+			Assert.Contains("push_regist_api ok", p.Log);
+		}
+
+		/// <summary>Job 7: SkinScene (from My Page) lists the server's skins; applying one recolours the header and masks and keeps it.</summary>
+		[Fact]
+		public void SkinSceneListsAndAppliesSkin()
+		{
+			using var p = StartHome();
+			p.Run("call HeaderFooterPanel.OnMypageButton");
+			p.Run("wait");
+			p.Run("call MyPageSceneController.OnSkinButton");
+			p.Run("wait");
+			Assert.Contains("get_skin_api ok", p.Log);
+			string shown = p.Run("show");
+			Assert.Contains("Label [label \"Rose Pink\"]", shown);
+			Assert.Contains("Label [label \"Midnight Blue\"]", shown);
+			p.Run("tap Controller/mScrollPanel/Grid/2/ApplyButton");
+			p.Run("wait");
+			shown = p.Run("show");
+			Assert.Contains("Footer [texture header_footer_bg_2]", shown);
+			Assert.Contains("maskLeft [texture header_footer_bg_2]", shown);
+			Assert.Contains("\"skin_bg_name\":2", File.ReadAllText(Path.Combine(p.DataDir, "playerprefs.json")));
+		}
+
+		static PlayerSession StartHome()
+		{
+			var p = PlayerSession.Start("TopScene");
+			p.Run("call PolicyAgreePopup.OnAgreeButton");
+			p.Run("wait");
+			p.Run("call TopSceneController.OnTapBackground");
+			p.Run("wait");
+			return p;
+		}
+
+		/// <summary>TopScene -> HomeScene -> the footer's VIP button -> MyRoomScene, its first-visit tutorial skipped.</summary>
+		static PlayerSession OpenMyRoom()
+		{
+			var p = StartHome();
+			p.Run("call HeaderFooterPanel.OnVipButton");
+			p.Run("wait");
+			Assert.Equal("MyRoomScene", p.Run("scene").Trim());
+			p.Run("call TutorialIntroPanel.OnSkipButton");
+			p.Run("wait");
+			return p;
+		}
+	}
+}

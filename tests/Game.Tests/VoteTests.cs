@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The vote event (issue 13): vote home, office, ranking, ticket exchange and comments, on the server stand-in's data.</summary>
+	public class VoteTests
+	{
+		// A data folder where TopScene has run once and the policy is agreed; each test gets its own copy.
+		static readonly Lazy<string> registered = new Lazy<string>(() =>
+		{
+			using var p = PlayerSession.Start("TopScene");
+			p.Run("call PolicyAgreePopup.OnAgreeButton");
+			p.Run("wait");
+			return p.DataDir;
+		});
+
+		const string Home = "UIRoot/MainCamera/ScrollPanel/ContentsTable/";
+
+		// TopScene (user_api brings the master settings) -> HomeScene -> the footer's vote button.
+		static PlayerSession OpenVoteHome()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			foreach (var f in Directory.GetFiles(registered.Value)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+			var p = PlayerSession.Start("TopScene", dir);
+			p.Run("wait");
+			p.Run("call TopSceneController.OnTapBackground");
+			p.Run("wait");
+			p.Run("call HomeSceneController.TapVoteHomeButton");
+			p.Run("wait");
+			return p;
+		}
+
+		static string After(string shown, string marker)
+		{
+			int i = shown.IndexOf(marker, StringComparison.Ordinal);
+			Assert.True(i >= 0, shown);
+			return shown.Substring(i);
+		}
+
+		/// <summary>Job 1: the vote home shows the event, its news, the tickets held and the first-visit tutorials, then the tickets message.</summary>
+		[Fact]
+		public void VoteHomeShowsEventNewsAndTickets()
+		{
+			using var p = OpenVoteHome();
+			Assert.Equal("VoteHomeScene", p.Run("scene").Trim());
+			string shown = p.Run("show");
+			Assert.Contains("get_vote_home_api ok", p.Log);
+			Assert.Contains("SceneNameLabel [label \"Prince Election 2024\"]", shown);
+			Assert.Contains("NewsName [label \"Interim results are out!\"]", shown);
+			Assert.Contains("TicketCount [label \"[212D7C]30[-]\"]", shown);
+			Assert.Contains("WebViewPopup(Clone)", shown);
+			Assert.Contains("tutorial_vote_regist_api ok", p.Log);
+			p.Run("call WebViewPopup.OnCloseButton");
+			p.Run("wait");
+			Assert.Contains("5 Votes has been sent.", p.Run("show"));
+		}
+
+		/// <summary>Job 2: the office lists the characters; a vote of 5 tickets posts and opens the thanks popup.</summary>
+		[Fact]
+		public void OfficeVotePostsAndShowsThanks()
+		{
+			using var p = OpenVoteHome();
+			p.Run("tap " + Home + "003/VotePopupButton");
+			p.Run("wait");
+			Assert.Equal("VoteOfficeScene", p.Run("scene").Trim());
+			Assert.Contains("get_vote_office_api ok", p.Log);
+			Assert.Contains("Name [label \"Haruto\"]", p.Run("show"));
+			p.Run("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/11/Button");
+			p.Run("wait");
+			Assert.Contains("get_vote_select_number_api ok", p.Log);
+			Assert.Contains("ticketItemLabel [label \"Current Votes: 30\"]", p.Run("show"));
+			p.Run("call VotePopup.OnTapRange VotePopup(Clone)/drumRollObject/RangeList/ScrollView/Grid/5");
+			p.Run("tap VotePopup(Clone)/buttonSprite");
+			p.Run("wait");
+			Assert.Contains("NeedTicket [label \"Votes Needed: 5\"]", p.Run("show"));
+			Assert.DoesNotContain("post_vote_ticket_api", p.Log);
+			p.Run("tap VoteConfirmPopup(Clone)/buttonTrigger");
+			p.Run("wait");
+			Assert.Contains("post_vote_ticket_api ok", p.Log);
+			Assert.Contains("VoteThanksPopup(Clone)", p.Run("show"));
+		}
+
+		/// <summary>The office's group tab lists only the chosen group's characters; the release sort puts the oldest first.</summary>
+		[Fact]
+		public void OfficeGroupTabFiltersAndSortReorders()
+		{
+			using var p = OpenVoteHome();
+			p.Run("tap " + Home + "003/VotePopupButton");
+			p.Run("wait");
+			string shown = p.Run("show");
+			Assert.True(shown.IndexOf("\"Sota\"", StringComparison.Ordinal) < shown.IndexOf("\"Leon\"", StringComparison.Ordinal), shown);
+			p.Run("call VoteOfficeSceneController.OnTapReleaseSortButton");
+			p.Run("wait");
+			shown = p.Run("show");
+			Assert.True(shown.IndexOf("\"Leon\"", StringComparison.Ordinal) < shown.IndexOf("\"Sota\"", StringComparison.Ordinal), shown);
+			p.Run("call VoteOfficeSceneController.OnGroupTab");
+			p.Run("tap UIRoot/MainCamera/ScrollPanel/GroupPanel/ContentsTable/GroupSort/Grid/2");
+			p.Run("wait");
+			string group = After(p.Run("show"), "CharaScroll");
+			group = group.Substring(0, group.IndexOf("MultiPanel", StringComparison.Ordinal));
+			Assert.Contains("Name [label \"Ren\"]", group);
+			Assert.DoesNotContain("Leon", group);
+		}
+
+		/// <summary>Job 3: the ranking lists the overall standings, and its group tab the group's.</summary>
+		[Fact]
+		public void RankingListsOverallThenGroup()
+		{
+			using var p = OpenVoteHome();
+			p.Run("tap " + Home + "003/VoteRankingButton");
+			p.Run("wait");
+			Assert.Equal("VoteRankingScene", p.Run("scene").Trim());
+			Assert.Contains("get_vote_ranking_api ok", p.Log);
+			Assert.Matches(@"Name \[label ""Leon""\]\s+Title \[label ""Castle of Roses""\]\s+Votes \[label ""\[E52A90FF\]12,480 Votes""\]", p.Run("show"));
+			p.Run("call VoteRankingSceneController.OnGroupTab");
+			p.Run("wait");
+			string shown = p.Run("show");
+			Assert.Contains("Votes [label \"[E52A90FF]5,210 Votes\"]", shown);
+			Assert.DoesNotContain("\"Ren\"", shown);
+		}
+
+		/// <summary>Job 4: the ticket popup exchanges 5 hearts for 50 tickets through its DAO.</summary>
+		[Fact]
+		public void TicketPopupExchangesHearts()
+		{
+			using var p = OpenVoteHome();
+			p.Run("tap " + Home + "003/TicketExchangeButton");
+			p.Run("wait");
+			Assert.Contains("get_vote_ticket_check_api ok", p.Log);
+			p.Run("type VoteTicketExchangePopup(Clone)/Panel/HeartNum/Label 5");
+			p.Run("tap VoteTicketExchangePopup(Clone)/Panel/ExchangeButton");
+			p.Run("wait");
+			p.Run("tap VoteTicketExchangeConfirmPopup(Clone)/ExchangeContainer/ExchangeButton");
+			p.Run("wait");
+			Assert.Contains("use_vote_ticket_exchange_api ok", p.Log);
+			string shown = p.Run("show");
+			Assert.Contains("[E52A90]50[-][212D7C] Votes.", shown);
+			Assert.Contains("HeartLabel [label \"15\"]", shown);
+		}
+
+		/// <summary>Job 5: the comment popup shows each voted character's comment, addressed to the player.</summary>
+		[Fact]
+		public void CommentPopupShowsCharacterComments()
+		{
+			using var p = OpenVoteHome();
+			p.Run("tap " + Home + "005/VoteCharaTable/ContentHeader/MoreView");
+			p.Run("wait");
+			Assert.Contains("get_vote_chara_comment_api ok", p.Log);
+			string popup = After(p.Run("show"), "VoteCharaCommentPopup(Clone)");
+			Assert.Contains("CommentLabel [label \"See you after class, Guest!\"]", popup);
+			Assert.Contains("CharaNameLabel [label \"Claude\"]", popup);
+		}
+
+		/// <summary>Voting more tickets than held shows the code's shortage message and posts nothing; Yes opens the ticket exchange.</summary>
+		[Fact]
+		public void VotingMoreTicketsThanHeldShowsShortage()
+		{
+			using var p = OpenVoteHome();
+			p.Run("tap " + Home + "003/VotePopupButton");
+			p.Run("wait");
+			p.Run("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/11/Button");
+			p.Run("wait");
+			p.Run("call VotePopup.OnTapRange VotePopup(Clone)/drumRollObject/RangeList/ScrollView/Grid/50");
+			p.Run("tap VotePopup(Clone)/buttonSprite");
+			p.Run("wait");
+			Assert.Contains("You don't have enough Votes.", p.Run("show"));
+			Assert.DoesNotContain("VoteConfirmPopup", p.Run("show"));
+			p.Run("call MessagePopup.OnLeftButton");
+			p.Run("wait");
+			Assert.Contains("VoteTicketExchangePopup(Clone)", p.Run("show"));
+			Assert.Contains("get_vote_ticket_check_api ok", p.Log);
+			Assert.DoesNotContain("post_vote_ticket_api", p.Log);
+		}
+	}
+}
