@@ -1006,7 +1006,9 @@ public class VoteRankingSceneController : MonoBehaviour
 
         yield return StartCoroutine(VoteSelectNumberDao.Using(sendDic));
 
-        switch (VoteSelectNumberDao.VoteActiveStatusDto.ActiveStatus)
+        // The status checked here is VoteRankingMasterDao's, read after the select-number request
+        // returns.
+        switch (VoteRankingMasterDao.ActiveStatus)
         {
             case (int)STATUS.NOTVOTE:
                 MessagePopup.Format notVoteFormat = new MessagePopup.Format();

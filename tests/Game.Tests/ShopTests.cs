@@ -119,7 +119,8 @@ namespace Game.Tests
 			Assert.Contains("ChallengeThanksPopup(Clone)", shown);
 			Assert.Contains("[GameServer] check_challenge_api", p.Log);
 		}
-			[Fact]
+
+		[Fact]
 		public void LoginBonusShowsItsStampCardOnceTheFirstLaunchTutorialIsDone()
 		{
 			using var p = Home();
@@ -168,7 +169,7 @@ namespace Game.Tests
 			string shown = Do(p, "call HomeSceneController.ShowPopupDailyFree 1", "wait", "call DailyFreePopup.OnTapNextCharaGacha", "wait",
 				"call DailyFreeExchangeComfirmPopup.OnExchangeButton", "wait", "show");
 			Assert.DoesNotContain("Go meet your next boyfriend!", shown);
-			Assert.Contains("MessageLabel [label \"" + "HEARTLACK" + "\"]", shown);
+			Assert.Contains("MessageLabel [label \"Not enough ♡. Please try again after getting more.\"]", shown);
 		}
 	}
 }
