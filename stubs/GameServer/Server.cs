@@ -219,6 +219,7 @@ namespace GameServer
 					}
 				}
 			}
+			if (best != null) Console.Error.WriteLine("[GameServer] " + name + " answers " + Path.GetFileName(best));
 			best = best ?? Path.Combine(dir, name + ".json");
 			return File.Exists(best) ? File.ReadAllText(best) : null;
 		}

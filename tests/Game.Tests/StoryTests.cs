@@ -105,12 +105,11 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] review_check_api ok", p.Log);
 		}
 
-		// The story end (ScriptEngineNovelController.GoingToOtherScene, from story_end_api's popup flags) sets these
-		// session values and loads ClearPopupScene; the test sets the same values and loads the scene as the debug
-		// panel does.
-		[Fact]
-		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
+		// What the story end (ScriptEngineNovelController.GoingToOtherScene) sets from story_end_api's popup flags
+		// just before it loads ClearPopupScene; set here as that scene is built (the debug panel loads it).
+		static void StoryEndSession(string scene, UnityEngine.GameObject root)
 		{
+			if (scene != "ClearPopupScene") return;
 			SessionData.Set<int>(SessionDataKey.GSTORY_ID, 101);
 			SessionData.Set<int>(SessionDataKey.REVIEW_GSTORY_ID, 101);
 			SessionData.Set<int>(SessionDataKey.REVIEW_POPUP_FLAG, 1);
@@ -121,13 +120,24 @@ namespace Game.Tests
 			SessionData.Set<int>(SessionDataKey.CHAPTER_ID, 1012);
 			SessionData.Set<int>(SessionDataKey.NEXT_CHAPTER_ID, 1021);
 			SessionData.Set<int>(SessionDataKey.GSTORY_POPUP_FLAG, 1);
-			string s = PlayerSession.RunInProcess(new[] { "TopScene" },
-				"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton",
-				"call PolicyAgreePopup.OnAgreeButton", "wait", "call TopSceneController.OnTapBackground", "wait",
-				"call DebugPanel.OnTapSceneButton ClearPopupScene", "wait", "show",
-				"call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait", "show",
-				"call MessagePopup.OnButton1", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show",
-				"call StoryClearPopup.OnTapCloseutton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show", "scene");
+		}
+
+		[Fact]
+		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
+		{
+			string s;
+			UnityEngine.EngineHost.SceneBuilt += StoryEndSession;
+			try
+			{
+				s = PlayerSession.RunInProcess(new[] { "TopScene" },
+					"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton",
+					"call PolicyAgreePopup.OnAgreeButton", "wait", "call TopSceneController.OnTapBackground", "wait",
+					"call DebugPanel.OnTapSceneButton ClearPopupScene", "wait", "show",
+					"call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait", "show",
+					"call MessagePopup.OnButton1", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show",
+					"call StoryClearPopup.OnTapCloseutton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show", "scene");
+			}
+			finally { UnityEngine.EngineHost.SceneBuilt -= StoryEndSession; }
 			File.WriteAllText("/tmp/story3-clear.txt", s);
 		}
 
