@@ -7,18 +7,10 @@ namespace Game.Tests
 		// From the Player start: agree, home, MyRoom, its event button: the gacha event list.
 		static PlayerSession EventList()
 		{
-			var p = PlayerSession.Start("TopScene");
-			Do(p, "wait", "call PolicyAgreePopup.OnAgreeButton", "wait", "call TopSceneController.OnTapBackground", "wait",
-				"call HeaderFooterPanel.OnVipButton", "wait", "call MyRoomSceneController.OnTapEventButton", "wait");
+			var p = PlayerSession.StartHome();
+			p.Do("call HeaderFooterPanel.OnVipButton", "wait", "call MyRoomSceneController.OnTapEventButton", "wait");
 			Assert.Equal("GachaEventListScene", p.Run("scene").Trim());
 			return p;
-		}
-
-		static string Do(PlayerSession p, params string[] commands)
-		{
-			string s = "";
-			foreach (var c in commands) s = p.Run(c);
-			return s;
 		}
 
 		/// <summary>Job 1: the list shows the running events from gacha_list_api; tapping one opens its top.</summary>
@@ -30,7 +22,7 @@ namespace Game.Tests
 			Assert.Contains("Offer Hearts and collect Leon's roses!", shown);
 			Assert.Contains("Ren's masquerade: one free Offering!", shown);
 			Assert.Contains("[GameServer] gacha_list_api ok", p.Log);
-			shown = Do(p, "tap ActiveGridParent/000/Button", "wait", "show");
+			shown = p.Do("tap ActiveGridParent/000/Button", "wait", "show");
 			Assert.Contains("scene GachaEventTopScene", shown);
 			Assert.Contains("MaxLabel [label \"/6\"]", shown);
 			Assert.Contains("[GameServer] gacha_top_api ok", p.Log);
@@ -41,11 +33,11 @@ namespace Game.Tests
 		public void PlayShowsEffectThenResult()
 		{
 			using var p = EventList();
-			string shown = Do(p, "tap ActiveGridParent/000/Button", "wait", "tap SubGachaTexture", "wait", "show");
+			string shown = p.Do("tap ActiveGridParent/000/Button", "wait", "tap SubGachaTexture", "wait", "show");
 			Assert.Contains("Current Hearts：20 > 10", shown);
-			Assert.Contains("scene GachaEventPlayScene", Do(p, "call GachaPlayExchangePopup.OnGachaPlayExecute", "wait", "show"));
+			Assert.Contains("scene GachaEventPlayScene", p.Do("call GachaPlayExchangePopup.OnGachaPlayExecute", "wait", "show"));
 			Assert.Contains("[GameServer] gacha_play_api ok", p.Log);
-			shown = Do(p, "call GachaPlayEffectController.OnAniamtionFinished", "wait", "show");
+			shown = p.Do("call GachaPlayEffectController.OnAniamtionFinished", "wait", "show");
 			Assert.Contains("scene GachaEventResultScene", shown);
 			Assert.Contains("ItemName [label \"Knight's Uniform\"]", shown);
 			Assert.Contains("HeartLabel [label \"10\"]", shown);
@@ -57,7 +49,7 @@ namespace Game.Tests
 		public void MultiPlayWithTooFewHeartsShowsShortage()
 		{
 			using var p = EventList();
-			string shown = Do(p, "tap ActiveGridParent/000/Button", "wait", "tap MultiGachaTexture", "wait", "show");
+			string shown = p.Do("tap ActiveGridParent/000/Button", "wait", "tap MultiGachaTexture", "wait", "show");
 			Assert.Contains("You do not have enough Hearts.", shown);
 			Assert.Contains("Required Hearts：  30", shown);
 			Assert.DoesNotContain("gacha_play_api", p.Log);
@@ -68,13 +60,13 @@ namespace Game.Tests
 		public void ItemListShowsItemsAndDetail()
 		{
 			using var p = EventList();
-			string shown = Do(p, "tap ActiveGridParent/000/Button", "wait", "tap infoItemComplete/GetItemList", "wait", "show");
+			string shown = p.Do("tap ActiveGridParent/000/Button", "wait", "tap infoItemComplete/GetItemList", "wait", "show");
 			Assert.Contains("scene GachaEventItemListScene", shown);
 			Assert.Contains("[GameServer] gacha_item_list_api ok", p.Log);
 			Assert.Contains("ItemName [label \"Castle Balcony\"]", shown);
 			Assert.Matches(@"ItemName \[label ""Leon's Rose Letter""\]\s+SuperRareFrame\s+Score\s+Label \[label ""30""\]\s+NewIcon", shown);
 			Assert.Matches(@"ItemName \[label ""Castle Balcony""\]\s+Score\s+Label \[label ""10""\]\s+Mask", shown);
-			shown = Do(p, "tap Grid/001", "wait", "show");
+			shown = p.Do("tap Grid/001", "wait", "show");
 			Assert.Contains("GachaItemDetailPopup(Clone)", shown);
 			Assert.Contains("A secret story: Leon's letter under the roses.", shown);
 		}
@@ -84,10 +76,10 @@ namespace Game.Tests
 		public void PastEventReleaseSpendsCoins()
 		{
 			using var p = EventList();
-			string shown = Do(p, "tap DisplayChangeTab/BackNumber", "wait", "tap BackNumberGridParent/000/Button", "wait",
+			string shown = p.Do("tap DisplayChangeTab/BackNumber", "wait", "tap BackNumberGridParent/000/Button", "wait",
 				"tap gachaTexture", "wait", "tap ExchangeReleaseButton", "wait", "show");
 			Assert.Contains("Current Coins：150 > 50", shown);
-			shown = Do(p, "call GachaReleaseExchangePopup.OnGachaPlayExecute", "wait", "show");
+			shown = p.Do("call GachaReleaseExchangePopup.OnGachaPlayExecute", "wait", "show");
 			Assert.Contains("[GameServer] gacha_back_number_release ok", p.Log);
 			Assert.Contains("Unlocked", shown);
 			Assert.Contains("PointLabel [label \"50\"]", shown);
@@ -98,10 +90,10 @@ namespace Game.Tests
 		public void RouletteSpinsAndShowsPrize()
 		{
 			using var p = EventList();
-			string shown = Do(p, "call HeaderFooterPanel.OnChallengeButton", "wait", "call ChallengePopup.OnRewardButton", "wait", "show");
+			string shown = p.Do("call HeaderFooterPanel.OnChallengeButton", "wait", "call ChallengePopup.OnRewardButton", "wait", "show");
 			Assert.Contains("CountIcon\n            Label [label \"3 times left\"]", shown.Replace("\r", ""));
 			Assert.Contains("[GameServer] get_roulette_api ok", p.Log);
-			shown = Do(p, "call RoulettePopup.OnClickStart", "wait", "call RoulettePopup.OnClickStop", "wait 900", "show");
+			shown = p.Do("call RoulettePopup.OnClickStart", "wait", "call RoulettePopup.OnClickStop", "wait 900", "show");
 			Assert.Contains("[GameServer] get_roulette_result_api ok", p.Log);
 			Assert.Contains("PrizeLabel [label \"50 Coins\"]", shown);
 			Assert.Contains("paramLabel [label \"200\"]", shown);

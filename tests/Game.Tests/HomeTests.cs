@@ -6,18 +6,10 @@ namespace Game.Tests
 	/// <summary>Part home: home tabs, footer, title screen, title recommend, tutorial intro (issue 7).</summary>
 	public class HomeTests
 	{
-		// A new user's first start: agree to the policy, tap the top screen, reach HomeScene.
+		// A new user's first start: agree to the policy through its popup's buttons, tap the top screen, reach HomeScene.
 		static PlayerSession Home(IDictionary<string, string> env = null)
 		{
-			var p = PlayerSession.Start("TopScene", env: env);
-			p.Run("tap ButtonPolicyCheck");
-			p.Run("tap ButtonPrivacyPolicyCheck");
-			p.Run("tap ButtonAgree");
-			p.Run("wait");
-			p.Run("call TopSceneController.OnTapBackground");
-			p.Run("wait");
-			Assert.Equal("HomeScene", p.Run("scene").Trim());
-			return p;
+			return PlayerSession.StartHome(env, "tap ButtonPolicyCheck", "tap ButtonPrivacyPolicyCheck", "tap ButtonAgree");
 		}
 
 		[Fact]

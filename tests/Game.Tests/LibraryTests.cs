@@ -102,17 +102,11 @@ namespace Game.Tests
 			Assert.Contains("file /dlc/album/1/still_1.png", p.Log);
 		}
 
-		/// <summary>Job 5: a story's set opens the bundle detail with its contents; buying without the coins offers the shop.</summary>
+		/// <summary>Job 5: a story's set opens the bundle detail with its contents; buying without the coins offers the shop, whose purchase reaches billing unpaid.</summary>
 		[Fact]
 		public void BundleDetailListsItsContentsAndBuyingOffersTheShop()
 		{
-			using var p = OpenBookshelf();
-			p.Run("call BookshelfSceneController.OnTapPurchasedTab");
-			p.Run("wait");
-			p.Run("tap Controller/scrollPanel/TitleGrid/1/Button");
-			p.Run("wait");
-			p.Run("tap BookshelfPopup(Clone)/scrollPanel/StoryGrid/102/Button");
-			p.Run("wait");
+			using var p = OpenStoryDetail();
 			p.Run("tap StoryDetailPopup(Clone)/scrollPanel/InformationPanel/Button1");
 			p.Run("wait");
 			string shown = p.Run("show");
@@ -126,6 +120,26 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Contains("ShopPopup(Clone)", p.Run("show"));
 			Assert.Contains("get_shop_api ok", p.Log);
+			Assert.Contains("[billing] purchase point_600 unpaid", p.Run("call ShopPopup.OnTapPoint point_600"));
+			p.Run("wait");
+			Assert.Contains("PointLabel [label \"100 Coins\"]", p.Run("show"));
+			Assert.DoesNotContain("purchase_aos_api", p.Log);
+		}
+
+		/// <summary>Job 6: a story's detail shares through the share plug-in; its album still opens and is saved.</summary>
+		[Fact]
+		public void StoryDetailSharesAndSavesItsAlbumStill()
+		{
+			using var p = OpenStoryDetail();
+			p.Run("call StoryDetailPopup.OnTapShereButton");
+			Assert.Contains("[share] Check out \"Leon's Route\"", p.Run("wait 15"));
+			p.Run("tap StoryDetailPopup(Clone)/scrollPanel/AlbumTab/ThumbnailGrid/01");
+			p.Run("wait");
+			p.Run("call AlbumDownloadPopup.OnSaveButton");
+			p.Run("wait");
+			Assert.Contains("Saved", p.Run("show"));
+			Assert.Contains("file /dlc/album/1/still_1.png", p.Log);
+			Assert.NotEmpty(System.IO.Directory.GetFiles(p.DataDir, "still_1.png", System.IO.SearchOption.AllDirectories));
 		}
 
 		/// <summary>Job 6: a notification switch is saved to the server.</summary>
@@ -153,6 +167,18 @@ namespace Game.Tests
 			p.Run("wait");
 			p.Run("call WebViewPopup.OnCloseButton");
 			p.Run("wait 5");
+			return p;
+		}
+
+		static PlayerSession OpenStoryDetail()
+		{
+			var p = OpenBookshelf();
+			p.Run("call BookshelfSceneController.OnTapPurchasedTab");
+			p.Run("wait");
+			p.Run("tap Controller/scrollPanel/TitleGrid/1/Button");
+			p.Run("wait");
+			p.Run("tap BookshelfPopup(Clone)/scrollPanel/StoryGrid/102/Button");
+			p.Run("wait");
 			return p;
 		}
 

@@ -172,7 +172,7 @@ namespace Game.Tests
 		[Fact]
 		public void SkinSceneListsAndAppliesSkin()
 		{
-			using var p = StartHome();
+			using var p = PlayerSession.StartHome();
 			p.Run("call HeaderFooterPanel.OnMypageButton");
 			p.Run("wait");
 			p.Run("call MyPageSceneController.OnSkinButton");
@@ -189,20 +189,10 @@ namespace Game.Tests
 			Assert.Contains("\"skin_bg_name\":2", File.ReadAllText(Path.Combine(p.DataDir, "playerprefs.json")));
 		}
 
-		static PlayerSession StartHome()
-		{
-			var p = PlayerSession.Start("TopScene");
-			p.Run("call PolicyAgreePopup.OnAgreeButton");
-			p.Run("wait");
-			p.Run("call TopSceneController.OnTapBackground");
-			p.Run("wait");
-			return p;
-		}
-
 		/// <summary>TopScene -> HomeScene -> the footer's VIP button -> MyRoomScene, its first-visit tutorial skipped.</summary>
 		static PlayerSession OpenMyRoom()
 		{
-			var p = StartHome();
+			var p = PlayerSession.StartHome();
 			p.Run("call HeaderFooterPanel.OnVipButton");
 			p.Run("wait");
 			Assert.Equal("MyRoomScene", p.Run("scene").Trim());

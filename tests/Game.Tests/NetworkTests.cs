@@ -15,18 +15,16 @@ namespace Game.Tests
 		public void RegisteredUidIsKeptAndItsKeyReadByTheServer()
 		{
 			string dir, uid;
-			using (var p = PlayerSession.Start("TopScene"))
+			using (var p = PlayerSession.StartTopScene())
 			{
-				p.Run("wait");
 				var m = Regex.Match(p.Log, @"user_registration_api ok \(uid ([^)]+)\)");
 				Assert.True(m.Success, p.Log);
 				uid = m.Groups[1].Value;
 				Assert.Contains("device_registration_api ok (uid " + uid + ")", p.Log);
 				dir = p.DataDir;
 			}
-			using (var p = PlayerSession.Start("TopScene", dir))
+			using (var p = PlayerSession.StartTopScene(dir))
 			{
-				p.Run("wait");
 				Assert.DoesNotContain("user_registration_api", p.Log);
 				Assert.Contains("device_registration_api ok (uid " + uid + ")", p.Log);
 			}
@@ -37,8 +35,7 @@ namespace Game.Tests
 		public void ApiErrorShowsPopupAndRetrySendsAgain()
 		{
 			var env = new Dictionary<string, string> { { "GAME_SERVER_FAIL", "user_registration_api:1" } };
-			using var p = PlayerSession.Start("TopScene", env: env);
-			p.Run("wait");
+			using var p = PlayerSession.StartTopScene(env: env);
 			string shown = p.Run("show");
 			Assert.Contains("(500)", shown);
 			Assert.Contains("Retry", shown);

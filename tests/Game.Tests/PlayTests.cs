@@ -24,7 +24,7 @@ namespace Game.Tests
 			p.Run("type lastNameInput Smith");
 			p.Run("type firstNameInput Anna");
 			p.Run("call NameInputPopup.OnPressOkButton");
-			p.Run("wait");
+			for (int i = 0; i < 5 && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
 			return p;
 		}
 
@@ -47,9 +47,8 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Contains("[GameServer] story_end_api ok", p.Log);
 			p.Run("call NovelUrgeButton.Button_NextChapter");
-			p.Run("wait");
-			p.Run("wait");
-			Assert.Equal("TitleScene", p.Run("scene").Trim());
+			for (int i = 0; i < 60 && p.Run("scene").Trim() != "ClearPopupScene"; i++) p.Run("wait 5");
+			Assert.Equal("ClearPopupScene", p.Run("scene").Trim());
 			Assert.Contains("[GameServer] file /contents/t001/gstory/101/scripts/1011.bytes", p.Log);
 		}
 
@@ -90,6 +89,7 @@ namespace Game.Tests
 			p.Run("call ComicController.nextPopup");
 			Assert.Contains("Continue?\\n(Story will close after final episode.)", p.Run("show"));
 			p.Run("call MessagePopup.OnRightButton");
+			p.Run("wait");
 			shown = p.Run("show");
 			Assert.DoesNotContain("Continue?", shown);
 			Assert.Contains("ComicPage(Clone)", shown);

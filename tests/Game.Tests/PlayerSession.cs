@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -55,6 +56,65 @@ namespace Game.Tests
 		public static PlayerSession Start(string scene = null, string dataDir = null, IDictionary<string, string> env = null, int timeoutSeconds = 120)
 		{
 			return new PlayerSession(scene, dataDir, env, timeoutSeconds);
+		}
+
+		/// <summary>The policy popup's agreement the start walks by default: both boxes checked, then agree.</summary>
+		public static readonly string[] AgreeCalls =
+		{
+			"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton", "call PolicyAgreePopup.OnAgreeButton",
+		};
+
+		/// <summary>TopScene on the given data folder (a new one when none), its start calls waited out.</summary>
+		public static PlayerSession StartTopScene(string dataDir = null, IDictionary<string, string> env = null)
+		{
+			var p = Start("TopScene", dataDir, env);
+			p.Run("wait");
+			return p;
+		}
+
+		/// <summary>TopScene on a new data folder, registered, the policy agreed by the given commands (AgreeCalls when none).</summary>
+		public static PlayerSession StartAgreed(IDictionary<string, string> env = null, params string[] agree)
+		{
+			var p = StartTopScene(env: env);
+			p.Do(agree == null || agree.Length == 0 ? AgreeCalls : agree);
+			p.Run("wait");
+			return p;
+		}
+
+		/// <summary>A new user's first start: agree to the policy, tap the top screen, reach HomeScene.</summary>
+		public static PlayerSession StartHome(IDictionary<string, string> env = null, params string[] agree)
+		{
+			var p = StartAgreed(env, agree);
+			p.Do("call TopSceneController.OnTapBackground", "wait");
+			Assert.Equal("HomeScene", p.Run("scene").Trim());
+			return p;
+		}
+
+		/// <summary>A data folder made once by the given start (e.g. registration done); each test then starts on its own copy (StartOnCopy).</summary>
+		public static Lazy<string> DataDirOnce(Func<PlayerSession> start)
+		{
+			return new Lazy<string>(() =>
+			{
+				using var p = start();
+				return p.DataDir;
+			});
+		}
+
+		/// <summary>The Player on a new data folder holding a copy of the files of the given one.</summary>
+		public static PlayerSession StartOnCopy(string scene, string dataDir)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			foreach (var f in Directory.GetFiles(dataDir)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+			return Start(scene, dir);
+		}
+
+		/// <summary>Runs the commands in turn and returns what the Player printed for the last one.</summary>
+		public string Do(params string[] commands)
+		{
+			string s = "";
+			foreach (var c in commands) s = Run(c);
+			return s;
 		}
 
 		/// <summary>Sends one command and returns what the Player printed for it (up to its "#done" line).</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 namespace Game.Tests
@@ -8,21 +7,12 @@ namespace Game.Tests
 	public class SearchTests
 	{
 		// A data folder where TopScene has run once (registration done); each test gets its own copy.
-		static readonly Lazy<string> registered = new Lazy<string>(() =>
-		{
-			using var p = PlayerSession.Start("TopScene");
-			p.Run("wait");
-			return p.DataDir;
-		});
+		static readonly Lazy<string> registered = PlayerSession.DataDirOnce(() => PlayerSession.StartTopScene());
 
 		static PlayerSession OpenSearchTab()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			foreach (var f in Directory.GetFiles(registered.Value)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-			var p = PlayerSession.Start("HomeScene", dir);
-			p.Run("call HomeSceneController.OnSelectTab 1");
-			p.Run("wait");
+			var p = PlayerSession.StartOnCopy("HomeScene", registered.Value);
+			p.Do("call HomeSceneController.OnSelectTab 1", "wait");
 			return p;
 		}
 

@@ -163,6 +163,50 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void GstoryExchangeWithCoinsOpensTheStorysExchangeItem()
+		{
+			using var p = Home();
+			string shown = Do(p, "call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait", "show");
+			Assert.Contains("StoryTitleLabel [label \"Story title: Leon's Route\"]", shown);
+			shown = Do(p, "call GstoryExchangePopup.OnPointButton", "wait", "show");
+			Assert.Contains("ItemPoint [label \"300 Coins\"]", shown);
+			Assert.Contains("[GameServer] get_exchange_item_id_api answers get_exchange_item_id_api@m_gstory_id=102.json", p.Log);
+			Assert.Contains("[GameServer] get_exchange_item_api answers get_exchange_item_api@m_exchange_item_id=1020.json", p.Log);
+		}
+
+		[Fact]
+		public void GstoryExchangeTicketUsesAPassTicketAndClosesOnceOwned()
+		{
+			using var p = Home("member=1");
+			string shown = Do(p, "call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait",
+				"call GstoryExchangePopup.OnTicketButton", "wait", "show");
+			Assert.Contains("TicketLabel [label \"Remaining stories: 3\"]", shown);
+			shown = Do(p, "call GstoryExchangeTicketPopup.OnExchangeButton", "wait", "show");
+			Assert.Contains("[label \"Story acquired. \\nRemaining stories: 2\"]", shown);
+			Assert.Contains("[GameServer] post_ticket_use_api ok", p.Log);
+			shown = Do(p, "call MessagePopup.OnCenterButton", "wait", "show");
+			Assert.DoesNotContain("GstoryExchange", shown);
+			Assert.Contains("StoryDetailPopup(Clone)", shown);
+		}
+
+		[Fact]
+		public void IconItemShowsItsDetailAndExchangesForCoins()
+		{
+			using var p = PlayerSession.Start("TopScene");
+			foreach (var c in ToHome) p.Run(c);
+			Do(p, "call HeaderFooterPanel.OnMypageButton", "wait", "call WebViewPopup.OnCloseButton", "wait 5",
+				"call MyPageSceneController.OnProfileButton", "wait", "call StoryReviewUserPagePopup.OnTapIconButton", "wait",
+				"call StoryReviewCheckPopup.OnCloseButton", "tap selectImagePopup/SelectTab/UnAcquiredButton", "wait");
+			Assert.Contains("ItemDetail [label \"Claude from Castle of Roses.\"]", Do(p, "tap UnAcquired/Grid/007003/InfoIcon", "wait", "show"));
+			string shown = Do(p, "call IconItemDetailPopup.OnCloseButton", "tap UnAcquired/Grid/007003/Price", "wait", "show");
+			Assert.Contains("ConfirmLabel [label \"Get by exchanging 50 coins?\"]", shown);
+			shown = Do(p, "tap exchangeButtonTransform", "wait", "call ExchangePopup.OnExchangeButton", "wait", "show");
+			Assert.Contains("MessageLabel [label \"Exchanged.\\n\\nCurrent Coins: 50 Coins\"]", shown);
+			Assert.Contains("[GameServer] post_exchange_item_api answers post_exchange_item_api@m_exchange_item_id=8003.json", p.Log);
+			Assert.DoesNotContain("IconItemExchangePopup", Do(p, "call ExchangePopup.OnCloseButton", "wait", "show"));
+		}
+
+		[Fact]
 		public void DailyFreeExchangeWithTooFewHeartsShowsTheCodesMessage()
 		{
 			using var p = Home("hearts=0");

@@ -135,9 +135,7 @@ namespace Game.Tests
 
 		static PlayerSession OpenTransferPopup()
 		{
-			var p = PlayerSession.Start("TopScene");
-			p.Run("call PolicyAgreePopup.OnAgreeButton");
-			p.Run("wait");
+			var p = PlayerSession.StartAgreed();
 			p.Run("call TopSceneController.OnTransferButton");
 			p.Run("call TrasferSelectionPopup.OnTransferButton");
 			p.Run("wait");

@@ -133,12 +133,75 @@ namespace Game.Tests
 					"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton",
 					"call PolicyAgreePopup.OnAgreeButton", "wait", "call TopSceneController.OnTapBackground", "wait",
 					"call DebugPanel.OnTapSceneButton ClearPopupScene", "wait", "show",
-					"call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait", "show",
-					"call MessagePopup.OnButton1", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show",
-					"call StoryClearPopup.OnTapCloseutton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show", "scene");
+					"call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait",
+					"call MessagePopup.OnCenterButton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show",
+					"call StoryClearPopup.OnTapCloseutton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "scene");
 			}
 			finally { UnityEngine.EngineHost.SceneBuilt -= StoryEndSession; }
-			File.WriteAllText("/tmp/story3-clear.txt", s);
+			Assert.Contains("Message [label \"How would you rate this story?\"]", s);
+			Assert.Contains("[GameServer] story_rating_regist_api answers story_rating_regist_api@gstory_id=101&rating_number=4.json", s);
+			Assert.Contains("MessageLabel [label \"Leon's story goes on: the oath at the rose garden.\"]", s);
+			Assert.Contains("Label [label \"Purchase 2 \\n(100 Coins)\"]", s);
+			Assert.Contains("StoryLabel [label \"Pirate's Promise: Prologue\"]", s);
+			Assert.Contains("[GameServer] story_end_next_detail_api ok", s);
+			Assert.Contains("\nHomeScene\n#done\nbye", s);
+		}
+
+		[Fact]
+		public void ReviewIsPostedReportedAndTheReviewersPageOpens()
+		{
+			using var p = OpenDetail(102);
+			p.Run("tap InformationPanel/ReviewButton");
+			p.Run("wait");
+			p.Run("tap Z_ReviewEdit/ReviewButton");
+			p.Run("wait");
+			p.Run("type ReviewTitle/Label Sweet Leon");
+			p.Run("call StoryReviewEditPopup.OnChangeTitle");
+			p.Run("type ScrollPanel/Comment The ball scene made me cry");
+			p.Run("call StoryReviewEditPopup.OnChangeComment");
+			p.Run("call StoryReviewEditPopup.OnTapEdit");
+			p.Run("wait");
+			p.Run("call StoryReviewCheckPopup.OnRegistButton");
+			p.Run("wait");
+			Assert.Contains("Label [label \"Done\"]", p.Run("show"));
+			p.Run("call MessagePopup.OnCenterButton");
+			p.Run("wait");
+			p.Run("tap 001/Buttons/Report");
+			p.Run("wait");
+			p.Run("tap Type1/CheckBox");
+			p.Run("type DetailInput/LabelDetail Spoils the ending");
+			p.Run("call StoryReviewReportPopup.OnPressOkButton");
+			p.Run("wait");
+			p.Run("call StoryReviewCheckPopup.OnRegistButton");
+			p.Run("wait");
+			p.Run("call MessagePopup.OnCenterButton");
+			p.Run("wait");
+			p.Run("tap 000/Info/Name");
+			p.Run("wait");
+			string s = p.Run("show");
+			Assert.Contains("Introduction [label \"Castle of Roses forever.\"]", s);
+			Assert.Contains("ReviewTitle [label \"Ren is a puzzle\"]", s);
+			Assert.Contains("[GameServer] review_regist_api answers review_regist_api@review_title=Sweet Leon&review_comment=The ball scene made me cry.json", p.Log);
+			Assert.Contains("[GameServer] review_report_api answers review_report_api@u_story_review_id=9002&report_type=1.json", p.Log);
+			Assert.Contains("[GameServer] review_user_page_api ok", p.Log);
+		}
+
+		[Fact]
+		public void TimeReleaseCountsDownAndReadingFromTheStartResetsIt()
+		{
+			using var p = OpenDetail(103);
+			string before = p.Run("show");
+			p.Run("wait 90");
+			Assert.Contains("Remaining: 03:29:58", before);
+			Assert.Contains("Remaining: 03:29:55", p.Run("show"));
+			p.Run("tap InformationPanel/Button1");
+			p.Run("wait");
+			Assert.Contains("will erase previous play data", p.Run("show"));
+			Assert.DoesNotContain("post_play_limit_reset_api", p.Log);
+			p.Run("call MessagePopup.OnLeftButton");
+			p.Run("wait");
+			Assert.Contains("[GameServer] post_play_limit_reset_api ok", p.Log);
+			Assert.Equal("StoryScene", p.Run("scene").Trim());
 		}
 
 		[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 namespace Game.Tests
@@ -8,28 +7,15 @@ namespace Game.Tests
 	public class VoteTests
 	{
 		// A data folder where TopScene has run once and the policy is agreed; each test gets its own copy.
-		static readonly Lazy<string> registered = new Lazy<string>(() =>
-		{
-			using var p = PlayerSession.Start("TopScene");
-			p.Run("call PolicyAgreePopup.OnAgreeButton");
-			p.Run("wait");
-			return p.DataDir;
-		});
+		static readonly Lazy<string> registered = PlayerSession.DataDirOnce(() => PlayerSession.StartAgreed());
 
 		const string Home = "UIRoot/MainCamera/ScrollPanel/ContentsTable/";
 
 		// TopScene (user_api brings the master settings) -> HomeScene -> the footer's vote button.
 		static PlayerSession OpenVoteHome()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			foreach (var f in Directory.GetFiles(registered.Value)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-			var p = PlayerSession.Start("TopScene", dir);
-			p.Run("wait");
-			p.Run("call TopSceneController.OnTapBackground");
-			p.Run("wait");
-			p.Run("call HomeSceneController.TapVoteHomeButton");
-			p.Run("wait");
+			var p = PlayerSession.StartOnCopy("TopScene", registered.Value);
+			p.Do("wait", "call TopSceneController.OnTapBackground", "wait", "call HomeSceneController.TapVoteHomeButton", "wait");
 			return p;
 		}
 
