@@ -82,7 +82,7 @@ namespace Game.Tests
 		public void ComicModePagesThroughAndAsksToContinue()
 		{
 			using var p = OpenChapter("03");
-			Assert.Equal("PlaySceneComicMode", p.Run("scene").Trim());
+			Assert.True(p.Run("scene").Trim() == "PlaySceneComicMode", p.Log + p.Run("show"));
 			string shown = p.Run("show");
 			Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(shown, "ComicPage\\(Clone\\)").Count);
 			Assert.Contains("[GameServer] file /dlc/1/3_page.png", p.Log);
