@@ -99,6 +99,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StorySearchMatchingNothingShowsTheCodesMessage()
+		{
+			using var p = Home();
+			p.Run("call HomeSceneController.OnNewTab"); p.Run("wait");
+			p.Run("tap TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/1"); p.Run("wait");
+			p.Run("call TitleSceneController.OnTab SUB"); p.Run("wait");
+			Assert.Contains("StoryGrid [label \"\"]", p.Run("show"));
+			p.Run("type SearchContainer/Input Pirate"); p.Run("call TitleSubContainer.OnTextSearch"); p.Run("wait");
+			string shown = p.Run("show");
+			Assert.Contains("StoryGrid [label \"No stories available\"]", shown);
+			Assert.DoesNotContain("Castle of Roses: Side Story", shown);
+		}
+
+		[Fact]
 		public void TitleTopFailureShowsErrorThenRetryLoads()
 		{
 			using var p = Home(new Dictionary<string, string> { { "GAME_SERVER_FAIL", "title_top_api:1" } });

@@ -20,7 +20,7 @@ namespace Game.Tests
 			p.Run("wait");
 			p.Run("tap StoryGrid/" + chapter);
 			p.Run("wait");
-			p.Run("wait 300");
+			for (int i = 0; i < 10 && !p.Run("show").Contains("NameInputPopup"); i++) p.Run("wait");
 			p.Run("type lastNameInput Smith");
 			p.Run("type firstNameInput Anna");
 			p.Run("call NameInputPopup.OnPressOkButton");
@@ -82,7 +82,7 @@ namespace Game.Tests
 		public void ComicModePagesThroughAndAsksToContinue()
 		{
 			using var p = OpenChapter("03");
-			Assert.True(p.Run("scene").Trim() == "PlaySceneComicMode", p.Log + p.Run("show"));
+			Assert.Equal("PlaySceneComicMode", p.Run("scene").Trim());
 			string shown = p.Run("show");
 			Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(shown, "ComicPage\\(Clone\\)").Count);
 			Assert.Contains("[GameServer] file /dlc/1/3_page.png", p.Log);
