@@ -233,7 +233,8 @@ namespace Player
 				EngineHost.RunFrame();
 				n++;
 				if (System.Threading.Volatile.Read(ref EngineHost.HttpInFlight) > 0) { quiet = 0; System.Threading.Thread.Sleep(2); }
-				else quiet++;
+				// the quiet frames also give the game's own background threads (file writes) real time to end
+				else { quiet++; System.Threading.Thread.Sleep(3); }
 			}
 			Console.WriteLine("waited " + n + " frames");
 		}
@@ -258,6 +259,7 @@ namespace Player
 				else if (Is(t, "UISprite")) sb.Append(" [sprite ").Append(Prop(c, "spriteName")).Append(']');
 				else if (Is(t, "UIInput")) sb.Append(" [input \"").Append(Prop(c, "value")).Append("\"]");
 				else if (Is(t, "UIButton")) sb.Append(" [button]");
+				else if (c is AudioSource a) sb.Append(" [audio ").Append(a.clip != null ? a.clip.name : "").Append(a.isPlaying ? " playing" : " stopped").Append(" volume ").Append(a.volume.ToString(CultureInfo.InvariantCulture)).Append(']');
 			}
 			Console.WriteLine(sb.ToString().Replace("\n", "\\n"));
 			foreach (Transform ch in g.transform)

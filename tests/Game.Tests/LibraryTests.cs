@@ -158,11 +158,7 @@ namespace Game.Tests
 
 		static PlayerSession OpenMyPage()
 		{
-			var p = PlayerSession.Start("TopScene");
-			p.Run("call PolicyAgreePopup.OnAgreeButton");
-			p.Run("wait");
-			p.Run("call TopSceneController.OnTapBackground");
-			p.Run("wait");
+			var p = PlayerSession.StartHome(null, "call PolicyAgreePopup.OnAgreeButton");
 			p.Run("call HeaderFooterPanel.OnMypageButton");
 			p.Run("wait");
 			p.Run("call WebViewPopup.OnCloseButton");

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -63,6 +64,10 @@ namespace Game.Tests
 		{
 			"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton", "call PolicyAgreePopup.OnAgreeButton",
 		};
+
+		/// <summary>StartHome's walk with the default agreement as commands, for a RunInProcess run.</summary>
+		public static readonly string[] HomeCalls =
+			new[] { "wait" }.Concat(AgreeCalls).Concat(new[] { "wait", "call TopSceneController.OnTapBackground", "wait" }).ToArray();
 
 		/// <summary>TopScene on the given data folder (a new one when none), its start calls waited out.</summary>
 		public static PlayerSession StartTopScene(string dataDir = null, IDictionary<string, string> env = null)

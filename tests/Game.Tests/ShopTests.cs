@@ -6,44 +6,27 @@ namespace Game.Tests
 {
 	public class ShopTests
 	{
-		// From the Player start: agree to the policies, tap the title, reach HomeScene.
-		static readonly string[] ToHome =
-		{
-			"wait",
-			"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton", "call PolicyAgreePopup.OnAgreeButton", "wait",
-			"call TopSceneController.OnTapBackground", "wait",
-		};
-
+		// From the Player start: agree to the policies, tap the title, reach HomeScene (GAME_SERVER_PARAMS set when given).
 		static PlayerSession Home(string serverParams = null)
 		{
-			var p = PlayerSession.Start("TopScene", env: serverParams == null ? null : new Dictionary<string, string> { { "GAME_SERVER_PARAMS", serverParams } });
-			foreach (var c in ToHome) p.Run(c);
-			Assert.Equal("HomeScene", p.Run("scene").Trim());
-			return p;
-		}
-
-		static string Do(PlayerSession p, params string[] commands)
-		{
-			string s = "";
-			foreach (var c in commands) s = p.Run(c);
-			return s;
+			return PlayerSession.StartHome(serverParams == null ? null : new Dictionary<string, string> { { "GAME_SERVER_PARAMS", serverParams } });
 		}
 
 		[Fact]
 		public void ShopListsItemsUnpaidPurchaseAddsNothingAndRestoreFindsNothing()
 		{
 			using var p = Home();
-			string shown = Do(p, "call HeaderFooterPanel.OnPointClick", "wait", "show");
+			string shown = p.Do("call HeaderFooterPanel.OnPointClick", "wait", "show");
 			Assert.Contains("[label \"600 Coins\"]", shown);
 			Assert.Contains("[label \"Free+30 Coins\"]", shown);
 			Assert.Contains("PointLabel [label \"100 Coins\"]", shown);
 			Assert.Contains("[GameServer] get_shop_api ok", p.Log);
 
-			shown = Do(p, "call ShopPopup.OnHeartButton", "call ShopPopup.OnTapPoint point_600", "wait", "show");
+			shown = p.Do("call ShopPopup.OnHeartButton", "call ShopPopup.OnTapPoint point_600", "wait", "show");
 			Assert.Contains("PointLabel [label \"100 Coins\"]", shown);
 			Assert.DoesNotContain("purchase_aos_api", p.Log);
 
-			shown = Do(p, "call ShopPopup.OnRestore", "call MessagePopup.OnLeftButton", "wait", "show");
+			shown = p.Do("call ShopPopup.OnRestore", "call MessagePopup.OnLeftButton", "wait", "show");
 			Assert.Contains("You do not have a Monthly Access Pass to restore.", shown);
 		}
 
@@ -55,7 +38,7 @@ namespace Game.Tests
 			try
 			{
 				output = PlayerSession.RunInProcess(new[] { "TopScene" },
-					ToHome.Concat(new[] { "call HeaderFooterPanel.OnPointClick", "wait", "call ShopPopup.OnTapPoint point_120", "wait", "show" }).ToArray());
+					PlayerSession.HomeCalls.Concat(new[] { "call HeaderFooterPanel.OnPointClick", "wait", "call ShopPopup.OnTapPoint point_120", "wait", "show" }).ToArray());
 			}
 			finally { AndroidStandIns.BillingStandIn.TestPaid = false; }
 			Assert.Contains("[billing] purchase point_120 paid", output);
@@ -67,24 +50,24 @@ namespace Game.Tests
 		public void HistoriesListTheirEntries()
 		{
 			using var p = Home();
-			string shown = Do(p, "call HeaderFooterPanel.OnPointClick", "wait", "call ShopPopup.OnHistoryTab", "wait", "show");
+			string shown = p.Do("call HeaderFooterPanel.OnPointClick", "wait", "call ShopPopup.OnHistoryTab", "wait", "show");
 			Assert.Contains("ReasonLabel [label \"Purchased 600 Coins\"]", shown);
 			Assert.Contains("PointLabel [label \"-300 Coins\"]", shown);
-			Assert.Contains("HeartLabel [label \"+5 Hearts\"]", Do(p, "call ShopPopup.OnHeartHistoryButton", "wait", "show"));
-			Assert.Contains("PointLabel [label \"Renewed\"]", Do(p, "call ShopPopup.OnSubscribeHistoryButton", "wait", "show"));
-			Assert.Contains("NameLabel [label \"Free Unlimited Ticket\"]", Do(p, "call ShopPopup.OnUnlimitedTicketHistoryButton", "wait", "show"));
+			Assert.Contains("HeartLabel [label \"+5 Hearts\"]", p.Do("call ShopPopup.OnHeartHistoryButton", "wait", "show"));
+			Assert.Contains("PointLabel [label \"Renewed\"]", p.Do("call ShopPopup.OnSubscribeHistoryButton", "wait", "show"));
+			Assert.Contains("NameLabel [label \"Free Unlimited Ticket\"]", p.Do("call ShopPopup.OnUnlimitedTicketHistoryButton", "wait", "show"));
 		}
 
 		[Fact]
 		public void GiftBoxReceivesOneThenAll()
 		{
 			using var p = Home();
-			string shown = Do(p, "call CampaignPanel.OntapCampaignButton", "wait", "call CampaignPanel.OnTapGiftTab", "wait", "show");
+			string shown = p.Do("call CampaignPanel.OntapCampaignButton", "wait", "call CampaignPanel.OnTapGiftTab", "wait", "show");
 			Assert.Contains("GiftLabel [label \"New Year Present\"]", shown);
-			shown = Do(p, "tap GiftGrid/5001/GetButton", "wait", "show");
+			shown = p.Do("tap GiftGrid/5001/GetButton", "wait", "show");
 			Assert.Contains("PointLabel [label \"Coins: 100\\n\"]", shown);
 			Assert.DoesNotContain("New Year Present", shown);
-			shown = Do(p, "call GiftGetPopup.OnCloseButton", "tap GiftGetAllPanel/Button", "wait", "show");
+			shown = p.Do("call GiftGetPopup.OnCloseButton", "tap GiftGetAllPanel/Button", "wait", "show");
 			Assert.Contains("PointLabel [label \"Coins: 50\\nHearts: 5\"]", shown);
 			Assert.Contains("[label \"No Coins/Hearts available.\"]", shown);
 			Assert.Contains("[GameServer] stock_receive_api", p.Log);
@@ -94,15 +77,15 @@ namespace Game.Tests
 		public void CouponListOpensADetailWithItsStories()
 		{
 			using var p = Home();
-			string shown = Do(p, "call CampaignPanel.OntapCampaignButton", "wait", "tap CampaignPanel/CouponButton", "wait", "show");
+			string shown = p.Do("call CampaignPanel.OntapCampaignButton", "wait", "tap CampaignPanel/CouponButton", "wait", "show");
 			Assert.Contains("Name [label \"Chapter Coupon\"]", shown);
 			Assert.Contains("Name [label \"Gacha Coupon\"]", shown);
-			shown = Do(p, "tap CouponGrid/2/Coupon/Button", "wait", "show");
+			shown = p.Do("tap CouponGrid/2/Coupon/Button", "wait", "show");
 			Assert.Contains("Name [label \"Claude's Route\"]", shown);
-			shown = Do(p, "call CouponDetailPopup.OnCloseButton", "wait", "tap CouponGrid/1/Coupon/Button", "wait", "show");
+			shown = p.Do("call CouponDetailPopup.OnCloseButton", "wait", "tap CouponGrid/1/Coupon/Button", "wait", "show");
 			Assert.Contains("TargetLabel [label \"Check VIP Room Events\"]", shown);
 			Assert.Contains("[GameServer] get_coupon_detail_api ok", p.Log);
-			Do(p, "tap GachaGrid/0001", "wait");
+			p.Do("tap GachaGrid/0001", "wait");
 			Assert.Equal("GachaEventTopScene", p.Run("scene").Trim());
 		}
 
@@ -110,12 +93,12 @@ namespace Game.Tests
 		public void ChallengesListAndATapChallengeShowsTheThanksPopup()
 		{
 			using var p = Home();
-			string shown = Do(p, "call HeaderFooterPanel.OnChallengeButton", "wait", "show");
+			string shown = p.Do("call HeaderFooterPanel.OnChallengeButton", "wait", "show");
 			Assert.Contains("Label [label \"Say Hello\"]", shown);
-			Assert.Contains("Label [label \"First Login\"]", Do(p, "call ChallengePopup.OnClearChallengeButton", "wait", "show"));
-			shown = Do(p, "call ChallengePopup.OnNormalChallengeButton", "wait", "tap NormalChallengeContainer/Grid/00001", "wait", "show");
+			Assert.Contains("Label [label \"First Login\"]", p.Do("call ChallengePopup.OnClearChallengeButton", "wait", "show"));
+			shown = p.Do("call ChallengePopup.OnNormalChallengeButton", "wait", "tap NormalChallengeContainer/Grid/00001", "wait", "show");
 			Assert.Contains("Thank you for playing! Claim your reward?", shown);
-			shown = Do(p, "call MessagePopup.OnCenterButton", "wait", "show");
+			shown = p.Do("call MessagePopup.OnCenterButton", "wait", "show");
 			Assert.Contains("ChallengeThanksPopup(Clone)", shown);
 			Assert.Contains("[GameServer] check_challenge_api", p.Log);
 		}
@@ -125,7 +108,7 @@ namespace Game.Tests
 		{
 			using var p = Home();
 			Assert.DoesNotContain("LoginBonusPopup", p.Run("show"));
-			string shown = Do(p, "call TutorialIntroPanel.OnSkipButton", "wait", "call SelectStoryTutorialPanel.OnTapTitleChoice", "wait",
+			string shown = p.Do("call TutorialIntroPanel.OnSkipButton", "wait", "call SelectStoryTutorialPanel.OnTapTitleChoice", "wait",
 				"call HeaderFooterPanel.OnHomeButton", "wait", "show");
 			Assert.Contains("[GameServer] tutorial_regist_api ok", p.Log);
 			Assert.Contains("LoginBonusPopup(Clone)", shown);
@@ -139,25 +122,25 @@ namespace Game.Tests
 		{
 			using var p = Home("comeback=1");
 			Assert.Contains("ComeBackEffectPopup(Clone)", p.Run("show"));
-			string shown = Do(p, "call ComeBackEffectPopup.Anim_End", "wait", "show");
+			string shown = p.Do("call ComeBackEffectPopup.Anim_End", "wait", "show");
 			Assert.Contains("dayLabel [label \"Day 3\"]", shown);
 			Assert.Contains("getPointHeartLabel [label \"50 Coins\"]", shown);
 			Assert.Contains("termLabel [label \"2025-01-01 ~ 2025-01-07\"]", shown);
-			shown = Do(p, "call ComeBackBonusStampCell.Anim_End", "wait", "show");
+			shown = p.Do("call ComeBackBonusStampCell.Anim_End", "wait", "show");
 			Assert.Contains("paramLabel [label \"150\"]", shown);
-			Assert.DoesNotContain("ComeBackBonusPopup", Do(p, "call ComeBackBonusPopup.OnCloseButton", "wait", "show"));
+			Assert.DoesNotContain("ComeBackBonusPopup", p.Do("call ComeBackBonusPopup.OnCloseButton", "wait", "show"));
 		}
 
 		[Fact]
 		public void DailyFreeShowsItsStoryAndHeartsShortenTheWait()
 		{
 			using var p = Home();
-			string shown = Do(p, "call HomeSceneController.ShowPopupDailyFree 1", "wait", "show");
+			string shown = p.Do("call HomeSceneController.ShowPopupDailyFree 1", "wait", "show");
 			Assert.Contains("StoryLabel [label \"Leon's Route\"]", shown);
 			Assert.Contains("Label [label \"Chapter 2\"]", shown);
-			shown = Do(p, "call DailyFreePopup.OnTapNextCharaGacha", "wait", "show");
+			shown = p.Do("call DailyFreePopup.OnTapNextCharaGacha", "wait", "show");
 			Assert.Contains("[label \"[000000]Use ♡ ×3[-] to meet your next boyfriend.\"]", shown);
-			shown = Do(p, "call DailyFreeExchangeComfirmPopup.OnExchangeButton", "wait", "show");
+			shown = p.Do("call DailyFreeExchangeComfirmPopup.OnExchangeButton", "wait", "show");
 			Assert.Contains("You used ♡ × 3. Go meet your next boyfriend!", shown);
 			Assert.Contains("[GameServer] use_daily_free_heart_exchange_api ok", p.Log);
 		}
@@ -166,9 +149,9 @@ namespace Game.Tests
 		public void GstoryExchangeWithCoinsOpensTheStorysExchangeItem()
 		{
 			using var p = Home();
-			string shown = Do(p, "call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait", "show");
+			string shown = p.Do("call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait", "show");
 			Assert.Contains("StoryTitleLabel [label \"Story title: Leon's Route\"]", shown);
-			shown = Do(p, "call GstoryExchangePopup.OnPointButton", "wait", "show");
+			shown = p.Do("call GstoryExchangePopup.OnPointButton", "wait", "show");
 			Assert.Contains("ItemPoint [label \"300 Coins\"]", shown);
 			Assert.Contains("[GameServer] get_exchange_item_id_api answers get_exchange_item_id_api@m_gstory_id=102.json", p.Log);
 			Assert.Contains("[GameServer] get_exchange_item_api answers get_exchange_item_api@m_exchange_item_id=1020.json", p.Log);
@@ -178,13 +161,13 @@ namespace Game.Tests
 		public void GstoryExchangeTicketUsesAPassTicketAndClosesOnceOwned()
 		{
 			using var p = Home("member=1");
-			string shown = Do(p, "call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait",
+			string shown = p.Do("call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait",
 				"call GstoryExchangePopup.OnTicketButton", "wait", "show");
 			Assert.Contains("TicketLabel [label \"Remaining stories: 3\"]", shown);
-			shown = Do(p, "call GstoryExchangeTicketPopup.OnExchangeButton", "wait", "show");
+			shown = p.Do("call GstoryExchangeTicketPopup.OnExchangeButton", "wait", "show");
 			Assert.Contains("[label \"Story acquired. \\nRemaining stories: 2\"]", shown);
 			Assert.Contains("[GameServer] post_ticket_use_api ok", p.Log);
-			shown = Do(p, "call MessagePopup.OnCenterButton", "wait", "show");
+			shown = p.Do("call MessagePopup.OnCenterButton", "wait", "show");
 			Assert.DoesNotContain("GstoryExchange", shown);
 			Assert.Contains("StoryDetailPopup(Clone)", shown);
 		}
@@ -192,25 +175,24 @@ namespace Game.Tests
 		[Fact]
 		public void IconItemShowsItsDetailAndExchangesForCoins()
 		{
-			using var p = PlayerSession.Start("TopScene");
-			foreach (var c in ToHome) p.Run(c);
-			Do(p, "call HeaderFooterPanel.OnMypageButton", "wait", "call WebViewPopup.OnCloseButton", "wait 5",
+			using var p = Home();
+			p.Do("call HeaderFooterPanel.OnMypageButton", "wait", "call WebViewPopup.OnCloseButton", "wait 5",
 				"call MyPageSceneController.OnProfileButton", "wait", "call StoryReviewUserPagePopup.OnTapIconButton", "wait",
 				"call StoryReviewCheckPopup.OnCloseButton", "tap selectImagePopup/SelectTab/UnAcquiredButton", "wait");
-			Assert.Contains("ItemDetail [label \"Claude from Castle of Roses.\"]", Do(p, "tap UnAcquired/Grid/007003/InfoIcon", "wait", "show"));
-			string shown = Do(p, "call IconItemDetailPopup.OnCloseButton", "tap UnAcquired/Grid/007003/Price", "wait", "show");
+			Assert.Contains("ItemDetail [label \"Claude from Castle of Roses.\"]", p.Do("tap UnAcquired/Grid/007003/InfoIcon", "wait", "show"));
+			string shown = p.Do("call IconItemDetailPopup.OnCloseButton", "tap UnAcquired/Grid/007003/Price", "wait", "show");
 			Assert.Contains("ConfirmLabel [label \"Get by exchanging 50 coins?\"]", shown);
-			shown = Do(p, "tap exchangeButtonTransform", "wait", "call ExchangePopup.OnExchangeButton", "wait", "show");
+			shown = p.Do("tap exchangeButtonTransform", "wait", "call ExchangePopup.OnExchangeButton", "wait", "show");
 			Assert.Contains("MessageLabel [label \"Exchanged.\\n\\nCurrent Coins: 50 Coins\"]", shown);
 			Assert.Contains("[GameServer] post_exchange_item_api answers post_exchange_item_api@m_exchange_item_id=8003.json", p.Log);
-			Assert.DoesNotContain("IconItemExchangePopup", Do(p, "call ExchangePopup.OnCloseButton", "wait", "show"));
+			Assert.DoesNotContain("IconItemExchangePopup", p.Do("call ExchangePopup.OnCloseButton", "wait", "show"));
 		}
 
 		[Fact]
 		public void DailyFreeExchangeWithTooFewHeartsShowsTheCodesMessage()
 		{
 			using var p = Home("hearts=0");
-			string shown = Do(p, "call HomeSceneController.ShowPopupDailyFree 1", "wait", "call DailyFreePopup.OnTapNextCharaGacha", "wait",
+			string shown = p.Do("call HomeSceneController.ShowPopupDailyFree 1", "wait", "call DailyFreePopup.OnTapNextCharaGacha", "wait",
 				"call DailyFreeExchangeComfirmPopup.OnExchangeButton", "wait", "show");
 			Assert.DoesNotContain("Go meet your next boyfriend!", shown);
 			Assert.Contains("MessageLabel [label \"Not enough ♡. Please try again after getting more.\"]", shown);

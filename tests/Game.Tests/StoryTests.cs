@@ -9,13 +9,7 @@ namespace Game.Tests
 		// TopScene on a fresh data folder, through the policy agreement, to HomeScene; then the story's detail popup.
 		static PlayerSession OpenDetail(int gstoryId)
 		{
-			var p = PlayerSession.Start("TopScene");
-			p.Run("call PolicyAgreePopup.OnPolicyCheckButton");
-			p.Run("call PolicyAgreePopup.OnPrivacyPolicyCheckButton");
-			p.Run("call PolicyAgreePopup.OnAgreeButton");
-			p.Run("wait");
-			p.Run("call TopSceneController.OnTapBackground");
-			p.Run("wait");
+			var p = PlayerSession.StartHome();
 			p.Run("call HomeSceneController.ShowPopupStoryDetail " + gstoryId);
 			p.Run("wait");
 			return p;
@@ -105,46 +99,27 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] review_check_api ok", p.Log);
 		}
 
-		// What the story end (ScriptEngineNovelController.GoingToOtherScene) sets from story_end_api's popup flags
-		// just before it loads ClearPopupScene; set here as that scene is built (the debug panel loads it).
-		static void StoryEndSession(string scene, UnityEngine.GameObject root)
-		{
-			if (scene != "ClearPopupScene") return;
-			SessionData.Set<int>(SessionDataKey.GSTORY_ID, 101);
-			SessionData.Set<int>(SessionDataKey.REVIEW_GSTORY_ID, 101);
-			SessionData.Set<int>(SessionDataKey.REVIEW_POPUP_FLAG, 1);
-			SessionData.Set<int>(SessionDataKey.SCENARIO_ID, 1021);
-			SessionData.Set<int>(SessionDataKey.RECOMMEND_GSTORY_ID, 101);
-			SessionData.Set<int>(SessionDataKey.NEXT_GSTORY_ID, 102);
-			SessionData.Set<int>(SessionDataKey.NEXT_POPUP_FLAG, 1);
-			SessionData.Set<int>(SessionDataKey.CHAPTER_ID, 1012);
-			SessionData.Set<int>(SessionDataKey.NEXT_CHAPTER_ID, 1021);
-			SessionData.Set<int>(SessionDataKey.GSTORY_POPUP_FLAG, 1);
-		}
-
+		// Chapter 01 of story 101 read to its end (as PlayTests walks it): story_end_api's flags pick the clear scene's popups.
 		[Fact]
 		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
 		{
-			string s;
-			UnityEngine.EngineHost.SceneBuilt += StoryEndSession;
-			try
-			{
-				s = PlayerSession.RunInProcess(new[] { "TopScene" },
-					"call PolicyAgreePopup.OnPolicyCheckButton", "call PolicyAgreePopup.OnPrivacyPolicyCheckButton",
-					"call PolicyAgreePopup.OnAgreeButton", "wait", "call TopSceneController.OnTapBackground", "wait",
-					"call DebugPanel.OnTapSceneButton ClearPopupScene", "wait", "show",
-					"call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait",
-					"call MessagePopup.OnCenterButton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "show",
-					"call StoryClearPopup.OnTapCloseutton", "wait", "show", "call StoryClearPopup.OnTapCloseutton", "wait", "scene");
-			}
-			finally { UnityEngine.EngineHost.SceneBuilt -= StoryEndSession; }
-			Assert.Contains("Message [label \"How would you rate this story?\"]", s);
-			Assert.Contains("[GameServer] story_rating_regist_api answers story_rating_regist_api@gstory_id=101&rating_number=4.json", s);
+			using var p = OpenDetail(101);
+			p.Do("tap StoryGrid/01", "wait");
+			for (int i = 0; i < 10 && !p.Run("show").Contains("NameInputPopup"); i++) p.Run("wait");
+			p.Do("type lastNameInput Smith", "type firstNameInput Anna", "call NameInputPopup.OnPressOkButton", "wait");
+			for (int i = 0; i < 5 && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
+			p.Do("call NovelSelectController.SelectChoice 1", "wait",
+				"call NovelController.NovelController_OnCenterChanged NovelDialog/_Grid/Empty_25", "wait", "call NovelUrgeButton.Button_NextChapter");
+			for (int i = 0; i < 60 && p.Run("scene").Trim() != "ClearPopupScene"; i++) p.Run("wait 5");
+			Assert.Contains("Message [label \"How would you rate this story?\"]", p.Do("wait", "show"));
+			string s = p.Do("call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait",
+				"call MessagePopup.OnCenterButton", "wait", "show");
 			Assert.Contains("MessageLabel [label \"Leon's story goes on: the oath at the rose garden.\"]", s);
-			Assert.Contains("Label [label \"Purchase 2 \\n(100 Coins)\"]", s);
-			Assert.Contains("StoryLabel [label \"Pirate's Promise: Prologue\"]", s);
-			Assert.Contains("[GameServer] story_end_next_detail_api ok", s);
-			Assert.Contains("\nHomeScene\n#done\nbye", s);
+			Assert.Contains("Label [label \"Purchase 2 \\n(100 Coins)\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
+			Assert.Contains("StoryLabel [label \"Pirate's Promise: Prologue\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
+			Assert.Equal("TitleScene", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "scene").Trim());
+			Assert.Contains("[GameServer] story_rating_regist_api answers story_rating_regist_api@gstory_id=101&rating_number=4.json", p.Log);
+			Assert.Contains("[GameServer] story_end_next_detail_api ok", p.Log);
 		}
 
 		[Fact]
