@@ -11,6 +11,8 @@ public class PlaySetting
     public enum E_PlayMode { normal = 0, novel = 1 }
 
     const string KEY = "ScriptEngine.PlaySetting.";
+    /// <summary>The voice volume stands where the touch-voice and album players read it.</summary>
+    const string VOICE_VOLUME_KEY = "voice_volume";
 
     public E_PlayMode PlayMode { set; get; }
     public bool BgmOnOFf { set; get; }
@@ -34,7 +36,7 @@ public class PlaySetting
         s.BgmOnOFf = PlayerPrefs.GetInt(KEY + "BgmOnOff", 1) != 0;
         s.BgmVolume = PlayerPrefs.GetFloat(KEY + "BgmVolume", s.BgmVolume);
         s.SeVolume = PlayerPrefs.GetFloat(KEY + "SeVolume", s.SeVolume);
-        s.VoiceVolume = PlayerPrefs.GetFloat(KEY + "VoiceVolume", s.VoiceVolume);
+        s.VoiceVolume = PlayerPrefs.GetFloat(VOICE_VOLUME_KEY, s.VoiceVolume);
         s.Speed = (TextSpeed)PlayerPrefs.GetInt(KEY + "Speed", (int)s.Speed);
         return s;
     }
@@ -44,7 +46,7 @@ public class PlaySetting
         PlayerPrefs.SetInt(KEY + "BgmOnOff", BgmOnOFf ? 1 : 0);
         PlayerPrefs.SetFloat(KEY + "BgmVolume", BgmVolume);
         PlayerPrefs.SetFloat(KEY + "SeVolume", SeVolume);
-        PlayerPrefs.SetFloat(KEY + "VoiceVolume", VoiceVolume);
+        PlayerPrefs.SetFloat(VOICE_VOLUME_KEY, VoiceVolume);
         PlayerPrefs.SetInt(KEY + "Speed", (int)Speed);
         PlayerPrefs.Save();
     }

@@ -318,9 +318,10 @@ namespace Player
 			string text = sp < 0 ? "" : rest.Substring(sp + 1);
 			var go = Resolve(path);
 			if (go == null) return;
-			var input = go.GetComponents<Component>().FirstOrDefault(c => Is(c.GetType(), "UIInput"));
-			if (input == null) { Console.WriteLine("no UIInput on " + path); return; }
-			input.GetType().GetProperty("value").SetValue(input, text);
+			var input = go.GetComponents<Component>().FirstOrDefault(c => Is(c.GetType(), "UIInput") || Is(c.GetType(), "UIProgressBar"));
+			if (input == null) { Console.WriteLine("no UIInput or slider on " + path); return; }
+			var value = input.GetType().GetProperty("value");   // a slider's value is a number ("type BgmSlider 0.8")
+			value.SetValue(input, Convert.ChangeType(text, value.PropertyType, CultureInfo.InvariantCulture));
 			input.GetType().GetMethod("Submit", Type.EmptyTypes)?.Invoke(input, null);
 			Console.WriteLine("typed " + path);
 			EngineHost.RunFrame();

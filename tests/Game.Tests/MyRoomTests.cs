@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -51,6 +52,21 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Contains("get_exchange_item_api ok", p.Log);
 			Assert.Contains("Exchange Coins for Coffee?", p.Run("show"));
+		}
+
+		/// <summary>No coffee left (the check answers count 0): the count shows "0" in place of before/after, and the buy button offers the exchange.</summary>
+		[Fact]
+		public void NoCoffeeLeftOffersExchange()
+		{
+			using var p = OpenMyRoom(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "coffee=0" } });
+			p.Run("tap " + Room + "Info/LimitTime");
+			p.Run("wait");
+			Assert.Contains("myroom_coffee_check_api answers myroom_coffee_check_api@coffee=0.json", p.Log);
+			Assert.Matches("ItemCount\\s+Title\\s+Label \\[label \"Inventory\"\\]\\s+NoLabel \\[label \"0\"\\]\\s+Time", p.Run("show"));
+			p.Run("tap MyRoomCoffeePopup(Clone)/Panel/BuyButton");
+			p.Run("wait");
+			Assert.Contains("How many would you like?", p.Run("show"));
+			Assert.DoesNotContain("myroom_coffee_use_api", p.Log);
 		}
 
 		/// <summary>Zero coffees to buy: the exchange popup shows its own input error and asks the server nothing.</summary>
@@ -190,9 +206,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>TopScene -> HomeScene -> the footer's VIP button -> MyRoomScene, its first-visit tutorial skipped.</summary>
-		static PlayerSession OpenMyRoom()
+		static PlayerSession OpenMyRoom(IDictionary<string, string> env = null)
 		{
-			var p = PlayerSession.StartHome();
+			var p = PlayerSession.StartHome(env);
 			p.Run("call HeaderFooterPanel.OnVipButton");
 			p.Run("wait");
 			Assert.Equal("MyRoomScene", p.Run("scene").Trim());

@@ -6,8 +6,18 @@ namespace Game.Tests
 	public class PlayTests
 	{
 		// TopScene on a fresh data folder -> policy -> HomeScene -> detail of gstory 101 -> chapter (01 novel, 03 comic,
-		// 04 chat) -> name input -> the play scene GotoPlayScene picks.
+		// 04 chat, 05 normal) -> name input -> the play scene GotoPlayScene picks.
 		static PlayerSession OpenChapter(string chapter)
+		{
+			var p = OpenNameInput(chapter);
+			p.Run("type lastNameInput Smith");
+			p.Run("type firstNameInput Anna");
+			p.Run("call NameInputPopup.OnPressOkButton");
+			for (int i = 0; i < 5 && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
+			return p;
+		}
+
+		static PlayerSession OpenNameInput(string chapter)
 		{
 			var p = PlayerSession.Start("TopScene");
 			p.Run("call PolicyAgreePopup.OnPolicyCheckButton");
@@ -21,10 +31,6 @@ namespace Game.Tests
 			p.Run("tap StoryGrid/" + chapter);
 			p.Run("wait");
 			for (int i = 0; i < 10 && !p.Run("show").Contains("NameInputPopup"); i++) p.Run("wait");
-			p.Run("type lastNameInput Smith");
-			p.Run("type firstNameInput Anna");
-			p.Run("call NameInputPopup.OnPressOkButton");
-			for (int i = 0; i < 5 && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
 			return p;
 		}
 
@@ -99,6 +105,78 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Contains("[GameServer] story_end_api ok", p.Log);
 			Assert.Equal("TitleScene", p.Run("scene").Trim());
+		}
+
+		/// <summary>Normal mode (chapter 05, play_mode 0): the engine's text box shows one line a tap, auto goes on by
+		/// itself, the history lists the lines read, skip stops at the choice, and the end posts story_end_api and
+		/// leaves through the clear scene to the saved scene.</summary>
+		[Fact]
+		public void NormalModeTapsAutoSkipsAndListsHistory()
+		{
+			using var p = OpenChapter("05");
+			Assert.Equal("PlayScene", p.Run("scene").Trim());
+			p.Run("wait");
+			Assert.Contains("Text [label \"The morning light spilled into the castle room.\"]", p.Run("show"));
+			p.Do("tap TextBox", "tap TextBox");
+			Assert.Contains("Text [label \"「Good morning. Did you sleep well?」\"]", p.Run("show"));
+			p.Do("tap MenuButton", "tap NMenuSocialDialog/Panel/Auto", "wait 120");
+			Assert.Contains("Text [label \"I rubbed my eyes and smiled at him.\"]", p.Run("show"));
+			p.Do("tap TextBox", "tap MenuButton", "tap NMenuSocialDialog/Panel/History");
+			string shown = p.Run("show");
+			Assert.Contains("Line1 [label \"Leon: 「Good morning. Did you sleep well?」\"]", shown);
+			Assert.Contains("Line2 [label \"I rubbed my eyes and smiled at him.\"]", shown);
+			p.Do("tap NHistoryDialog/Panel/Close", "tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait 30");
+			Assert.Contains("Choice1\n          Label [label \"Stay at the castle\"]", p.Run("show").Replace("\r", ""));
+			p.Do("tap Selector/Choice1", "wait 60");
+			Assert.Contains("I stayed in my room and", p.Run("show"));
+			p.Do("tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait");
+			Assert.Contains("[GameServer] story_end_api ok", p.Log);
+			Assert.Equal("HomeScene", p.Run("scene").Trim());
+		}
+
+		/// <summary>From the detail of gstory 103: the web page's BGM message opens the BGM popup, which plays the
+		/// downloaded BGM until closed; the album's movie is downloaded and plays in the movie scene, which returns.</summary>
+		[Fact]
+		public void BgmPopupAndAlbumMoviePlay()
+		{
+			using var p = PlayerSession.StartHome();
+			p.Do("call HomeSceneController.ShowPopupStoryDetail 103", "wait", "call StoryDetailPopup.OnTapTitleGuide", "wait");
+			p.Do("call WebViewObject.CallFromJS BGMPopup&bgm_path=dlc/bgm/title_1.ogg", "wait");
+			Assert.Contains("BGMFIRST [audio dlc/bgm/title_1.ogg playing", p.Run("show"));
+			p.Do("call BgmPlayPopup.OnCloseButton", "wait");
+			Assert.Contains("BGMFIRST [audio dlc/bgm/title_1.ogg stopped", p.Run("show"));
+			p.Do("call WebViewPopup.OnCloseButton", "wait", "tap ThumbnailGrid/01");
+			string played = p.Run("wait");
+			Assert.Matches("PlayFullScreenMovie .*/movie/1/movie_1\\.mp4", played);
+			Assert.Contains("[GameServer] file /dlc/album/1/movie_1.mp4", p.Log);
+			Assert.Equal("HomeScene", p.Run("scene").Trim());
+		}
+
+		/// <summary>The volume popup (opened from the setting scene, which nothing opens: the Player starts there) saves
+		/// the voice volume where the touch-voice popup reads it; a touch then plays its voice at that volume.</summary>
+		[Fact]
+		public void VolumeSettingSetsTheTouchVoiceVolume()
+		{
+			string dir;
+			using (var home = PlayerSession.StartHome()) dir = home.DataDir;
+			using (var s = PlayerSession.Start("SettingScene", dir))
+				s.Do("call SettingSceneController.OnVolumeSettingsButton", "wait", "type SliderGroup/SeSlider 0.8", "call VolumeSettingsPopup.OnSeSliderChange");
+			using var p = PlayerSession.StartTopScene(dir);
+			p.Do("call TopSceneController.OnTapBackground", "wait", "call HomeSceneController.ShowPopupStoryDetail 103", "wait");
+			p.Do("tap ThumbnailGrid/02", "wait", "tap TouchVoiceGrid/TouchVoiceButton2", "wait");
+			Assert.Contains("TouchVoice [audio claude_2 stopped volume 0.8]", p.Run("show"));
+			Assert.Contains("[GameServer] file /dlc/voice/claude_2.wav", p.Log);
+		}
+
+		/// <summary>A first name left empty: the name popup's own message shows and no profile is posted.</summary>
+		[Fact]
+		public void EmptyFirstNameIsRefusedBeforePlay()
+		{
+			using var p = OpenNameInput("05");
+			p.Do("type lastNameInput Smith", "call NameInputPopup.OnPressOkButton", "wait");
+			Assert.Contains("There was a problem with the first name you entered.", p.Run("show"));
+			Assert.Equal("StoryScene", p.Run("scene").Trim());
+			Assert.DoesNotContain("post_profile_api", p.Log);
 		}
 	}
 }
