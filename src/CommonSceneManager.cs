@@ -13,7 +13,7 @@ using UnityEngine.SceneManagement;
 public class CommonSceneManager
 {
 	/// <summary>
-	/// 常駐オブジェクトの名前（ResidentController、ExceptionCatchControllerを持つ）
+	/// 常駐オブジェクトの名前（ResidentController、ExceptionCatchController、FirebaseAnalyticsManagerを持つ）
 	/// </summary>
 	private const string RESIDENT_OBJECT_NAME = "ResidentController";
 
@@ -146,7 +146,7 @@ public class CommonSceneManager
 	}
 
 	/// <summary>
-	/// 全シーンで動く常駐オブジェクト（戻るキー・中断、例外の報告）を一度だけ作る
+	/// 全シーンで動く常駐オブジェクト（戻るキー・中断、例外の報告、シーンの解析送信）を一度だけ作る
 	/// </summary>
 	private static void CreateResidentObject()
 	{
@@ -156,5 +156,6 @@ public class CommonSceneManager
 		GameObject resident = new GameObject(RESIDENT_OBJECT_NAME);
 		resident.AddComponent<ResidentController>();
 		resident.AddComponent<ExceptionCatchController>();
+		resident.AddComponent<FirebaseAnalyticsManager>();
 	}
 }
