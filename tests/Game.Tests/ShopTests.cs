@@ -158,18 +158,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GstoryExchangeTicketUsesAPassTicketAndClosesOnceOwned()
+		public void GstoryExchangeWithoutAPassOffersThePassInTheShop()
 		{
-			using var p = Home("member=1");
+			using var p = Home();
 			string shown = p.Do("call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait",
 				"call GstoryExchangePopup.OnTicketButton", "wait", "show");
-			Assert.Contains("TicketLabel [label \"Remaining stories: 3\"]", shown);
-			shown = p.Do("call GstoryExchangeTicketPopup.OnExchangeButton", "wait", "show");
-			Assert.Contains("[label \"Story acquired. \\nRemaining stories: 2\"]", shown);
-			Assert.Contains("[GameServer] post_ticket_use_api ok", p.Log);
-			shown = p.Do("call MessagePopup.OnCenterButton", "wait", "show");
-			Assert.DoesNotContain("GstoryExchange", shown);
-			Assert.Contains("StoryDetailPopup(Clone)", shown);
+			Assert.Contains("ShopPopup(Clone)", shown);
+			Assert.Contains("SubscribeContainer", shown);
+			Assert.DoesNotContain("[GameServer] post_ticket_use_api", p.Log);
 		}
 
 		[Fact]
