@@ -36,6 +36,7 @@ public class CommonPopupManager
 
 	/// <summary>
 	/// メッセージとボタンだけの小さいポップアップを表示する。
+	/// andChoiseは閉じるボタン、andColorRuleは吹き出しの表示（MessagePopup.SetDataの順）。
 	/// colorは[rrggbb]形式の文字色で、changeWordがtrueの時にメッセージに付ける
 	/// </summary>
 	public static GameObject ShowSmallPopupMessage(
@@ -43,8 +44,8 @@ public class CommonPopupManager
 		Action callback = null,
 		int fontSize = MessagePopup.DEFAULT_FONT_SIZE,
 		MessagePopup.Format format = null,
-		bool closeButton = false,
-		bool balloonFlag = false,
+		bool andChoise = false,
+		bool andColorRule = false,
 		string color = "",
 		bool changeWord = true)
 	{
@@ -53,7 +54,7 @@ public class CommonPopupManager
 			message = color + message + "[-]";
 		}
 		GameObject popup = ShowPopup(Resources.Load<GameObject>(MESSAGE_POPUP_PATH), callback);
-		popup.GetComponent<MessagePopup>().SetData(message, fontSize, format, closeButton, balloonFlag);
+		popup.GetComponent<MessagePopup>().SetData(message, fontSize, format, andChoise, andColorRule);
 		return popup;
 	}
 

@@ -170,7 +170,7 @@ public class UnlimitedTicketPopup : MonoBehaviour
                 // skips that notice.
                 UnlimitedTicketFinishMessagePopup();
             });
-            CommonPopupManager.ShowSmallPopupMessage(displayMessage, null, 20, data, false, false, "[0e1438]");
+            CommonPopupManager.ShowSmallPopupMessage(displayMessage, null, 20, data, andChoise:false, andColorRule:false, color:"[0e1438]");
         }
     }
 
@@ -184,7 +184,7 @@ public class UnlimitedTicketPopup : MonoBehaviour
         {
             CommonPopupManager.ClosePopup();
         });
-        CommonPopupManager.ShowSmallPopupMessage(Message.UnlimitedTicketFinishMessage, null, 20, data, false, false, "[0e1438]");
+        CommonPopupManager.ShowSmallPopupMessage(Message.UnlimitedTicketFinishMessage, null, 20, data, andChoise:false, andColorRule:false, color:"[0e1438]");
     }
 
     /// <summary>
