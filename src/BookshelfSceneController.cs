@@ -988,7 +988,7 @@ public class BookshelfSceneController : MonoBehaviour
 	public void OnTutorialBookshelfClose() {
 		// The lookup relies on the instance name set in ShowTutorialBookshelf.
 		Destroy(GameObject.Find("UIRoot/MainCamera").transform.Find(TUTORIAL_BOOKSHELF_PREFAB_NAME).gameObject);
-		StartCoroutine(TutorialUpdateDao.Using (TutorialType.BookshelfSceneFirstTime, true));
+		StartCoroutine(TutorialUpdateDao.Using (TutorialType.BookshelfSceneFirstTime));
     }
 
     private IList<BookshelfDto> GetStoryList(IDictionary<int, IList<BookshelfDto>> dic , int titleId) { 

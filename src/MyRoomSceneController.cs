@@ -183,7 +183,7 @@ public class MyRoomSceneController : MonoBehaviour
         {
             GameObject tutorialObject = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Panel/Tutorial/TutorialIntroPanel"),() =>
             {
-                StartCoroutine(TutorialUpdateDao.Using(TutorialType.MyRoomFirstTime, true));
+                StartCoroutine(TutorialUpdateDao.Using(TutorialType.MyRoomFirstTime));
                 bool isCheckBgmFlag = false;
 
                 // A BGM check flag left in session data means the BGM setting is reset to 0 on the

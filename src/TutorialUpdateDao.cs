@@ -19,7 +19,7 @@ public class TutorialUpdateDao {
 	/// <summary>
 	/// Saves whether tutorialId should be shown. titleId is sent as 0 when none is given.
 	/// </summary>
-	public static IEnumerator Using(TutorialType tutorialId, bool isShow, int titleId = 0) {
+	public static IEnumerator Using(TutorialType tutorialId, bool isShow = true, int titleId = 0) {
 		Dictionary<string,object> sendDic = new Dictionary<string, object>();
 		sendDic.Add("display_flag", isShow ? 1 : 0);
 		sendDic.Add("title_id", titleId);
