@@ -229,13 +229,7 @@ public class BundleSceneController : MonoBehaviour
 	private void OpenBundleListPopup(int titleId){
 		// ポップアップの生成
 		GameObject popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/SeeMorePopup"), null);
-		// そのタイトルのストーリーを含むバンドル（バンドルごとに1件）
-		var bundleList = new List<MBundleGetItemDto>();
-		foreach (MBundleGetItemDto item in MasterDao.MBundleGetItemDao.GetDtoList()) {
-			MGstoryDto gstory = MasterDao.MGstoryDao.GetDto(item.GstoryId);
-			if (gstory != null && gstory.TitleId == titleId && !bundleList.Exists(b => b.BundleId == item.BundleId)) bundleList.Add(item);
-		}
-		popup.GetComponent<SeeMorePopup>().ShowSeeMoreBundlPopup(13, 0, bundleList);
+		popup.GetComponent<SeeMorePopup>().ShowSeeMoreBundlPopup(13, 0, null);
 	}
 
 	/// <summary>

@@ -39,15 +39,12 @@ public class StoryResource
     /// <summary>Set by the site: told when the next story's settings are known.</summary>
     public ConfigHandler OnCheckedNextStory;
 
-    public string CurrentScriptId { get; protected set; }
-
     /// <summary>
     /// Resources of the loaded story, by name.
     /// </summary>
     protected Dictionary<string, byte[]> Resources = new Dictionary<string, byte[]>();
 
     public virtual void SetResources(string scriptId, Dictionary<string, Legacy.VStory.Resource> resources) {
-        CurrentScriptId = scriptId;
         Resources.Clear();
         if (resources == null) {
             return;
@@ -62,7 +59,6 @@ public class StoryResource
     /// Forgets the current story's resources; the next one to load is scriptId.
     /// </summary>
     public virtual void ClearCurrentStatus(string scriptId) {
-        CurrentScriptId = scriptId;
         Resources.Clear();
     }
 
