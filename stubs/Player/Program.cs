@@ -130,6 +130,8 @@ namespace Player
 			}
 			Console.WriteLine("#done");
 			Console.Out.Flush();
+			Console.Error.WriteLine("#done");   // the log's lines so far are out too
+			Console.Error.Flush();
 			System.Threading.Interlocked.Exchange(ref commandStarted, 0);
 		}
 

@@ -23,6 +23,7 @@ namespace Game.Tests
 			p.Run("tap " + Room + "CharaTexture");
 			p.Run("wait 5");
 			Assert.Matches("RandomComment \\[label \"(Welcome back, \\.|The roses bloomed just for you\\.)\"\\]", p.Run("show"));
+			p.Run("wait");
 			Assert.Matches(@"file /img/myroom/chara/11_[23]\.png", p.Log);
 		}
 

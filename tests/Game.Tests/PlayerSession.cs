@@ -18,6 +18,7 @@ namespace Game.Tests
 		readonly Process process;
 		readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 		readonly StringBuilder errors = new StringBuilder();
+		int outDone, logDone;   // commands ended on stdout, and on stderr (so the log holds all their lines)
 
 		/// <summary>The folder of this run's PlayerPrefs and files (give it to a second Start to test a second launch).</summary>
 		public string DataDir { get; }
@@ -47,7 +48,7 @@ namespace Game.Tests
 			if (env != null) foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
 			process = new Process { StartInfo = psi };
 			process.OutputDataReceived += (s, e) => { if (e.Data == null) lines.CompleteAdding(); else lines.Add(e.Data); };
-			process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
+			process.ErrorDataReceived += (s, e) => { if (e.Data == "#done") System.Threading.Interlocked.Increment(ref logDone); else if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
 			process.Start();
 			process.BeginOutputReadLine();
 			process.BeginErrorReadLine();
@@ -142,7 +143,12 @@ namespace Game.Tests
 					if (lines.IsCompleted) throw new InvalidOperationException("The Player ended.\n" + sb + "\n--- log ---\n" + Log);
 					throw new TimeoutException("No #done from the Player within " + timeoutSeconds + " s.\n" + sb + "\n--- log ---\n" + Log);
 				}
-				if (line == "#done") return sb.ToString();
+				if (line == "#done")
+				{
+					outDone++;
+					while (System.Threading.Volatile.Read(ref logDone) < outDone && DateTime.UtcNow < until) System.Threading.Thread.Sleep(1);
+					return sb.ToString();
+				}
 				sb.AppendLine(line);
 			}
 		}
