@@ -46,11 +46,7 @@ public class SetResolution {
 	/// 左向きの固定を解き、横向きの中で自動回転させる
 	/// </summary>
 	public static void ResetFirstLeftOrientation() {
-		mResolution = Resolution.Landscape;
-		Screen.autorotateToPortrait = false;
-		Screen.autorotateToPortraitUpsideDown = false;
-		Screen.autorotateToLandscapeLeft = true;
-		Screen.autorotateToLandscapeRight = true;
+		Set(Resolution.Landscape);
 		Screen.orientation = ScreenOrientation.AutoRotation;
 	}
 
