@@ -48,9 +48,10 @@ public class ClearPopupSceneController : MonoBehaviour
         if (SessionData.Get<int>(SessionDataKey.PLAY_LIMIT_POPUP_FLAG, FLAG_OFF) == FLAG_ON)
         {
             // Clears the other popup flags and hands control to TimeReleasePopupController.
-            // PLAY_LIMIT_POPUP_FLAG is not reset here, and no scene is loaded here.
+            // No scene is loaded here.
             TimeReleasePopupController.Singleton().SetOption(true);
             ClearPopupSession();
+            SessionData.Set<int>(SessionDataKey.PLAY_LIMIT_POPUP_FLAG, FLAG_OFF);
             TimeReleasePopupController.Singleton().IsRequestRelease = false;
             TimeReleasePopupController.Singleton().ShowPopup();
             return;

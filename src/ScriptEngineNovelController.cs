@@ -544,6 +544,13 @@ public class ScriptEngineNovelController : MonoBehaviour, global::ScriptEngine.S
     }
     #endregion
 
+    //■■次話が時間解放待ちかどうか■■
+    PlayLimitInfoDto playLimit = StoryDetailDao.PlayLimitInfo;
+    if (playLimit != null && playLimit.NextChapterId != 0 && playLimit.NextChapterId == config.NextChapterId) {
+      SessionData.Set<int>(SessionDataKey.NEXT_CHAPTER_ID, playLimit.NextChapterId);
+      SessionData.Set<int>(SessionDataKey.PLAY_LIMIT_POPUP_FLAG, 1);
+    }
+
     //■■レコメンド誘導済みかどうか■■
     if (config.RecommendCount != 0) {
       //レコメンド誘導対象話数を消化回数を保存しておき、ゲームクリア時にintで演算して

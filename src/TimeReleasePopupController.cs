@@ -280,7 +280,7 @@ public class TimeReleasePopupController : MonoBehaviour
         LocalPushHelper.CancelLocalPush(100000 + gstoryId);
 
         // プッシュ通知利用するか
-        if (UserDao.pushFlag((int)PortalConfig.LOCALPUSH_TYPE.LoveChoice))
+        if (UserDao.pushFlag(NotificationSettingPopup.LOVECHOICE_NOTIFICATION_TYPE))
         {
             //ローカルプッシュ予約
             string storyName = MasterDao.MGstoryDao.GetDto(gstoryId).Name;
