@@ -108,8 +108,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Normal mode (chapter 05, play_mode 0): the engine's text box shows one line a tap, auto goes on by
-		/// itself, the history lists the lines read, skip stops at the choice, and the end posts story_end_api and
-		/// leaves through the clear scene to the saved scene.</summary>
+		/// itself, the history lists the lines read, skip stops at the choice, and the choice's branch follows.</summary>
 		[Fact]
 		public void NormalModeTapsAutoSkipsAndListsHistory()
 		{
@@ -129,9 +128,22 @@ namespace Game.Tests
 			Assert.Contains("Choice1\n          Label [label \"Stay at the castle\"]", p.Run("show").Replace("\r", ""));
 			p.Do("tap Selector/Choice1", "wait 60");
 			Assert.Contains("I stayed in my room and", p.Run("show"));
+		}
+
+		/// <summary>Normal mode's end posts story_end_api; its answer's flags give the clear scene the popups novel mode
+		/// shows for it (rating, next story, chapter, recommend), then the saved scene opens.</summary>
+		[Fact]
+		public void NormalModeEndShowsTheClearScenePopups()
+		{
+			using var p = OpenChapter("05");
+			p.Do("wait", "tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait 30", "tap Selector/Choice1", "wait 60");
 			p.Do("tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait");
 			Assert.Contains("[GameServer] story_end_api ok", p.Log);
-			Assert.Equal("HomeScene", p.Run("scene").Trim());
+			Assert.Contains("Message [label \"How would you rate this story?\"]", p.Do("wait", "show"));
+			Assert.Contains("MessageLabel [label \"Leon's story goes on: the oath at the rose garden.\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
+			Assert.Contains("Label [label \"Purchase 2 \\n(100 Coins)\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
+			Assert.Contains("StoryLabel [label \"Pirate's Promise: Prologue\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
+			Assert.Equal("HomeScene", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "scene").Trim());
 		}
 
 		/// <summary>From the detail of gstory 103: the web page's BGM message opens the BGM popup, which plays the

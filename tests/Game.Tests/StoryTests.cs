@@ -99,18 +99,27 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] review_check_api ok", p.Log);
 		}
 
-		// Chapter 01 of story 101 read to its end (as PlayTests walks it): story_end_api's flags pick the clear scene's popups.
-		[Fact]
-		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
+		// A novel chapter opened by the given commands and read to its end (as PlayTests walks it), up to the clear scene;
+		// returns what the Player printed on the way there.
+		static string ReadToClearScene(PlayerSession p, params string[] open)
 		{
-			using var p = OpenDetail(101);
-			p.Do("tap StoryGrid/01", "wait");
+			p.Do(open);
 			for (int i = 0; i < 10 && !p.Run("show").Contains("NameInputPopup"); i++) p.Run("wait");
 			p.Do("type lastNameInput Smith", "type firstNameInput Anna", "call NameInputPopup.OnPressOkButton", "wait");
 			for (int i = 0; i < 5 && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
 			p.Do("call NovelSelectController.SelectChoice 1", "wait",
 				"call NovelController.NovelController_OnCenterChanged NovelDialog/_Grid/Empty_25", "wait", "call NovelUrgeButton.Button_NextChapter");
-			for (int i = 0; i < 60 && p.Run("scene").Trim() != "ClearPopupScene"; i++) p.Run("wait 5");
+			string seen = "";
+			for (int i = 0; i < 60 && p.Run("scene").Trim() != "ClearPopupScene"; i++) seen += p.Run("wait 5");
+			return seen;
+		}
+
+		// Chapter 01 of story 101 read to its end: story_end_api's flags pick the clear scene's popups.
+		[Fact]
+		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
+		{
+			using var p = OpenDetail(101);
+			ReadToClearScene(p, "tap StoryGrid/01", "wait");
 			Assert.Contains("Message [label \"How would you rate this story?\"]", p.Do("wait", "show"));
 			string s = p.Do("call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait",
 				"call MessagePopup.OnCenterButton", "wait", "show");
@@ -177,6 +186,23 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Contains("[GameServer] post_play_limit_reset_api ok", p.Log);
 			Assert.Equal("StoryScene", p.Run("scene").Trim());
+		}
+
+		// The love-choice notice turned on (off, then on), then chapter 1 of story 103 read to its end: chapter 2 waits
+		// for its time release, so the clear scene counts down to it and reserves the reminder; coins release it.
+		[Fact]
+		public void ClearSceneOffersTheTimeReleaseAndReservesTheReminder()
+		{
+			using var p = PlayerSession.StartHome();
+			p.Do("call HeaderFooterPanel.OnMypageButton", "wait", "call WebViewPopup.OnCloseButton", "wait 5", "call MyPageSceneController.OnNotificationPopup", "wait",
+				"call NotificationSettingPopup.OnTapLoveChoiceNotificationButton", "wait", "call NotificationSettingPopup.OnTapLoveChoiceNotificationButton", "wait",
+				"call NotificationSettingPopup.OnCloseButton", "call HeaderFooterPanel.OnHomeButton", "wait");
+			string s = ReadToClearScene(p, "call HomeSceneController.ShowPopupStoryDetail 103", "wait", "tap StoryGrid/01", "call MessagePopup.OnLeftButton", "wait");
+			Assert.Contains("[localpush] reserve 100103 in 12659 s", s + p.Run("wait"));
+			Assert.Matches("You can read .*Chapter 2.* in 03:29:5\\d", p.Run("show"));
+			p.Do("call MessagePopup.OnLeftButton", "wait", "tap ExchangeContainer/ExchangeButton", "wait");
+			Assert.Contains("[GameServer] post_play_limit_release_api ok", p.Log);
+			Assert.Contains("SkipExchangePopup(Clone)", p.Run("show"));
 		}
 
 		[Fact]
