@@ -104,37 +104,7 @@ public class ScriptEngineController : MonoBehaviour, IController
     /// to the clear scene.
     /// </summary>
     void GoingToOtherScene(PersonalConfig config) {
-        if (config.RatingPopup == 1) {
-            SessionData.Set<int>(SessionDataKey.REVIEW_GSTORY_ID, config.GstoryId);
-            SessionData.Set<int>(SessionDataKey.REVIEW_POPUP_FLAG, 1);
-        }
-        if (config.NextPopup == 1) {
-            SessionData.Set<int>(SessionDataKey.SCENARIO_ID, int.Parse(config.NextScenarioId));
-            SessionData.Set<int>(SessionDataKey.RECOMMEND_GSTORY_ID, config.GstoryId);
-            SessionData.Set<int>(SessionDataKey.NEXT_GSTORY_ID, System.Convert.ToInt32(config.NextGstoryTypeId));
-            SessionData.Set<int>(SessionDataKey.NEXT_POPUP_FLAG, 1);
-        }
-        if (config.GstoryPopup == 1) {
-            SessionData.Set<int>(SessionDataKey.NEXT_CHAPTER_ID, config.NextChapterId);
-            SessionData.Set<int>(SessionDataKey.CHAPTER_ID, config.ChapterId);
-            SessionData.Set<int>(SessionDataKey.GSTORY_POPUP_FLAG, 1);
-        }
-        // The clear count starts at 1 unchecked; a later clear at or past RecommendCount shows the
-        // recommend popup when no next-story popup does.
-        if (config.RecommendCount != 0) {
-            bool counted = SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck("STORY_CLEAR_COUNT");
-            int count = counted ? int.Parse(SolteDor.VCPermanentData.GetData("STORY_CLEAR_COUNT")) + 1 : 1;
-            SolteDor.VCPermanentData.SetData("STORY_CLEAR_COUNT", count.ToString());
-            if (counted && count >= config.RecommendCount && config.NextPopup == 0) {
-                SessionData.Set<int>(SessionDataKey.RECOMMEND_GSTORY_ID, config.GstoryId);
-                SessionData.Set<int>(SessionDataKey.RECOMMEND_POPUP_FLAG, 1);
-            }
-        }
-        PlayLimitInfoDto playLimit = StoryDetailDao.PlayLimitInfo;
-        if (playLimit != null && playLimit.NextChapterId != 0 && playLimit.NextChapterId == config.NextChapterId) {
-            SessionData.Set<int>(SessionDataKey.NEXT_CHAPTER_ID, playLimit.NextChapterId);
-            SessionData.Set<int>(SessionDataKey.PLAY_LIMIT_POPUP_FLAG, 1);
-        }
+        ScriptEngineNovelController.SetClearPopupFlags(config);
         StartCoroutine(CommonSceneManager.LoadScene(SceneName.ClearPopupScene));
     }
 

@@ -517,6 +517,61 @@ public class ScriptEngineNovelController : MonoBehaviour, global::ScriptEngine.S
     // next scene loads.
     yield return new WaitForSeconds(0.3f);
 
+    SetClearPopupFlags(config);
+
+    //■■チュートリアル判定■■
+    if (SessionData.Get<bool>(SessionDataKey.TUTORIAL_START_FLAG, false)) {
+      SessionData.Set<bool>(SessionDataKey.TUTORIAL_START_FLAG, false);
+      SessionData.Set<int>(SessionDataKey.WEBVIEW_POPUP_FLAG, 0);
+
+      AdjustSettings.TrackEventTutorialEnd(SessionData.Get<int>(SessionDataKey.TITLE_ID));
+      SessionData.Set<SceneName>(SessionDataKey.SCENE_NAME, SceneName.TitleScene);
+      SessionData.Set<Int32>(SessionDataKey.TITLE_SCENE_TITLE_ID, SessionData.Get<Int32>(SessionDataKey.TITLE_ID));
+      SessionData.Set<int>(SessionDataKey.TITLE_SCENE_SELECT_TAB_FROM_WEBVIEW, 2);
+
+      var isTutorial = UserDao.GetDtoTutoriaDisplay(TutorialType.TitleSceneFirstTime, SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1));
+
+      if (isTutorial == true) {
+        yield return StartCoroutine(TutorialUpdateDao.Using(TutorialType.TitleSceneFirstTime, true,
+                                    SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1)));
+      }
+    }
+    else {
+      var genreTypeMap = MasterDao.MGenreDao.GetGenreTypeMap();
+      // The indexer throws if the gstory's GenreId has no entry in the genre type map.
+      int genreType = genreTypeMap[Gstorydto.GenreId];
+
+      //フリープレイ
+      if (Gstorydto.StoryType == 1
+          && genreType != 3
+          || Gstorydto.StoryType == 1
+          && Gstorydto.GenreId == 7) {
+        SessionData.Set<SceneName>(SessionDataKey.SCENE_NAME, SceneName.TitleScene);
+        SessionData.Set<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, SessionData.Get<int>(SessionDataKey.TITLE_ID));
+        SessionData.Set<int>(SessionDataKey.TITLE_SCENE_SELECT_TAB_FROM_WEBVIEW, 2);
+        SessionData.Set<int>(SessionDataKey.WEBVIEW_POPUP_FLAG, 0);
+
+        if (NextGstorydto != null) {
+          SessionData.Set<int>(SessionDataKey.TITLE_SCENE_SELECT_CHARA, NextGstorydto.CharaId);
+        }
+      }
+
+      var isTutorial = UserDao.GetDtoTutoriaDisplay(TutorialType.TitleSceneFirstTime, SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1));
+
+      if (isTutorial == true) {
+        yield return StartCoroutine(TutorialUpdateDao.Using(TutorialType.TitleSceneFirstTime, true,
+                                    SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1)));
+      }
+    }
+
+    //暗転して遷移する
+    StartCoroutine(CommonSceneManager.LoadScene(SceneName.ClearPopupScene));
+  }
+
+  /// <summary>
+  /// Sets the clear scene's popup flags from the story-end answer (normal mode sets them the same way).
+  /// </summary>
+  public static void SetClearPopupFlags(PersonalConfig config) {
     //■■レビュー促進済みかどうか■■
     #region 「遷移済みかどうかを」判定
     if (config.RatingPopup == 1) {
@@ -579,54 +634,6 @@ public class ScriptEngineNovelController : MonoBehaviour, global::ScriptEngine.S
       }
       #endregion
     }
-
-    //■■チュートリアル判定■■
-    if (SessionData.Get<bool>(SessionDataKey.TUTORIAL_START_FLAG, false)) {
-      SessionData.Set<bool>(SessionDataKey.TUTORIAL_START_FLAG, false);
-      SessionData.Set<int>(SessionDataKey.WEBVIEW_POPUP_FLAG, 0);
-
-      AdjustSettings.TrackEventTutorialEnd(SessionData.Get<int>(SessionDataKey.TITLE_ID));
-      SessionData.Set<SceneName>(SessionDataKey.SCENE_NAME, SceneName.TitleScene);
-      SessionData.Set<Int32>(SessionDataKey.TITLE_SCENE_TITLE_ID, SessionData.Get<Int32>(SessionDataKey.TITLE_ID));
-      SessionData.Set<int>(SessionDataKey.TITLE_SCENE_SELECT_TAB_FROM_WEBVIEW, 2);
-
-      var isTutorial = UserDao.GetDtoTutoriaDisplay(TutorialType.TitleSceneFirstTime, SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1));
-
-      if (isTutorial == true) {
-        yield return StartCoroutine(TutorialUpdateDao.Using(TutorialType.TitleSceneFirstTime, true,
-                                    SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1)));
-      }
-    }
-    else {
-      var genreTypeMap = MasterDao.MGenreDao.GetGenreTypeMap();
-      // The indexer throws if the gstory's GenreId has no entry in the genre type map.
-      int genreType = genreTypeMap[Gstorydto.GenreId];
-
-      //フリープレイ
-      if (Gstorydto.StoryType == 1
-          && genreType != 3
-          || Gstorydto.StoryType == 1
-          && Gstorydto.GenreId == 7) {
-        SessionData.Set<SceneName>(SessionDataKey.SCENE_NAME, SceneName.TitleScene);
-        SessionData.Set<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, SessionData.Get<int>(SessionDataKey.TITLE_ID));
-        SessionData.Set<int>(SessionDataKey.TITLE_SCENE_SELECT_TAB_FROM_WEBVIEW, 2);
-        SessionData.Set<int>(SessionDataKey.WEBVIEW_POPUP_FLAG, 0);
-
-        if (NextGstorydto != null) {
-          SessionData.Set<int>(SessionDataKey.TITLE_SCENE_SELECT_CHARA, NextGstorydto.CharaId);
-        }
-      }
-
-      var isTutorial = UserDao.GetDtoTutoriaDisplay(TutorialType.TitleSceneFirstTime, SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1));
-
-      if (isTutorial == true) {
-        yield return StartCoroutine(TutorialUpdateDao.Using(TutorialType.TitleSceneFirstTime, true,
-                                    SessionData.Get<int>(SessionDataKey.TITLE_SCENE_TITLE_ID, 1)));
-      }
-    }
-
-    //暗転して遷移する
-    StartCoroutine(CommonSceneManager.LoadScene(SceneName.ClearPopupScene));
   }
   #endregion
 
