@@ -380,7 +380,7 @@ namespace UnityEngine
 
 		static GameObject CopyGo(GameObject s, Transform parentCopy, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(s.name) { autoBuild = s.autoBuild, autoDepth = s.autoDepth, floating = s.floating, layer = s.layer, tag = s.tag };
+			var g = new GameObject(s.name) { autoBuild = s.autoBuild, autoDepth = s.autoDepth, layer = s.layer, tag = s.tag };
 			g.activeFlag = s.activeFlag;
 			map[s] = g;
 			map[s.tr] = g.tr;
