@@ -16,8 +16,7 @@ public class MGstoryDao{
 	public const int ALL_FREE_STORY_TYPE_NORMAL     = 1;
 	public const int ALL_FREE_STORY_TYPE_REWARD     = 2;
 
-	/// <summary>StoryType values whose rating is not shown (1, 3 and 5, as on the other story lists).</summary>
-	public enum StoryType { NORMAL = 1, POINT = 3, PURCHASED_TICKET = 5 }
+	public enum StoryType { NORMAL = TYPE_MAIN, POINT = TYPE_CAPITALIZATION, PURCHASED_TICKET = TYPE_CAPITALIZATION }
 	public enum PlayLimitStory { ON = 1 }
 	private static MGstoryDao _Instance = null;
 
