@@ -229,7 +229,8 @@ public class BundleSceneController : MonoBehaviour
 	private void OpenBundleListPopup(int titleId){
 		// ポップアップの生成
 		GameObject popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/SeeMorePopup"), null);
-		popup.GetComponent<SeeMorePopup>().ShowSeeMoreBundlPopup(13, 0, null);
+		popup.GetComponent<SeeMorePopup>().ShowSeeMoreBundlePopup(13,
+			0, null, titleId);
 	}
 
 	/// <summary>

@@ -296,6 +296,23 @@ public class SeeMorePopup : MonoBehaviour
 	}
 
 	/// <summary>
+	/// タイトルのストーリーを含むバンドル（バンドルごとに1件）だけを表示する
+	/// </summary>
+	public void ShowSeeMoreBundlePopup(int layoutId, int popupId, IList<MBundleGetItemDto> sameBundleList, int titleId)
+	{
+		IList<MBundleGetItemDto> titleBundleList = new List<MBundleGetItemDto>();
+		foreach (MBundleGetItemDto item in sameBundleList ?? MasterDao.MBundleGetItemDao.GetDtoList())
+		{
+			MGstoryDto gstoryDto = MasterDao.MGstoryDao.GetDto(item.GstoryId);
+			if (gstoryDto != null && gstoryDto.TitleId == titleId && !titleBundleList.Any(b => b.BundleId == item.BundleId))
+			{
+				titleBundleList.Add(item);
+			}
+		}
+		ShowSeeMoreBundlPopup(layoutId, popupId, titleBundleList);
+	}
+
+	/// <summary>
 	/// Sees the more bundl popup.
 	/// </summary>
 	/// <param name="layoutId">Layout identifier.</param>
