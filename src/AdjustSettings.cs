@@ -1,12 +1,14 @@
-using UnityEngine;
+using com.adjust.sdk;
 
 /// <summary>
-/// 計測イベントの送信。イベントはAdjust（計測SDK、ここでは代替なし）へ名前で記録する
+/// 計測イベントの送信。イベントはAdjust（計測SDK）へ名前で記録する
 /// </summary>
 public class AdjustSettings {
 
 	private static void TrackEvent(string eventName, string value = null) {
-		Debug.Log("[Adjust] " + eventName + (value == null ? string.Empty : " " + value));
+		AdjustEvent adjustEvent = new AdjustEvent(eventName);
+		if (value != null) adjustEvent.addCallbackParameter("value", value);
+		Adjust.trackEvent(adjustEvent);
 	}
 
 	/// <summary>起動</summary>
