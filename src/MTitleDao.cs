@@ -40,6 +40,22 @@ public class MTitleDao
         return titleList;
     }
 
+    /// <summary>
+    /// 共通タイトル（CommonFlag 1）のIDを返す。なければ0
+    /// </summary>
+    public int GetCommonTitleId()
+    {
+        foreach (MTitleDto dto in mDtoList)
+        {
+            if (dto.CommonFlag == 1)
+            {
+                return dto.TitleId;
+            }
+        }
+
+        return 0;
+    }
+
     public MTitleDto GetDto(int titleId)
     {
         // GetDto looks up every title, including those GetDtoList filters out.

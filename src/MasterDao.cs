@@ -470,7 +470,7 @@ public class MasterDao
 				//Dao生成
 				if(data.ContainsKey("m_title"))						mTitleDao = new MTitleDao(data["m_title"] as IList);
 				// 共通タイトル（common_flag 1）のID
-				if(data.ContainsKey("m_title"))						foreach(IDictionary<string, object> t in (IList)data["m_title"]) if(System.Convert.ToInt32(t["common_flag"]) == 1) mCommonTitleId = System.Convert.ToInt32(t["tid"]);
+				if(data.ContainsKey("m_title"))						mCommonTitleId = mTitleDao.GetCommonTitleId();
 				// As with m_title above, each table is replaced only when its key is present.
 				// Absent keys keep the instance from an earlier call.
 				if(data.ContainsKey("m_title_layout"))				mTitlePageDao = new MTitleLayoutDao(data["m_title_layout"] as IList );
