@@ -16,8 +16,6 @@ namespace ScriptEngine
 /// </summary>
 public class StoryHandler : MonoBehaviour
 {
-    public delegate void AudioChangedHandler(ArticleSound[] sounds);
-
     /// <summary>Handlers the site sets; each may be null.</summary>
     public class Engine2SiteHandlers
     {

@@ -20,8 +20,6 @@ namespace GameServer
 		static string baseUrl;
 		static readonly object gate = new object();
 
-		/// <summary>Registered users: dlap_uid -> install_token (kept in memory).</summary>
-		static readonly Dictionary<string, string> users = new Dictionary<string, string>();
 		/// <summary>Remaining forced failures per api name (GAME_SERVER_FAIL).</summary>
 		static readonly Dictionary<string, (int times, int code)> failures = new Dictionary<string, (int, int)>();
 		/// <summary>Parameters added to every API request (GAME_SERVER_PARAMS = k=v[&amp;k2=v2]), for a test's variant files.</summary>
@@ -172,7 +170,6 @@ namespace GameServer
 			// The client keeps the uid as handed out and decodes it (Base64) where it needs the number.
 			string uid = Convert.ToBase64String(Encoding.UTF8.GetBytes(RandomNumberGenerator.GetInt32(100000000, 999999999).ToString()));
 			string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-			lock (gate) users[uid] = token;
 			vars["uid"] = uid;
 			vars["install_token"] = token;
 			vars["secret_key"] = Envelope.UserKey(uid);
