@@ -27,7 +27,7 @@ namespace Plugins
 		public void vhttpRequest(string url, int timeout, string jsonHeader, string jsonParam)
 		{
 			Interlocked.Increment(ref EngineHost.HttpInFlight);
-			Task.Run(() => Run(Redirect(url), timeout, jsonHeader, jsonParam));
+			Task.Run(() => Run(WWW.Redirect(url), timeout, jsonHeader, jsonParam));
 		}
 
 		/// <summary>0 while the request runs, then the HTTP status (408 on timeout, -1 without reply).</summary>
@@ -36,19 +36,6 @@ namespace Plugins
 		public float vhttpGetProgress() { return progress; }
 
 		public byte[] vhttpGetResponse() { return response; }
-
-		/// <summary>With API_SERVER set, every request goes to its host and port; path and query stay.</summary>
-		public static string Redirect(string url)
-		{
-			string server = Environment.GetEnvironmentVariable("API_SERVER");
-			if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out Uri uri)
-				|| (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)) {
-				return url;
-			}
-			var target = new Uri(server);
-			var b = new UriBuilder(uri) { Scheme = target.Scheme, Host = target.Host, Port = target.Port };
-			return b.Uri.AbsoluteUri;
-		}
 
 		async Task Run(string url, int timeout, string jsonHeader, string jsonParam)
 		{
