@@ -1233,6 +1233,20 @@ public static class Message {
 	/// </summary>
 	public static readonly string NowPage                = "{0}/{1}";
 
+	////////////////////////////////////////
+	//ストーリー再生（通常モード）のダイアログ系
+	public static readonly string NovelFinishConfirm		= "Finish reading this story?";
+	public static readonly string NovelSecretEnding			= "Secret ending {0} unlocked!";
+	public static readonly string NovelEndingClear			= "Ending {0} cleared!";
+	public static readonly string NovelLoveScore			= "Love {0} / {1}";
+	public static readonly string NovelOption				= "Options";
+	public static readonly string NovelOptionBgm			= "BGM {0}";
+	public static readonly string NovelOptionSpeed			= "SPEED {0}";
+	public static readonly string NovelOn					= "ON";
+	public static readonly string NovelOff					= "OFF";
+	public static readonly string NovelSkipToEnd			= "Skip to the end?";
+	public static readonly string NovelSkipToChoice			= "Skip to the next choice?";
+
 	/////////////////////////////////////////////
 	// ストーリー詳細からの評価機能系
 	////////////////////////////////////////

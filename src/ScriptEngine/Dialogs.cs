@@ -62,7 +62,7 @@ public class NFinishDialog : EngineDialog
     }
 
     public void Show() {
-        Open("Finish reading this story?");
+        Open(global::Message.NovelFinishConfirm);
     }
 }
 
@@ -77,14 +77,14 @@ public class NSecretDialog : EngineDialog
     protected override void Awake() {
         base.Awake();
         _Instance = this;
-        AddButton("Close", "OK", Hide);
+        AddButton("Close", global::Message.OK, Hide);
     }
 
     public void Show(int clearNumber, int secretNumber) {
         if (secretNumber > 0) {
-            Open("Secret ending " + secretNumber + " unlocked!");
+            Open(string.Format(global::Message.NovelSecretEnding, secretNumber));
         } else if (clearNumber > 0) {
-            Open("Ending " + clearNumber + " cleared!");
+            Open(string.Format(global::Message.NovelEndingClear, clearNumber));
         }
     }
 }
@@ -100,14 +100,14 @@ public class NLoveDialog : EngineDialog
     protected override void Awake() {
         base.Awake();
         _Instance = this;
-        AddButton("Close", "OK", Hide);
+        AddButton("Close", global::Message.OK, Hide);
     }
 
     public void Show(int score, int branchScore) {
         if (score == int.MinValue) {
             return;
         }
-        Open("Love " + score + " / " + branchScore);
+        Open(string.Format(global::Message.NovelLoveScore, score, branchScore));
     }
 }
 
@@ -130,18 +130,18 @@ public class NOptionSocialDialog : EngineDialog
         _Instance = this;
         _Bgm = AddButton("Bgm", string.Empty, ToggleBgm).GetComponentInChildren<UILabel>(true);
         _Speed = AddButton("Speed", string.Empty, NextSpeed).GetComponentInChildren<UILabel>(true);
-        AddButton("Close", "OK", Hide);
+        AddButton("Close", global::Message.OK, Hide);
     }
 
     public void Show(PlaySetting setting) {
         _Setting = setting;
         Refresh();
-        Open("Options");
+        Open(global::Message.NovelOption);
     }
 
     void Refresh() {
-        _Bgm.text = "BGM " + (_Setting.BgmOnOFf ? "ON" : "OFF");
-        _Speed.text = "SPEED " + _Setting.Speed;
+        _Bgm.text = string.Format(global::Message.NovelOptionBgm, _Setting.BgmOnOFf ? global::Message.NovelOn : global::Message.NovelOff);
+        _Speed.text = string.Format(global::Message.NovelOptionSpeed, _Setting.Speed);
     }
 
     void ToggleBgm() {
@@ -190,7 +190,7 @@ public class NJumpDialog : EngineDialog
     }
 
     public void Show(bool allChoicesFilled) {
-        Open(allChoicesFilled ? "Skip to the end?" : "Skip to the next choice?");
+        Open(allChoicesFilled ? global::Message.NovelSkipToEnd : global::Message.NovelSkipToChoice);
     }
 }
 
@@ -207,7 +207,7 @@ public class NHistoryDialog : EngineDialog
     protected override void Awake() {
         base.Awake();
         _Instance = this;
-        AddButton("Close", "OK", Hide);
+        AddButton("Close", global::Message.OK, Hide);
     }
 
     public void Show(List<ArticleText> history) {
@@ -221,7 +221,7 @@ public class NHistoryDialog : EngineDialog
                 string.IsNullOrEmpty(t.Speaker) ? t.Message : t.Speaker + ": " + t.Message);
             l.color = Site.HistoryConfig.Instance.TextColor;
         }
-        Open("History");
+        Open(global::Message.History);
     }
 }
 
