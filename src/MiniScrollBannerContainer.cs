@@ -231,7 +231,8 @@ public class MiniScrollBannerContainer : IHomeBanner
 	// Dot
 	private TweenColor GetDotGridTween(int index)
 	{
-		int baseIndex = this.UnsignedMod(index, this.mBannerDotNum);
+		// The dots are the banners without their clones (3 dots for 6 banners).
+		int baseIndex = this.UnsignedMod(index, this.mDotGrid.childCount);
 		return this.mDotGrid.Find(baseIndex.ToString()).GetComponent<TweenColor>();
 	}
 
@@ -244,7 +245,7 @@ public class MiniScrollBannerContainer : IHomeBanner
 	private int UnsignedMod(int dividend, int divisor)
 	{
 		// Floored modulo, so negative indexes wrap to a dot, e.g. -1 mod 4 = 3. The divisor must
-		// be above zero, which the mBannerDotNum <= 0 guards in the callers keep.
+		// be above zero: the mBannerDotNum <= 0 guards in the callers keep, as each banner brings a dot.
 		return dividend - (int)Mathf.Floor((float)dividend / (float)divisor) * divisor;
 	}
 
