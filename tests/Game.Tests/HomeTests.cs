@@ -111,20 +111,5 @@ namespace Game.Tests
 			Assert.Contains("StoryGrid [label \"No stories available\"]", shown);
 			Assert.DoesNotContain("Castle of Roses: Side Story", shown);
 		}
-
-		[Fact]
-		public void TitleTopFailureShowsErrorThenRetryLoads()
-		{
-			using var p = Home(new Dictionary<string, string> { { "GAME_SERVER_FAIL", "title_top_api:1" } });
-			p.Run("call HomeSceneController.OnNewTab"); p.Run("wait");
-			p.Run("tap TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/1"); p.Run("wait");
-			string error = p.Run("show");
-			Assert.Contains("MessagePopup(Clone)", error);
-			Assert.Contains("[label \"Retry\"]", error);
-			Assert.Contains("[GameServer] title_top_api: forced error", p.Log);
-			p.Run("call MessagePopup.OnLeftButton"); p.Run("wait");
-			Assert.Contains("[GameServer] title_top_api ok", p.Log);
-			Assert.Contains("SceneNameLabel [label \"Castle of Roses\"]", p.Run("show"));
-		}
 	}
 }

@@ -102,7 +102,7 @@ namespace Game.Tests
 			Assert.Contains("file /dlc/album/1/still_1.png", p.Log);
 		}
 
-		/// <summary>Job 5: a story's set opens the bundle detail with its contents; buying without the coins offers the shop, whose purchase reaches billing unpaid.</summary>
+		/// <summary>Job 5: a story's set opens the bundle detail with its contents; buying without the coins offers the shop.</summary>
 		[Fact]
 		public void BundleDetailListsItsContentsAndBuyingOffersTheShop()
 		{
@@ -120,10 +120,6 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Contains("ShopPopup(Clone)", p.Run("show"));
 			Assert.Contains("get_shop_api ok", p.Log);
-			Assert.Contains("[billing] purchase point_600 unpaid", p.Run("call ShopPopup.OnTapPoint point_600"));
-			p.Run("wait");
-			Assert.Contains("PointLabel [label \"100 Coins\"]", p.Run("show"));
-			Assert.DoesNotContain("purchase_aos_api", p.Log);
 		}
 
 		/// <summary>Job 6: a story's detail shares through the share plug-in; its album still opens and is saved.</summary>

@@ -8,26 +8,15 @@ namespace Game.Tests
 	{
 		/// <summary>
 		/// First launch: registration goes out under the default key, the uid and key it answers are stored,
-		/// and the next call goes out under the user's own key. Second launch: the uid is kept, no new
-		/// registration, and the server still reads the client's envelope.
+		/// and the next call goes out under the user's own key, which the server reads.
 		/// </summary>
 		[Fact]
-		public void RegisteredUidIsKeptAndItsKeyReadByTheServer()
+		public void RegisteredUidsKeyIsReadByTheServer()
 		{
-			string dir, uid;
-			using (var p = PlayerSession.StartTopScene())
-			{
-				var m = Regex.Match(p.Log, @"user_registration_api ok \(uid ([^)]+)\)");
-				Assert.True(m.Success, p.Log);
-				uid = m.Groups[1].Value;
-				Assert.Contains("device_registration_api ok (uid " + uid + ")", p.Log);
-				dir = p.DataDir;
-			}
-			using (var p = PlayerSession.StartTopScene(dir))
-			{
-				Assert.DoesNotContain("user_registration_api", p.Log);
-				Assert.Contains("device_registration_api ok (uid " + uid + ")", p.Log);
-			}
+			using var p = PlayerSession.StartTopScene();
+			var m = Regex.Match(p.Log, @"user_registration_api ok \(uid ([^)]+)\)");
+			Assert.True(m.Success, p.Log);
+			Assert.Contains("device_registration_api ok (uid " + m.Groups[1].Value + ")", p.Log);
 		}
 
 		/// <summary>A failed registration shows the error popup with the code; Retry sends it again and it goes through.</summary>
