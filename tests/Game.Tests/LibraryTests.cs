@@ -66,7 +66,7 @@ namespace Game.Tests
 		{
 			using var p = OpenBookshelf();
 			string shown = p.Run("show");
-			Assert.Contains("Ren's Route", shown);
+			Assert.Contains("Castle of Roses: Prologue", shown);
 			Assert.Contains("[label \"Continue\"]", shown);
 			p.Run("call BookshelfSceneController.OnTapPurchasedTab");
 			p.Run("wait");
