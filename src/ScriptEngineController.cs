@@ -15,6 +15,12 @@ public class ScriptEngineController : MonoBehaviour, IController
     /// <summary>Coupons the coupon list offers for a paid choice.</summary>
     public static IList<LCCouponInfoDto> CouponInfoList = new List<LCCouponInfoDto>();
 
+    /// <summary>
+    /// The paid choices from the story start: sheet id -> choice number (from 1) -> "heart" (its
+    /// cost) and "consumed_flag".
+    /// </summary>
+    IDictionary<string, object> _SelectPay = new Dictionary<string, object>();
+
     static ScriptEngineController _Instance;
     StoryHandler _Handler;
 
@@ -53,6 +59,7 @@ public class ScriptEngineController : MonoBehaviour, IController
     public void OnEngineStart(Config config) {
         _Handler = StoryHandler.Singleton();
         _Handler.Engine2Site.OnBeforeLoadScript = OnBeforeLoadScript;
+        _Handler.Engine2Site.OnAfterLoadScript = c => StartCoroutine(StoryStart(c as PersonalConfig));
         _Handler.Engine2Site.OnEndScript = c => StartCoroutine(StoryEnd(c as PersonalConfig));
         _Handler.Engine2Site.OnGotoAnotherScene = c => StartCoroutine(CommonSceneManager.LoadScene(SceneName.ClearPopupScene));
         _Handler.Engine2Site.OnPlayMovie = _Handler.PlayMovieDefault;
@@ -100,11 +107,67 @@ public class ScriptEngineController : MonoBehaviour, IController
     }
 
     /// <summary>
-    /// A paid choice: the server is told (with the coupon used), then the story takes it.
+    /// The story start answers the paid choices (select_pay_list) and the coupons held for them
+    /// (lc_coupon_list).
+    /// </summary>
+    IEnumerator StoryStart(PersonalConfig config) {
+        var sendDic = new Dictionary<string, object>();
+        sendDic.Add("scenario_id", config.MScenarioId);
+        IEnumerator process = CommonWebRequest.Api("/api/story_start_api.php", sendDic, (response) => {
+            var res = MiniJson.Deserialize(response) as Dictionary<string, object>;
+            _SelectPay = res.ContainsKey("select_pay_list") ? res["select_pay_list"] as IDictionary<string, object> : new Dictionary<string, object>();
+            CouponInfoList = new List<LCCouponInfoDto>();
+            if (res.ContainsKey("lc_coupon_list")) {
+                foreach (var kv in res["lc_coupon_list"] as IDictionary<string, object>) {
+                    CouponInfoList.Add(new LCCouponInfoDto(kv.Value as IDictionary<string, object>, kv.Key));
+                }
+            }
+        }, true, null);
+        while (process.MoveNext()) {
+            yield return null;
+        }
+    }
+
+    /// <summary>
+    /// The waiting selector's choice at index when it is paid, else null.
+    /// </summary>
+    public IDictionary<string, object> GetPayChoice(int index) {
+        object choices, choice = null;
+        if (_SelectPay.TryGetValue(_Handler.Player.CurrentSheetNumber.ToString(), out choices)) {
+            (choices as IDictionary<string, object>).TryGetValue((index + 1).ToString(), out choice);
+        }
+        return choice as IDictionary<string, object>;
+    }
+
+    /// <summary>
+    /// A tap on a paid choice: with coupons held the coupon list opens (it answers through
+    /// UsingchoiceAnswerApi), else the server is asked at once.
+    /// </summary>
+    public void SelectPay(int index, int heart) {
+        HierarchyBuilder.HideSelector();
+        if (CouponInfoList.Count > 0) {
+            SessionData.Set<int>(SessionDataKey.SELECT_PAY_CHOICED_INDEX, index);
+            CommonPopupManager.ShowPopup(Resources.Load<GameObject>(PortalConfig.POPUP_COUPON_LC_LIST)).GetComponent<CouponLCListPopup>().SetLayout(heart);
+        } else {
+            StartCoroutine(UsingchoiceAnswerApi(index, 0));
+        }
+    }
+
+    /// <summary>
+    /// A paid choice: the server is told (with the coupon used). Success takes the choice,
+    /// LackOfPoint opens the heart popup (the shop, or back to the selector), Error shows the
+    /// selector again.
     /// </summary>
     public IEnumerator UsingchoiceAnswerApi(int index, int couponId) {
         yield return StartCoroutine(StorySelectPayDao.Using(index, couponId));
-        _Handler.Select(index);
+        StorySelectPayDto.Response.Status result = StorySelectPayDao._StorySelectPay.m_Response.pay_result;
+        if (result == StorySelectPayDto.Response.Status.Success) {
+            _Handler.Select(index);
+        } else if (result == StorySelectPayDto.Response.Status.LackOfPoint) {
+            CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/HeartPromotionPopup"));
+        } else {
+            ReDisplaySelector();
+        }
     }
 
     /// <summary>

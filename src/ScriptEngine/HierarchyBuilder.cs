@@ -139,10 +139,13 @@ public static class HierarchyBuilder
     }
 
     /// <summary>
-    /// One button a choice, "Choice0".., each passing its index to select.
+    /// One button a choice, "Choice0".., each passing its index to select. A selector with paid
+    /// choices (the site's ScriptEngineController.GetPayChoice) takes the PAY style: a paid choice
+    /// shows its SelectPayEffect and, unless already consumed, goes to the site's SelectPay.
     /// </summary>
     public static void ShowSelector(ArticleSelector selector, Action<int> select) {
         HideSelector();
+        var site = _MainController as ScriptEngineController;
         int i = 0;
         foreach (Unit u in selector.Units) {
             var c = u as ArticleChoice;
@@ -150,8 +153,22 @@ public static class HierarchyBuilder
                 continue;
             }
             int index = i++;
-            GameObject b = Button(_Selector.transform, "Choice" + index, c.Text, () => select(index));
+            IDictionary<string, object> pay = site != null ? site.GetPayChoice(index) : null;
+            int heart = pay != null ? Convert.ToInt32(pay["heart"]) : 0;
+            bool consumed = pay != null && Convert.ToInt32(pay["consumed_flag"]) != 0;
+            GameObject b = Button(_Selector.transform, "Choice" + index, c.Text, () => {
+                if (pay != null && !consumed) {
+                    site.SelectPay(index, heart);
+                } else {
+                    select(index);
+                }
+            });
             b.GetComponentInChildren<UILabel>(true).color = SelectorConfig.Instance.TextColor;
+            if (pay != null) {
+                selector.Style = SelectorStyleType.PAY;
+                GameObject effect = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/ScriptEngine/SelectPayEffect"), b.transform);
+                effect.GetComponent<SelectPayEffect>().Show(consumed, heart, ScriptEngineController.CouponInfoList.Count > 0);
+            }
         }
     }
 

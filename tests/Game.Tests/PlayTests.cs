@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace Game.Tests
@@ -7,9 +8,9 @@ namespace Game.Tests
 	{
 		// TopScene on a fresh data folder -> policy -> HomeScene -> detail of gstory 101 -> chapter (01 novel, 03 comic,
 		// 04 chat, 05 normal) -> name input -> the play scene GotoPlayScene picks.
-		static PlayerSession OpenChapter(string chapter)
+		static PlayerSession OpenChapter(string chapter, string serverParams = null)
 		{
-			var p = OpenNameInput(chapter);
+			var p = OpenNameInput(chapter, serverParams);
 			p.Run("type lastNameInput Smith");
 			p.Run("type firstNameInput Anna");
 			p.Run("call NameInputPopup.OnPressOkButton");
@@ -17,9 +18,9 @@ namespace Game.Tests
 			return p;
 		}
 
-		static PlayerSession OpenNameInput(string chapter)
+		static PlayerSession OpenNameInput(string chapter, string serverParams = null)
 		{
-			var p = PlayerSession.Start("TopScene");
+			var p = PlayerSession.Start("TopScene", null, serverParams == null ? null : new Dictionary<string, string> { { "GAME_SERVER_PARAMS", serverParams } });
 			p.Run("call PolicyAgreePopup.OnPolicyCheckButton");
 			p.Run("call PolicyAgreePopup.OnPrivacyPolicyCheckButton");
 			p.Run("call PolicyAgreePopup.OnAgreeButton");
@@ -132,6 +133,39 @@ namespace Game.Tests
 			p.Do("tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait");
 			Assert.Contains("[GameServer] story_end_api ok", p.Log);
 			Assert.Equal("HomeScene", p.Run("scene").Trim());
+		}
+
+		/// <summary>Normal mode's paid choice (chapter 05, 3 hearts): with the hearts the server holds it answers Success
+		/// and the story goes down that branch; with none (hearts=0) the heart popup opens instead and its close button
+		/// shows the selector again.</summary>
+		[Theory]
+		[InlineData(null, "Roses bloomed all over the square.")]
+		[InlineData("hearts=0", "How should I answer him?")]
+		public void NormalModePaidChoiceFollowsTheServersAnswer(string serverParams, string after)
+		{
+			using var p = OpenChapter("05", serverParams);
+			p.Do("wait", "tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait 30");
+			Assert.Contains("Label [label \"Go to the festival\"]\n          SelectPayEffect(Clone)", p.Run("show").Replace("\r", ""));
+			p.Do("tap Selector/Choice0", "wait");
+			Assert.Contains("[GameServer] story_choice_answer_api ok", p.Log);
+			Assert.Contains("Text [label \"" + after + "\"]", p.Run("show"));
+			if (serverParams == null) return;
+			Assert.Contains("HeartPromotionPopup(Clone)", p.Run("show"));
+			p.Do("call HeartPromotionPopup.OnCloseButton", "wait");
+			Assert.Contains("heartLabel [label \"3\"]", p.Run("show"));
+		}
+
+		/// <summary>With a coupon held (lc_coupon=1) the paid choice opens the coupon list; the coupon chosen and confirmed
+		/// reaches the server with the choice, and the story goes down that branch.</summary>
+		[Fact]
+		public void NormalModePaidChoiceTakesTheChosenCoupon()
+		{
+			using var p = OpenChapter("05", "lc_coupon=1");
+			p.Do("wait", "tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait 30", "tap Selector/Choice0", "wait");
+			Assert.Contains("Name [label \"Love Choice Coupon\"]", p.Run("show"));
+			p.Do("tap CouponLCListPopup(Clone)/couponPanel/Grid/0000/TapField", "call CouponLCListPopup.OnTapSelectButton", "call MessagePopup.OnLeftButton", "wait");
+			Assert.Contains("[GameServer] story_choice_answer_api answers story_choice_answer_api@coupon_m_get_item_id=9101.json", p.Log);
+			Assert.Contains("Text [label \"Roses bloomed all over the square.\"]", p.Run("show"));
 		}
 
 		/// <summary>From the detail of gstory 103: the web page's BGM message opens the BGM popup, which plays the
