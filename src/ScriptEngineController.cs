@@ -7,8 +7,9 @@ using ScriptEngine.Site;
 /// <summary>
 /// The play scene's controller in normal mode: the engine shows the story line by line with its
 /// pictures in its own text box. This controller gives the engine the story parameters, downloads
-/// the script when missing, sends the story end to the server and goes on to the clear scene. Paid
-/// choices go through the choice answer API.
+/// the script when missing, sends the story end to the server and goes on to the clear scene. The
+/// story start names the paid choices and the coupons held for them; paid choices go through the
+/// choice answer API.
 /// </summary>
 public class ScriptEngineController : MonoBehaviour, IController
 {
