@@ -17,13 +17,14 @@ namespace Player
 	{
 		// Each scene and the controller its scene file held (type names, resolved at run time). "A+B+Name:C": the scene's
 		// other components, B on the controller object, C on a child object called Name (or at "UIRoot/..." under the canvas);
-		// "C(field=value,...)" also sets the values the scene file held for C.
+		// "C(field=value,...)" also sets the values the scene file held for C; "-UIRoot/..." is an object it held hidden.
 		static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
 		{
 			{ "TopScene", "TopSceneController" },
 			{ "UserRestoreScene", "UserRestoreSceneController" },
 			{ "HomeScene", "HomeSceneController" },
-			{ "TitleScene", "TitleSceneController+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/TopContainer:TitleTopContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/MainContainer:TitleMainContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/SubContainer:TitleSubContainer" },
+			{ "TitleScene", "TitleSceneController+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/TopContainer:TitleTopContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/MainContainer:TitleMainContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/SubContainer:TitleSubContainer"
+				+ "+-UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/MainContainer/mStoryBase/ExchangeButton/SaleObject+UIRoot/MainCamera/ControllPanel/Announce:TitleAnnounceContainer" },
 			{ "StoryScene", "StoryDownloadController" },
 			{ "StorySceneNovel", "StoryDownloadController" },
 			{ "PlayScene", "ScriptEngineController+PlayNovelController" },
@@ -62,8 +63,12 @@ namespace Player
 			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
 			{ "FreeTab", "FreeTabContainer" }, { "NewTab", "NewTabController" }, { "FeatureTab", "FeatureTabContainer" },
 			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
-			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)" },
-			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver"
+			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)+ImageBase:UIButton(onClick=@ImageBase.OnTitleRecommendQuestionButton)" },
+			{ "CaptionTitle", "CaptionTitleContainer+Texture:UIButton(onClick=@.ShowPopupTitleDetail)+PrologueSprite:UIButton(onClick=@.OnTapPrologue)" },
+			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController" },
+			{ "MyRoomClosetPopup", "MyRoomClosetPopup+-ScrollPanel/DressContainer/ItemBase/Frame+-ScrollPanel/CommentPackContainer/ItemBase/Frame"
+				+ "+-ScrollPanel/BackGroundContainer/ItemBase/Frame+-ScrollPanel/BackGroundMusicContainer/ItemBase/Frame" },
+			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment"
 				+ "+_Panel_Search:SearchTop.SearchFormUI(_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
 				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
 				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
@@ -183,6 +188,7 @@ namespace Player
 			if (SceneTable.TryGetValue(scene, out var parts))
 				foreach (var part in parts.Split('+').Skip(1))
 				{
+					if (part.StartsWith("-")) { GameObject.Find(part.Substring(1)).SetActive(false); continue; }
 					int colon = part.IndexOf(':'), paren = part.IndexOf('(');
 					var t = FindType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
 					string path = colon < 0 ? null : part.Substring(0, colon);
@@ -277,23 +283,31 @@ namespace Player
 		}
 		static string Prop(object o, string name) { return Prop<object>(o, name)?.ToString() ?? ""; }
 
-		// ---- tap / type: objects by path, never built ----
+		// ---- tap / type: objects by path; "name[n]" is the n-th shown child of that name; a part that the prefab would hold
+		// and the code has not looked up yet is built on demand, as the code's own lookups build it ----
 		static GameObject Resolve(string path)
 		{
 			var parts = path.Trim('/').Split('/');
-			foreach (var start in FindAll(parts[0]))
-			{
-				var t = start.transform;
-				for (int i = 1; i < parts.Length && t != null; i++)
+			for (int build = 0; build < 2; build++)
+				foreach (var start in FindAll(parts[0]))
 				{
-					Transform next = null;
-					foreach (Transform ch in t) if (ch.name == parts[i] && ch.gameObject.activeInHierarchy) { next = ch; break; }
-					t = next;
+					var t = start.transform;
+					for (int i = 1; i < parts.Length && t != null; i++) t = Child(t, parts[i], build == 1);
+					if (t != null) return t.gameObject;
 				}
-				if (t != null) return t.gameObject;
-			}
 			Console.WriteLine("no active object " + path);
 			return null;
+		}
+
+		static Transform Child(Transform t, string part, bool build)
+		{
+			int n = 1, br = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+			if (br > 0 && int.TryParse(part.Substring(br + 1, part.Length - br - 2), out n)) part = part.Substring(0, br);
+			else n = 1;
+			var named = t.Cast<Transform>().Where(ch => ch.name == part).ToList();
+			if (named.Count == 0) return build ? t.Find(part) : null;
+			var shown = named.Where(ch => ch.gameObject.activeInHierarchy).ToList();
+			return n >= 1 && n <= shown.Count ? shown[n - 1] : null;
 		}
 
 		static IEnumerable<GameObject> FindAll(string name)
@@ -320,7 +334,8 @@ namespace Player
 			string text = sp < 0 ? "" : rest.Substring(sp + 1);
 			var go = Resolve(path);
 			if (go == null) return;
-			var input = go.GetComponents<Component>().FirstOrDefault(c => Is(c.GetType(), "UIInput") || Is(c.GetType(), "UIProgressBar"));
+			var input = go.GetComponents<Component>().FirstOrDefault(c => Is(c.GetType(), "UIInput") || Is(c.GetType(), "UIProgressBar"))
+				?? go.GetComponent(FindType("UIInput"));   // an input built on demand gets its UIInput as the code's lookup would
 			if (input == null) { Console.WriteLine("no UIInput or slider on " + path); return; }
 			var value = input.GetType().GetProperty("value");   // a slider's value is a number ("type BgmSlider 0.8")
 			value.SetValue(input, Convert.ChangeType(text, value.PropertyType, CultureInfo.InvariantCulture));
@@ -337,9 +352,14 @@ namespace Player
 			int dot = words[0].LastIndexOf('.');
 			string typeName = words[0].Substring(0, dot), method = words[0].Substring(dot + 1);
 			var args = words.Skip(1).ToArray();
-			var comps = EngineHost.Roots().SelectMany(r => r.GetComponentsInChildren<Component>(true))
+			// "path/Component.Method": the component on that object; else the live ones, a shown one first, and of popups the top one
+			int slash = typeName.LastIndexOf('/');
+			GameObject on = slash < 0 ? null : Resolve(typeName.Substring(0, slash));
+			if (slash >= 0 && on == null) return;
+			if (slash >= 0) typeName = typeName.Substring(slash + 1);
+			var comps = (on != null ? on.GetComponents<Component>() : EngineHost.Roots().SelectMany(r => r.GetComponentsInChildren<Component>(true)))
 				.Where(c => c.GetType().Name == typeName || c.GetType().FullName == typeName)
-				.OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
+				.OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ThenByDescending(PopupIndex).ToList();
 			if (comps.Count == 0) { Console.WriteLine("no live component " + typeName); return; }
 			var target = comps[0];
 			// a public method is a handler the scene file would have wired; a non-public one, an event the missing
@@ -358,6 +378,15 @@ namespace Player
 			if (r is IEnumerator e2 && target is MonoBehaviour mb) mb.StartCoroutine(e2);
 			Console.WriteLine("called " + typeName + "." + method + (m.ReturnType != typeof(void) && !(r is IEnumerator) ? " -> " + r : ""));
 			EngineHost.RunFrame();
+		}
+
+		// 1 + the place of the popup that holds the component among the open popups (the last opened is on top), 0 outside popups
+		static int PopupIndex(Component c)
+		{
+			var panel = FindType("PopupPanel");
+			for (var t = c.transform; panel != null && t.parent != null; t = t.parent)
+				if (t.parent.gameObject.GetComponents(panel).Length > 0) return t.GetSiblingIndex() + 1;
+			return 0;
 		}
 
 		static object Parse(string s, Type t)

@@ -19,7 +19,9 @@ namespace UnityEngine
 		// A prefab carries the game's component of its own name (Prefabs/Popup/PolicyPopup -> PolicyPopup); the Player
 		// names here the prefabs whose components are named otherwise, as its scene table does: "A+B+child/path:C", and
 		// a part may end in "(field=value,field.sub=value)", values the prefab file held (enums, numbers, strings;
-		// "@" the prefab's root, "@a/b" an object of it, "@a|@b" an array of them).
+		// "@" the prefab's root, "@a/b" an object of it, "@a|@b" an array of them, "@a/b.Method" in a list of
+		// EventDelegates: a call to Method of that object's component). A part "-child/path" is an object the prefab holds
+		// hidden; "!child/path" a name the prefab does not hold there (Find builds none until the code places one).
 		public static Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
 
 		internal static Type PrefabComponent(string prefabName)
@@ -34,6 +36,14 @@ namespace UnityEngine
 			if (!PrefabComponents.TryGetValue(prefabName, out var spec)) { var t = PrefabComponent(prefabName); if (t != null) go.AddComponent(t); return; }
 			foreach (var part in spec.Split('+'))
 			{
+				if (part.StartsWith("-")) { go.transform.Find(part.Substring(1)).gameObject.activeFlag = false; continue; }
+				if (part.StartsWith("!"))
+				{
+					int cut = part.LastIndexOf('/');
+					var on = cut < 0 ? go : go.transform.Find(part.Substring(1, cut - 1)).gameObject;
+					(on.absent ??= new List<string>()).Add(part.Substring(cut + 1).TrimStart('!'));
+					continue;
+				}
 				int paren = part.IndexOf('('), colon = part.LastIndexOf(':', paren < 0 ? part.Length - 1 : paren);
 				var t = GameType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
 				var host = colon < 0 ? go : go.transform.Find(part.Substring(0, colon)).gameObject;
@@ -49,6 +59,20 @@ namespace UnityEngine
 					{
 						// a reference the prefab held: "@" its root, "@a/b" one of its objects
 						var f = c.GetType().GetField(set.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+						if (IsList(f.FieldType))
+						{
+							// the delegates the prefab wired: "@a/b.Method", each a call to that object's component that has Method
+							var list = (IList)f.GetValue(c);
+							foreach (var d in v.Split('|'))
+							{
+								int dot = d.LastIndexOf('.');
+								var o = dot > 1 ? go.transform.Find(d.Substring(1, dot - 1)).gameObject : go;
+								string method = d.Substring(dot + 1);
+								var mb = o.comps.OfType<MonoBehaviour>().First(x => x.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+								list.Add(Activator.CreateInstance(f.FieldType.GetGenericArguments()[0], mb, method));
+							}
+							continue;
+						}
 						if (f.FieldType.IsArray)
 						{
 							// an array the prefab held: "@a|@b"
@@ -380,7 +404,7 @@ namespace UnityEngine
 
 		static GameObject CopyGo(GameObject s, Transform parentCopy, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(s.name) { autoBuild = s.autoBuild, autoDepth = s.autoDepth, floating = s.floating, layer = s.layer, tag = s.tag };
+			var g = new GameObject(s.name) { autoBuild = s.autoBuild, absent = s.absent, autoDepth = s.autoDepth, layer = s.layer, tag = s.tag };
 			g.activeFlag = s.activeFlag;
 			map[s] = g;
 			map[s.tr] = g.tr;
@@ -445,6 +469,17 @@ namespace UnityEngine
 			{
 				var copy = v.GetType().IsValueType ? v : Activator.CreateInstance(v.GetType(), true);
 				foreach (var f in SerializedFields(v.GetType(), false)) f.SetValue(copy, CopyValue(f.GetValue(v), map));
+				return copy;
+			}
+			if (v != null && IsStandIn(v.GetType()) && !v.GetType().IsValueType && IsCopyable(v.GetType()) && !IsList(v.GetType()))
+			{
+				// a toolkit's object (an EventDelegate) that refers into the copy is copied with its serialized fields, the
+				// references remapped to the copy's own objects, as the engine's Instantiate does; any other stays shared
+				var fields = v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+					.Where(f => (f.IsPublic || HasAttribute(f, "SerializeField")) && !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0).ToList();
+				if (!fields.Any(f => f.GetValue(v) is Object o && map.ContainsKey(o))) return v;
+				var copy = Activator.CreateInstance(v.GetType(), true);
+				foreach (var f in fields) f.SetValue(copy, CopyValue(f.GetValue(v), map));
 				return copy;
 			}
 			if (v != null && IsList(v.GetType()))

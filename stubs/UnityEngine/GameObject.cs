@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal bool autoBuild;      // built on demand: fields filled, Find builds children, GetComponent adds
 		internal int autoDepth;       // nesting of auto-filled fields
 		internal bool floating;       // made for a field; a Find(path) of its name may still move it
+		internal List<string> absent; // names of children its prefab does not hold: Find builds none of them
 		internal bool isAsset;        // a Resources prefab template: never awake, never found
 		internal bool dontDestroy;
 		string goTag = "Untagged";

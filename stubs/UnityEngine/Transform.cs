@@ -59,7 +59,7 @@ namespace UnityEngine
 				foreach (var c in t.children) if (c.go.name == part && !c.destroyed && !c.go.destroyed) { next = c; break; }
 				if (next == null)
 				{
-					if (!t.go.autoBuild) return null;
+					if (!t.go.autoBuild || (t.go.absent != null && t.go.absent.Contains(part))) return null;
 					next = (EngineHost.AdoptFloating(t.go, part) ?? EngineHost.BuildChild(t.go, part, t.go.autoDepth)).tr;
 				}
 				t = next;
