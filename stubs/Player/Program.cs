@@ -24,7 +24,7 @@ namespace Player
 			{ "UserRestoreScene", "UserRestoreSceneController" },
 			{ "HomeScene", "HomeSceneController" },
 			{ "TitleScene", "TitleSceneController+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/TopContainer:TitleTopContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/MainContainer:TitleMainContainer+UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/SubContainer:TitleSubContainer"
-				+ "+-UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/MainContainer/mStoryBase/ExchangeButton/SaleObject+UIRoot/MainCamera/ControllPanel/Announce:TitleAnnounceContainer" },
+				+ "+-UIRoot/MainCamera/ControllPanel/ScrollPanel/SlideContainer/MainContainer/StoryGrid/StoryBase/ExchangeButton/SaleObject+UIRoot/MainCamera/ControllPanel/Announce:TitleAnnounceContainer" },
 			{ "StoryScene", "StoryDownloadController" },
 			{ "StorySceneNovel", "StoryDownloadController" },
 			{ "PlayScene", "ScriptEngineController+PlayNovelController" },
@@ -301,11 +301,11 @@ namespace Player
 
 		static Transform Child(Transform t, string part, bool build)
 		{
-			int n = 1, br = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+			int n = 0, br = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
 			if (br > 0 && int.TryParse(part.Substring(br + 1, part.Length - br - 2), out n)) part = part.Substring(0, br);
-			else n = 1;
 			var named = t.Cast<Transform>().Where(ch => ch.name == part).ToList();
-			if (named.Count == 0) return build ? t.Find(part) : null;
+			if (named.Count == 0) return build && n == 0 ? t.Find(part) : null;
+			if (n == 0) n = 1;
 			var shown = named.Where(ch => ch.gameObject.activeInHierarchy).ToList();
 			return n >= 1 && n <= shown.Count ? shown[n - 1] : null;
 		}
