@@ -65,9 +65,9 @@ namespace Player
 			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
 			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)+ImageBase:UIButton(onClick=@ImageBase.OnTitleRecommendQuestionButton)" },
 			{ "CaptionTitle", "CaptionTitleContainer+Texture:UIButton(onClick=@.ShowPopupTitleDetail)+PrologueSprite:UIButton(onClick=@.OnTapPrologue)" },
-			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController" },
-			{ "MyRoomClosetPopup", "MyRoomClosetPopup+-ScrollPanel/DressContainer/ItemBase/Frame+-ScrollPanel/CommentPackContainer/ItemBase/Frame"
-				+ "+-ScrollPanel/BackGroundContainer/ItemBase/Frame+-ScrollPanel/BackGroundMusicContainer/ItemBase/Frame" },
+			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController+-selectImagePopup/TitleFilter" },
+			{ "MyRoomClosetPopup", "MyRoomClosetPopup" + string.Concat(new[] { "Dress", "CommentPack", "BackGround", "BackGroundMusic" }
+				.Select(c => "+-ScrollPanel/" + c + "Container/ItemBase/Frame+-ScrollPanel/" + c + "Container/ItemBase")) },
 			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment"
 				+ "+_Panel_Search:SearchTop.SearchFormUI(_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
 				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
