@@ -73,12 +73,12 @@ namespace Game.Tests
 			p.Run("call TutorialIntroPanel.OnStartTitleButton"); p.Run("wait");
 			p.Run("call SelectStoryTutorialPanel.OnTitleRecommendButton"); p.Run("wait");
 			Assert.Contains("Which kind of story do you like?", p.Run("show"));
-			p.Run("call TitleRecommendQuestion.OnTitleRecommendQuestionButton"); p.Run("wait");
+			p.Run("tap ContentGrid/0"); p.Run("wait");
 			Assert.Contains("Sweet it is! Which hero makes your heart race?", p.Run("show"));
-			p.Run("call TitleRecommendQuestion.OnTitleRecommendQuestionButton"); p.Run("wait");
+			p.Run("tap ContentGrid/1"); p.Run("wait");
 			string result = p.Run("show");
 			Assert.Contains("ResultDisplay", result);
-			Assert.Contains("A prince's romance in the Castle of Roses.", result);
+			Assert.Contains("A school-days love at Sakura Academy.", result);
 			Assert.Contains("[GameServer] get_title_recommend_api ok", p.Log);
 		}
 
