@@ -17,7 +17,7 @@ namespace Player
 	{
 		// Each scene and the controller its scene file held (type names, resolved at run time). "A+B+Name:C": the scene's
 		// other components, B on the controller object, C on a child object called Name (or at "UIRoot/..." under the canvas);
-		// "C(field=value,...)" also sets the values the scene file held for C.
+		// "C(field=value,field.sub=value,...)" also sets the values the scene file held for C (enums by name).
 		static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
 		{
 			{ "TopScene", "TopSceneController" },
@@ -37,7 +37,12 @@ namespace Player
 			{ "MyRoomScene", "MyRoomSceneController" },
 			{ "SkinScene", "SkinSceneController+UIRoot/WindowMargin:WindowMargin" },
 			{ "AlbumListScene", "AlbumListSceneController" },
-			{ "SearchTop", "SearchTop.SearchTopSceneController" },
+			{ "SearchTop", "SearchTop.SearchTopSceneController"
+				+ "+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)"
+				+ "+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)"
+				+ "+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)"
+				+ "+_Panel_Search:SearchTop.SearchFormUI(_CurrentCategory=title,_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
+				+ "+HomeSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver" },
 			{ "SearchResultScene", "SearchResultSceneController" },
 			{ "BundleScene", "BundleSceneController" },
 			{ "CampaignScene", "CampaignSceneController" },
@@ -191,10 +196,7 @@ namespace Player
 					var c = host.GetComponent(t) ?? host.AddComponent(t);
 					// "(field=value,...)": values the scene file held for that component
 					if (paren >= 0) foreach (var set in part.Substring(paren + 1).TrimEnd(')').Split(','))
-					{
-						var f = t.GetField(set.Substring(0, set.IndexOf('=')), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-						f.SetValue(c, Convert.ChangeType(set.Substring(set.IndexOf('=') + 1), f.FieldType, CultureInfo.InvariantCulture));
-					}
+						EngineHost.SetPath(c, set.Substring(0, set.IndexOf('=')).Split('.'), 0, set.Substring(set.IndexOf('=') + 1));
 				}
 			var uiRoot = GameObject.Find("UIRoot");
 			if (uiRoot == null) return;

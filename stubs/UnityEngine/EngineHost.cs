@@ -72,7 +72,7 @@ namespace UnityEngine
 			}
 		}
 
-		static object SetPath(object o, string[] names, int i, string value)
+		internal static object SetPath(object o, string[] names, int i, string value)
 		{
 			var f = o.GetType().GetField(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			object v = i + 1 < names.Length ? SetPath(f.GetValue(o), names, i + 1, value)
