@@ -52,6 +52,7 @@ namespace SearchTop
             yield return StartCoroutine(SearchTagDao.Using());
 
             UIController.Singleton()._TagListContainer.LineUp();
+            UIController.Singleton().LineUpTitleTags();
         }
 
         public void Search(string search_words, SearchResultDao.SortOrderPair orders, SearchResultDto.Category category)

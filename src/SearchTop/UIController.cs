@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 namespace SearchTop
@@ -41,6 +43,9 @@ namespace SearchTop
 
         // タグリストコンテナ
         public TagListContainer _TagListContainer;
+
+        // タイトル毎のタグリストコンテナ（タイトル一覧の1行）
+        public TitleTagListContainer _TitleTagListContainer;
 
         /// <summary>
         /// Each tab has two GameObjects, one drawn when selected and one when not. Switch always
@@ -463,6 +468,22 @@ namespace SearchTop
                 contentsPanelClipOffsetBase = contentsPanel.GetComponent<UIPanel>().clipOffset;
 
             }
+        }
+
+        // タイトル一覧：タグを持つタイトル1つにつき1行、タグのタップでそのタグのタイトル検索
+        public void LineUpTitleTags()
+        {
+            foreach (MTitleDto title in MasterDao.MTitleDao.GetDtoList())
+            {
+                IList tagIdList = SearchTagDao.GetTitleTagList(title.TitleId, SearchTagDao.TitleAndTagList);
+                if (tagIdList == null) continue;
+                TitleTagListContainer row = Instantiate(_TitleTagListContainer, _Panel_Titles.transform);
+                row.name = title.TitleId.ToString();
+                row.transform.Find("TitleLabel").GetComponent<UILabel>().text = title.Name;
+                // タグIDはJSONの数値（long）で届くため、LineUpが読むintにする
+                row.LineUp(tagIdList.Cast<object>().Select(Convert.ToInt32).ToList());
+            }
+            _Panel_Titles.GetComponent<UIGrid>().Reposition();
         }
 
         // 選択中以外のタグのボタンを初期化
