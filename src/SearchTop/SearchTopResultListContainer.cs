@@ -343,8 +343,7 @@ namespace SearchTop
 
         public void Button_SeeMore()
         {
-            var popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>(PREFAB_PATH), null);
-            popup.GetComponent<SearchResultListPopup>().Show(_category);
+            StartCoroutine(ReadMore());
         }
 
         private void SearchTopResultListContainer_OnScrollDown()
