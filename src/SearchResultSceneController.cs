@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// Search result screen. It collects the ids of titles that match by name, keywords or character
+/// Search result screen. It collects the ids of titles that match by name, kana or character
 /// name, then builds one button per match. Buttons are ordered newest release first, and the
 /// ComingSoon entry always stays last.
 /// </summary>
@@ -306,7 +306,7 @@ public class SearchResultSceneController : MonoBehaviour
 		var titleDtoList = MasterDao.MTitleDao.GetDtoList ();
 		foreach(var titleDto in titleDtoList)
 		{
-			// Keywords are checked only when the name misses, so an id is added at most once.
+			// Kana is checked only when the name misses, so an id is added at most once.
 			if(regex.IsMatch(titleDto.Name.Replace( "　", " " ))) matchIdList.Add (titleDto.TitleId);
 			else if(regex.IsMatch(titleDto.Kana.Replace( "　", " " ))) matchIdList.Add (titleDto.TitleId);
 		}
