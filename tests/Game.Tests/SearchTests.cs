@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The search tab of the home screen (issue 14), on the server stand-in's data.</summary>
+	/// <summary>The search tab of the home screen and the SearchTop scene (issues 14, 20), on the server stand-in's data.</summary>
 	public class SearchTests
 	{
 		// A data folder where TopScene has run once (registration done); each test gets its own copy.
@@ -57,7 +57,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TagSearchListsTaggedStoriesAndSeeMoreOpensPopup()
+		public void TagSearchListsTaggedStoriesAndSeeMoreReadsNextPage()
 		{
 			using var p = OpenSearchTab();
 			p.Run("call UIController.Tab_SwithToSearch");
@@ -68,9 +68,32 @@ namespace Game.Tests
 			p.Run("call SearchTopResultListContainer.Button_SeeMore");
 			p.Run("wait");
 			string shown = p.Run("show");
-			int popup = shown.IndexOf("SearchResultListPopup(Clone)", StringComparison.Ordinal);
-			Assert.True(popup >= 0, shown);
-			Assert.Contains("Title [label \"Leon's Route\"]", shown.Substring(popup));
+			Assert.Contains("answers get_search_result_api@tags=[\"#Sweet\"]&limit_min=10.json", p.Log);
+			Assert.DoesNotContain("SearchResultListPopup", shown);
+			Assert.Contains("Title [label \"Leon's Route\"]", shown);
+		}
+
+		[Fact]
+		public void SearchTopFromFooterShowsTagsAndKeywordResults()
+		{
+			using var p = PlayerSession.StartOnCopy("HomeScene", registered.Value);
+			p.Do("call HeaderFooterPanel.OnListButton", "wait");
+			Assert.Equal("SearchTop", p.Run("scene").Trim());
+			Assert.Contains("_label [label \"#Comedy\"]", p.Run("show"));
+			p.Do("call UIController.Tab_SwithToSearch", "type _Panel_Search/_InputField Leon", "call SearchFormUI.Button_Search", "wait");
+			Assert.Contains("Title [label \"Leon's Route\"]", p.Run("show"));
+		}
+
+		[Fact]
+		public void TitleTabFromBannerListsTitleTagsAndTagTapSearchesIt()
+		{
+			using var p = PlayerSession.StartHome();
+			p.Do("tap Announce/BannerGrid/3", "wait");
+			Assert.Equal("SearchTop", p.Run("scene").Trim());
+			Assert.Matches(@"_Panel_Titles\s+1\s+_root\s+#Mystery[\s\S]*TitleLabel \[label ""Castle of Roses""\]", p.Run("show"));
+			p.Do("tap _Panel_Titles/3/_root/#Sweet/Btn", "wait");
+			Assert.Contains("answers get_search_result_api@tags=[\"#Sweet\"].json", p.Log);
+			Assert.Matches(@"_tab_title\s+container[\s\S]*Title \[label ""Sakura Academy""\]", p.Run("show"));
 		}
 
 		[Fact]
