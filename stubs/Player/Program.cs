@@ -69,7 +69,7 @@ namespace Player
 			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
 			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)" },
 			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver"
-				+ "+_Panel_Search:SearchTop.SearchFormUI(_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
+				+ "+_Panel_Search:SearchTop.SearchFormUI(_CurrentCategory=title,_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
 				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
 				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
 				+ "+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer" },
