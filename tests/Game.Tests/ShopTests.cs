@@ -66,9 +66,11 @@ namespace Game.Tests
 			Assert.Contains("GiftLabel [label \"New Year Present\"]", shown);
 			shown = p.Do("tap GiftGrid/5001/GetButton", "wait", "show");
 			Assert.Contains("PointLabel [label \"Coins: 100\\n\"]", shown);
+			Assert.Contains("PointLabel [label \"200\"]", shown);
 			Assert.DoesNotContain("New Year Present", shown);
 			shown = p.Do("call GiftGetPopup.OnCloseButton", "tap GiftGetAllPanel/Button", "wait", "show");
 			Assert.Contains("PointLabel [label \"Coins: 50\\nHearts: 5\"]", shown);
+			Assert.Contains("HeartLabel [label \"10\"]", shown);
 			Assert.Contains("[label \"No Coins/Hearts available.\"]", shown);
 			Assert.Contains("[GameServer] stock_receive_api", p.Log);
 		}
