@@ -4,10 +4,10 @@ namespace Game.Tests
 {
 	public class GachaTests
 	{
-		// From the Player start: agree, home, MyRoom, its event button: the gacha event list.
-		static PlayerSession EventList()
+		// From the Player start: agree, home, MyRoom, its event button: the gacha event list (GAME_SERVER_PARAMS set when given).
+		static PlayerSession EventList(string serverParams = null)
 		{
-			var p = PlayerSession.StartHome();
+			var p = PlayerSession.StartHome(serverParams == null ? null : new System.Collections.Generic.Dictionary<string, string> { { "GAME_SERVER_PARAMS", serverParams } });
 			p.Do("call HeaderFooterPanel.OnVipButton", "wait", "call MyRoomSceneController.OnTapEventButton", "wait");
 			Assert.Equal("GachaEventListScene", p.Run("scene").Trim());
 			return p;
@@ -42,6 +42,19 @@ namespace Game.Tests
 			Assert.Contains("ItemName [label \"Knight's Uniform\"]", shown);
 			Assert.Contains("HeartLabel [label \"10\"]", shown);
 			Assert.Contains("GetLabel [label \"3\"]", shown);
+		}
+
+		/// <summary>With a gacha coupon (coupon=1) one play asks to use it; the coupon list pays the play.</summary>
+		[Fact]
+		public void SinglePlayPaidWithACoupon()
+		{
+			using var p = EventList("coupon=1");
+			string shown = p.Do("tap ActiveGridParent/000/Button", "wait", "tap SubGachaTexture", "wait", "call MessagePopup.OnLeftButton", "wait", "show");
+			Assert.Contains("UseLimit [label \"Valid: 2024/6/1 - Indefinite\"]", shown);
+			shown = p.Do("tap CouponGachaListPopup(Clone)/couponPanel/Grid/0000/TapField", "tap CouponGachaListPopup(Clone)/SelectButton", "wait", "show");
+			Assert.Contains("UseHeartLabel [label \"Coupons: 2 ▶ 1\"]", shown);
+			Assert.Contains("scene GachaEventResultScene", p.Do("call GachaPlayExchangePopup.OnGachaPlayExecute", "wait", "call GachaPlayEffectController.OnAniamtionFinished", "wait", "show"));
+			Assert.Contains("[GameServer] gacha_play_api answers gacha_play_api@coupon_m_get_item_id=9003.json", p.Log);
 		}
 
 		/// <summary>Too few hearts for the multi play: the code's shortage message shows and nothing is posted.</summary>

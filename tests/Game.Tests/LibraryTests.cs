@@ -25,6 +25,17 @@ namespace Game.Tests
 			Assert.Contains("Castle of Roses Spring Campaign", p.Run("show"));
 		}
 
+		/// <summary>The campaign scene (reached by the debug panel's scene button) lists the campaign titles, newest campaign first.</summary>
+		[Fact]
+		public void CampaignSceneListsTitlesNewestFirst()
+		{
+			using var p = PlayerSession.StartHome();
+			string shown = p.Do("call DebugPanel.TapDebugButton", "call DebugPanel.OnTapSceneChange", "tap DebugPanel/ScenePanel/SceneButton_CampaignScene", "wait", "show");
+			Assert.Equal("CampaignScene", p.Run("scene").Trim());
+			Assert.Matches(@"TitleGrid\s+2\s[\s\S]*\n      1\n[\s\S]*\n      3\n", shown.Replace("\r", ""));
+			Assert.Contains("[GameServer] get_campaign_title_api ok", p.Log);
+		}
+
 		/// <summary>Job 2: the profile's name and icon are saved through the profile DAOs.</summary>
 		[Fact]
 		public void ProfileEditSavesNameAndIcon()

@@ -92,6 +92,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StoryCouponExchangesTheStoryForNoCoins()
+		{
+			using var p = Home("coupon=1");
+			string shown = p.Do("call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait",
+				"call GstoryExchangeCouponPopup.OnTapExchangeButton", "wait", "show");
+			Assert.Contains("UseLimit [label \"Valid: 2024/5/1 - 2099/12/31\"]", shown);
+			shown = p.Do("tap CouponStoryListPopup(Clone)/SelectButton", "wait", "show");
+			Assert.Contains("You haven't selected a coupon.", shown);
+			shown = p.Do("call MessagePopup.OnCenterButton", "tap CouponStoryListPopup(Clone)/couponPanel/Grid/0000/TapField",
+				"tap CouponStoryListPopup(Clone)/SelectButton", "wait", "show");
+			Assert.Contains("ItemPoint [label \"0 Coins\"]", shown);
+			Assert.Contains("Exchanged.\\n\\nCurrent Coins: 100 Coins", p.Do("call ExchangePopup.OnExchangeButton", "wait", "show"));
+			Assert.Contains("[GameServer] post_exchange_item_api answers post_exchange_item_api@m_exchange_item_id=1020&coupon_m_get_item_id=5101.json", p.Log);
+		}
+
+		[Fact]
+		public void CouponReceivedAtHomeShowsItsDetail()
+		{
+			using var p = Home("coupon_get=1");
+			string shown = p.Do("call TutorialIntroPanel.OnSkipButton", "wait", "call SelectStoryTutorialPanel.OnTapTitleChoice", "wait",
+				"call HeaderFooterPanel.OnHomeButton", "wait", "call LoginBonusPopup.OnCloseButton", "wait", "show");
+			Assert.Contains("as a bonus for Login Bonus.", shown);
+			shown = p.Do("tap CouponGetPopup(Clone)/CheckButton", "wait", "show");
+			Assert.Contains("Label [label \"Read one chapter of any main story for free.\"]", shown);
+		}
+
+		[Fact]
 		public void ChallengesListAndATapChallengeShowsTheThanksPopup()
 		{
 			using var p = Home();

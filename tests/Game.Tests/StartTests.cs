@@ -132,6 +132,24 @@ namespace Game.Tests
 			Assert.Equal("MyPageScene", p.Run("scene").Trim());
 		}
 
+		/// <summary>Facebook transfer: a Facebook account without data is linked (complete popup); one holding other data
+		/// (fb_registered=1) asks first, and its OK moves to that account.</summary>
+		[Fact]
+		public void FacebookTransferLinksOrMovesToTheLinkedAccount()
+		{
+			using (var p = PlayerSession.StartAgreed())
+			{
+				Assert.Contains("TransferFbCompletePopup(Clone)", p.Do("call TopSceneController.OnTransferButton", "wait", "call TrasferSelectionPopup.OnFacebookTransferButton", "wait", "show"));
+			}
+			using (var p = PlayerSession.StartAgreed(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "fb_registered=1" } }))
+			{
+				string shown = p.Do("call TopSceneController.OnTransferButton", "wait", "call TrasferSelectionPopup.OnFacebookTransferButton", "wait", "show");
+				Assert.Contains("LabelPlayerName [label \"[FF0000]Anna Smith\"]", shown);
+				Assert.Contains("Data transfer completed.", p.Do("call TransferFbConfirmPopup.OnOkButton", "wait", "show"));
+				Assert.Contains("[GameServer] user_transfer_api answers user_transfer_api@facebook_id=100000000000001.json", p.Log);
+			}
+		}
+
 		static PlayerSession OpenTransferPopup()
 		{
 			var p = PlayerSession.StartAgreed();

@@ -99,27 +99,65 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] review_check_api ok", p.Log);
 		}
 
-		// Chapter 01 of story 101 read to its end (as PlayTests walks it): story_end_api's flags pick the clear scene's popups.
-		[Fact]
-		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
+		// Chapter 01 of story 101 read to its end (as PlayTests walks it), in the clear scene (GAME_SERVER_PARAMS set when given).
+		static PlayerSession ClearScene(string serverParams = null)
 		{
-			using var p = OpenDetail(101);
-			p.Do("tap StoryGrid/01", "wait");
+			var p = PlayerSession.StartHome(serverParams == null ? null : new System.Collections.Generic.Dictionary<string, string> { { "GAME_SERVER_PARAMS", serverParams } });
+			p.Do("call HomeSceneController.ShowPopupStoryDetail 101", "wait", "tap StoryGrid/01", "wait");
 			for (int i = 0; i < 10 && !p.Run("show").Contains("NameInputPopup"); i++) p.Run("wait");
 			p.Do("type lastNameInput Smith", "type firstNameInput Anna", "call NameInputPopup.OnPressOkButton", "wait");
 			for (int i = 0; i < 5 && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
 			p.Do("call NovelSelectController.SelectChoice 1", "wait",
 				"call NovelController.NovelController_OnCenterChanged NovelDialog/_Grid/Empty_25", "wait", "call NovelUrgeButton.Button_NextChapter");
 			for (int i = 0; i < 60 && p.Run("scene").Trim() != "ClearPopupScene"; i++) p.Run("wait 5");
+			return p;
+		}
+
+		// story_end_api's flags pick the clear scene's popups; the next story (103) is offered for coins.
+		[Fact]
+		public void ClearSceneShowsRatingNextStoryAndChapterPopups()
+		{
+			using var p = ClearScene();
 			Assert.Contains("Message [label \"How would you rate this story?\"]", p.Do("wait", "show"));
 			string s = p.Do("call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait",
 				"call MessagePopup.OnCenterButton", "wait", "show");
 			Assert.Contains("MessageLabel [label \"Leon's story goes on: the oath at the rose garden.\"]", s);
 			Assert.Contains("Label [label \"Purchase 2 \\n(100 Coins)\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
+			Assert.Contains("ItemPoint [label \"300 Coins\"]", p.Do("call GstoryPopupContainer.OnStoryPurchaseButton", "wait", "call GstoryExchangePopup.OnPointButton", "wait", "show"));
+			Assert.Contains("[GameServer] get_exchange_item_id_api answers get_exchange_item_id_api@m_gstory_id=103.json", p.Log);
+			p.Do("call ExchangePopup.OnCloseButton", "wait", "call GstoryExchangePopup.OnCloseButton", "wait");
 			Assert.Contains("StoryLabel [label \"Pirate's Promise: Prologue\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
 			Assert.Equal("TitleScene", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "scene").Trim());
 			Assert.Contains("[GameServer] story_rating_regist_api answers story_rating_regist_api@gstory_id=101&rating_number=4.json", p.Log);
 			Assert.Contains("[GameServer] story_end_next_detail_api ok", p.Log);
+		}
+
+		// A time sale (time_sale=1): the home's sale button opens the sale popup, whose purchase asks the sale price.
+		[Fact]
+		public void TimeSaleButtonOpensTheSaleAndItsPrice()
+		{
+			using var p = PlayerSession.StartHome(new System.Collections.Generic.Dictionary<string, string> { { "GAME_SERVER_PARAMS", "time_sale=1" } });
+			string s = p.Do("tap IconButtonGroup/Grid/SaleButton", "wait", "show");
+			Assert.Contains("TitleLabel [label \"Leon's Route\"]", s);
+			Assert.Contains("TimeText [label \"05:59:5", s);
+			s = p.Do("call StoryTimeSalePopup.OnStoryPurchaseButton", "wait", "show");
+			Assert.Contains("ItemPoint [label \"200 Coins\"]", s);
+		}
+
+		// With a coupon for the next story (coupon=1), buying it from the clear scene goes through the coupon list.
+		[Fact]
+		public void ClearSceneBuysTheNextStoryWithACoupon()
+		{
+			using var p = ClearScene("coupon=1");
+			p.Do("wait", "call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait",
+				"call MessagePopup.OnCenterButton", "wait", "call StoryClearPopup.OnTapCloseutton", "wait");
+			string s = p.Do("call GstoryPopupContainer.OnStoryPurchaseButton", "wait", "call GstoryExchangeCouponPopup.OnTapExchangeButton", "wait", "show");
+			Assert.Contains("CouponNextStoryListPopup(Clone)", s);
+			Assert.Contains("Name [label \"Chapter Coupon\"]", s);
+			s = p.Do("tap CouponNextStoryListPopup(Clone)/couponPanel/Grid/0000/TapField", "tap CouponNextStoryListPopup(Clone)/SelectButton", "wait", "show");
+			Assert.Contains("ItemPoint [label \"0 Coins\"]", s);
+			Assert.Contains("Exchanged.\\n\\nCurrent Coins: 100 Coins", p.Do("call ExchangePopup.OnExchangeButton", "wait", "show"));
+			Assert.Contains("[GameServer] post_exchange_item_api answers post_exchange_item_api@m_exchange_item_id=1030&coupon_m_get_item_id=5101.json", p.Log);
 		}
 
 		[Fact]
