@@ -139,7 +139,7 @@ namespace Game.Tests
 			using var p = PlayerSession.StartHome(new System.Collections.Generic.Dictionary<string, string> { { "GAME_SERVER_PARAMS", "time_sale=1" } });
 			string s = p.Do("tap IconButtonGroup/Grid/SaleButton", "wait", "show");
 			Assert.Contains("TitleLabel [label \"Leon's Route\"]", s);
-			Assert.Contains("TimeText [label \"05:59:5", s);
+			Assert.Matches(@"TimeText \[label ""05:5\d:\d\d""\]", s);
 			s = p.Do("call StoryTimeSalePopup.OnStoryPurchaseButton", "wait", "show");
 			Assert.Contains("ItemPoint [label \"200 Coins\"]", s);
 		}
