@@ -66,9 +66,11 @@ namespace Game.Tests
 			Assert.Contains("GiftLabel [label \"New Year Present\"]", shown);
 			shown = p.Do("tap GiftGrid/5001/GetButton", "wait", "show");
 			Assert.Contains("PointLabel [label \"Coins: 100\\n\"]", shown);
+			Assert.Contains("PointLabel [label \"200\"]", shown);
 			Assert.DoesNotContain("New Year Present", shown);
 			shown = p.Do("call GiftGetPopup.OnCloseButton", "tap GiftGetAllPanel/Button", "wait", "show");
 			Assert.Contains("PointLabel [label \"Coins: 50\\nHearts: 5\"]", shown);
+			Assert.Contains("HeartLabel [label \"10\"]", shown);
 			Assert.Contains("[label \"No Coins/Hearts available.\"]", shown);
 			Assert.Contains("[GameServer] stock_receive_api", p.Log);
 		}
@@ -87,6 +89,33 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] get_coupon_detail_api ok", p.Log);
 			p.Do("tap GachaGrid/0001", "wait");
 			Assert.Equal("GachaEventTopScene", p.Run("scene").Trim());
+		}
+
+		[Fact]
+		public void StoryCouponExchangesTheStoryForNoCoins()
+		{
+			using var p = Home("coupon=1");
+			string shown = p.Do("call HomeSceneController.ShowPopupStoryDetail 102", "wait", "tap InformationPanel/Button2", "wait",
+				"call GstoryExchangeCouponPopup.OnTapExchangeButton", "wait", "show");
+			Assert.Contains("UseLimit [label \"Valid: 2024/5/1 - 2099/12/31\"]", shown);
+			shown = p.Do("tap CouponStoryListPopup(Clone)/SelectButton", "wait", "show");
+			Assert.Contains("You haven't selected a coupon.", shown);
+			shown = p.Do("call MessagePopup.OnCenterButton", "tap CouponStoryListPopup(Clone)/couponPanel/Grid/0000/TapField",
+				"tap CouponStoryListPopup(Clone)/SelectButton", "wait", "show");
+			Assert.Contains("ItemPoint [label \"0 Coins\"]", shown);
+			Assert.Contains("Exchanged.\\n\\nCurrent Coins: 100 Coins", p.Do("call ExchangePopup.OnExchangeButton", "wait", "show"));
+			Assert.Contains("[GameServer] post_exchange_item_api answers post_exchange_item_api@m_exchange_item_id=1020&coupon_m_get_item_id=5101.json", p.Log);
+		}
+
+		[Fact]
+		public void CouponReceivedAtHomeShowsItsDetail()
+		{
+			using var p = Home("coupon_get=1");
+			string shown = p.Do("call TutorialIntroPanel.OnSkipButton", "wait", "call SelectStoryTutorialPanel.OnTapTitleChoice", "wait",
+				"call HeaderFooterPanel.OnHomeButton", "wait", "call LoginBonusPopup.OnCloseButton", "wait", "show");
+			Assert.Contains("as a bonus for Login Bonus.", shown);
+			shown = p.Do("tap CouponGetPopup(Clone)/CheckButton", "wait", "show");
+			Assert.Contains("Label [label \"Read one chapter of any main story for free.\"]", shown);
 		}
 
 		[Fact]
