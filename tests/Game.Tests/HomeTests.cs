@@ -23,6 +23,9 @@ namespace Game.Tests
 			Assert.Contains("The story of Midnight Detective begins.", p.Run("show"));
 			p.Run("call HomeSceneController.OnFeatureTab"); p.Run("wait");
 			Assert.Contains("Sweet Romance", p.Run("show"));
+			p.Run("tap Feature/ContentsTable/0001/Table/1/1/BgTexture"); p.Run("wait");
+			Assert.Contains("Claude's Route", p.Run("show"));
+			p.Run("call SeeMorePopup.OnCloseButton"); p.Run("wait");
 			p.Run("call HomeSceneController.OnRankingTab"); p.Run("wait");
 			Assert.Contains("Sota's Route", p.Run("show"));
 			Assert.Contains("[GameServer] home_ranking_api ok", p.Log);
@@ -32,6 +35,26 @@ namespace Game.Tests
 			Assert.Contains("SeeMorePopup(Clone)", more);
 			Assert.Contains("New chapter of Starlight Office: Prologue", more);
 			Assert.Contains("[GameServer] home_caption_api ok", p.Log);
+		}
+
+		/// <summary>A reader with a past (home=more): after the first-launch tutorial, the login bonus, its sale, the favourites popup,
+		/// the story to continue and the score notice open one after another; the free tab holds the daily-free and bundle layouts.</summary>
+		[Fact]
+		public void ReturningReaderSeesHomePopupsInTurn()
+		{
+			using var p = Home(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "home=more" } });
+			p.Do("call TutorialIntroPanel.OnSkipButton", "wait", "call SelectStoryTutorialPanel.OnTapTitleChoice", "wait", "call HeaderFooterPanel.OnHomeButton", "wait");
+			string home = p.Run("show");
+			Assert.Contains("Daily Free", home);
+			Assert.Contains("Castle of Roses Complete Set", home);
+			p.Do("call LoginBonusPopup.OnCloseButton", "wait");
+			Assert.Contains("Completion Bonus", p.Run("show"));
+			p.Do("call LoginBonusSetPopup.OnCloseButton", "wait");
+			Assert.Contains("FavoriteTitleListPopup(Clone)", p.Run("show"));
+			p.Do("call FavoriteTitleListPopup.OnTapCloseButton", "wait");
+			Assert.Contains("Leon's Route: Chapter 2", p.Run("show"));
+			p.Do("call ContinueStoryPanel.OnCloseButton", "wait");
+			Assert.Contains("Leon's Affection Pts.(80)", p.Run("show"));
 		}
 
 		[Fact]
