@@ -141,7 +141,7 @@ namespace GameServer
 				if (failures.TryGetValue(name, out var f) && f.times > 0) {
 					failures[name] = (f.times - 1, f.code);
 					Console.Error.WriteLine("[GameServer] " + name + ": forced error " + f.code);
-					Reply(ctx, 200, "application/json", Envelope.Error(f.code, string.Empty));
+					Reply(ctx, 200, "application/json", Envelope.Error(f.code, FailMessage(f.code)));
 					return;
 				}
 			}
@@ -164,6 +164,13 @@ namespace GameServer
 			}
 			Console.Error.WriteLine("[GameServer] " + name + " ok (uid " + vars["uid"] + ")");
 			Reply(ctx, 200, "application/json", Envelope.Ok(data));
+		}
+
+		/// <summary>The notice a server sends with its maintenance codes (7000: all, 7001: a part); other forced errors carry none.</summary>
+		static string FailMessage(int code)
+		{
+			return code == 7000 ? "The server is under maintenance. Please try again later."
+				: code == 7001 ? "This feature is under maintenance. Please try again later." : string.Empty;
 		}
 
 		/// <summary>A new user: uid, install token and the AES key the client uses from now on.</summary>

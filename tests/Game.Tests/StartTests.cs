@@ -115,6 +115,18 @@ namespace Game.Tests
 			Assert.Contains("PolicyAgreePopup", p.Run("show"));
 		}
 
+		/// <summary>Maintenance (error 7000) shows the server's notice; OK sends the call again.</summary>
+		[Fact]
+		public void MaintenanceShowsTheServersNoticeAndRetries()
+		{
+			var env = new Dictionary<string, string> { { "GAME_SERVER_FAIL", "user_api:1:7000" } };
+			using var p = PlayerSession.Start("TopScene", env: env);
+			Assert.Contains("The server is under maintenance.", p.Run("show"));
+			p.Run("call MessagePopup.OnCenterButton");
+			p.Run("wait");
+			Assert.Contains("user_api ok", p.Log);
+		}
+
 		/// <summary>Job 4: the debug panel opens on the device view (uid decoded), its server button reaches the server (which grants nothing), its scene button changes scene.</summary>
 		[Fact]
 		public void DebugPanelOpensAndItsButtonsRun()
