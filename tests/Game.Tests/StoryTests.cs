@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -179,12 +180,25 @@ namespace Game.Tests
 			Assert.Equal("StoryScene", p.Run("scene").Trim());
 		}
 
+		/// <summary>A bought chapter (purchased=1) shows as purchased and starts its story without an exchange.</summary>
+		[Fact]
+		public void PurchasedChapterStartsTheStory()
+		{
+			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "purchased=1" } });
+			p.Do("call HomeSceneController.ShowPopupStoryDetail 102", "wait");
+			Assert.Contains("Chapter 2\\n(Purchased", p.Run("show"));
+			p.Do("tap StoryGrid/02", "wait");
+			Assert.Equal("StoryScene", p.Run("scene").Trim());
+			Assert.Contains("get_script_api answers get_script_api@scenario_id=1022.json", p.Log);
+		}
+
 		[Fact]
 		public void RewardedAdUnlocksTheChapter()
 		{
 			using var p = OpenDetail(102);
 			p.Run("tap StoryGrid/03");
 			p.Run("wait");
+			Assert.Contains("Watch clip to", p.Run("show"));
 			p.Run("call RewardStoryPopup.OnPlayRewardButton");
 			p.Run("wait");
 			Assert.Contains("[GameServer] reward_play_api ok", p.Log);
