@@ -180,6 +180,26 @@ namespace Game.Tests
 			Assert.Equal("StoryScene", p.Run("scene").Trim());
 		}
 
+		/// <summary>A story end that recommends (recommend=1): the first clear counts, the second shows the recommended stories.</summary>
+		[Fact]
+		public void SecondClearRecommendsStories()
+		{
+			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "recommend=1" } });
+			for (int read = 0; read < 2; read++)
+			{
+				p.Do("call HeaderFooterPanel.OnHomeButton", "wait", "call HomeSceneController.ShowPopupStoryDetail 101", "wait", "tap StoryGrid/01", "wait");
+				for (int i = 0; i < 10 && !p.Run("show").Contains("NameInputPopup") && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
+				if (read == 0) p.Do("type lastNameInput Smith", "type firstNameInput Anna", "call NameInputPopup.OnPressOkButton", "wait");
+				for (int i = 0; i < 5 && !p.Run("scene").StartsWith("PlayScene"); i++) p.Run("wait");
+				p.Do("call NovelSelectController.SelectChoice 1", "wait",
+					"call NovelController.NovelController_OnCenterChanged NovelDialog/_Grid/Empty_25", "wait", "call NovelUrgeButton.Button_NextChapter");
+				for (int i = 0; i < 60 && p.Run("scene").Trim() != "ClearPopupScene"; i++) p.Run("wait 5");
+				p.Run("wait");
+			}
+			Assert.Contains("StoryLabel [label \"Midnight Detective: Prologue\"]", p.Run("show"));
+			Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(p.Log, "get_recommend_api ok").Count);
+		}
+
 		/// <summary>A bought chapter (purchased=1) shows as purchased and starts its story without an exchange.</summary>
 		[Fact]
 		public void PurchasedChapterStartsTheStory()
