@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace Game.Tests
@@ -22,6 +23,8 @@ namespace Game.Tests
 			Assert.Contains("Offer Hearts and collect Leon's roses!", shown);
 			Assert.Contains("Ren's masquerade: one free Offering!", shown);
 			Assert.Contains("[GameServer] gacha_list_api ok", p.Log);
+			Assert.Contains("TutorialIntroPanel(Clone)", shown);
+			Assert.Contains("[GameServer] file /img/tutorial/gacha_3.png", p.Log);
 			shown = p.Do("tap ActiveGridParent/000/Button", "wait", "show");
 			Assert.Contains("scene GachaEventTopScene", shown);
 			Assert.Contains("MaxLabel [label \"/6\"]", shown);
@@ -53,6 +56,22 @@ namespace Game.Tests
 			Assert.Contains("You do not have enough Hearts.", shown);
 			Assert.Contains("Required Hearts：  30", shown);
 			Assert.DoesNotContain("gacha_play_api", p.Log);
+		}
+
+		/// <summary>Enough hearts for the multi play (hearts=50): three prizes, and leaving the result offers the room's bonus chance.</summary>
+		[Fact]
+		public void MultiPlayWinsThreeAndOffersBonusChance()
+		{
+			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "hearts=50" } });
+			p.Do("call HeaderFooterPanel.OnVipButton", "wait", "call MyRoomSceneController.OnTapEventButton", "wait", "tap ActiveGridParent/000/Button", "wait");
+			Assert.Contains("Current Hearts：50 > 20", p.Do("tap MultiGachaTexture", "wait", "show"));
+			string shown = p.Do("call GachaPlayExchangePopup.OnGachaPlayExecute", "wait", "call GachaPlayEffectController.OnAniamtionFinished", "wait", "show");
+			Assert.Contains("gacha_play_api answers gacha_play_api@play_number=3.json", p.Log);
+			Assert.Contains("ItemName [label \"Waltz of Roses\"]", shown);
+			Assert.Contains("HeartLabel [label \"20\"]", shown);
+			shown = p.Do("call GachaEventResultPopup.OnCloseButton", "wait", "call GachaEventResultSceneController.OnEventTopButton", "wait", "show");
+			Assert.Contains("MyRoomBonusChancePopup(Clone)", shown);
+			Assert.Contains("3 more times", shown);
 		}
 
 		/// <summary>Job 3: the item list shows owned and missing items; an item's detail popup opens.</summary>

@@ -113,6 +113,24 @@ namespace Game.Tests
 			Assert.Equal(2, Regex.Matches(p.Log, "myroom_top_api ok").Count);
 		}
 
+		/// <summary>After a trial (myroom=more): the status popup tells of its end; the next visit shows Leon's message, whose
+		/// close is posted; with no room key left, releasing Ren offers the key for coins.</summary>
+		[Fact]
+		public void TrialEndMessageAndKeyPurchasePopupsShow()
+		{
+			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "myroom=more" } });
+			Assert.Contains("Trial ends on", p.Do("call HeaderFooterPanel.OnVipButton", "wait", "show"));
+			p.Do("call MyRoomStatusMessagePopup.OnCloseButton", "wait", "call TutorialIntroPanel.OnSkipButton", "wait",
+				"call HeaderFooterPanel.OnHomeButton", "wait", "call TutorialIntroPanel.OnSkipButton", "wait");
+			Assert.Contains("MessageLabel [label \"Leon has something to tell you.\"]", p.Do("call HeaderFooterPanel.OnVipButton", "wait", "show"));
+			p.Do("call MyRoomCompelMessagePopup.OnCloseButton", "wait");
+			Assert.Contains("post_compel_message_api ok", p.Log);
+			string shown = p.Do("call MyRoomSceneController.OnTapCharaChangeButton", "wait", "tap MyRoomCharaListPopup(Clone)/mItemGrid/002", "wait",
+				"call MyRoomCharaReleasePopup.OnTapUseButton", "wait", "show");
+			Assert.Contains("Would you like to purchase a room key for 300 Coins?", shown);
+			Assert.Contains("You do not have enough Coins.", shown);
+		}
+
 		/// <summary>Job 4: the closet lists the outfits, the "Acquired" filter hides the unowned one, and a chosen outfit is saved.</summary>
 		[Fact]
 		public void ClosetFiltersAndSavesItem()
