@@ -1026,7 +1026,7 @@ public class VoteHomeSceneController : MonoBehaviour {
     /// </summary>
     private void GetChildren(GameObject obj, ref List<GameObject> allChildren)
     {
-        Transform children = obj.GetComponentInChildren<Transform>();
+        Transform children = obj.transform;
         if (children.childCount == 0)
         {
             return;

@@ -26,6 +26,19 @@ namespace Game.Tests
 			return shown.Substring(i);
 		}
 
+		/// <summary>An event in event mode (vote=event, active status 5): the vote home shows announcements, news and the event's web view, no vote buttons.</summary>
+		[Fact]
+		public void EventModeShowsNewsAndTheEventPage()
+		{
+			using var p = PlayerSession.StartHome(new System.Collections.Generic.Dictionary<string, string> { { "GAME_SERVER_PARAMS", "vote=event" } });
+			Assert.Contains("/webview/vote_event/event_info.php?vote=", p.Do("call HomeSceneController.TapVoteHomeButton", "wait"));
+			string shown = p.Run("show");
+			Assert.Contains("NewsName [label \"Interim results are out!\"]", shown);
+			Assert.Contains("Webview\n          WebviewPanel", shown.Replace("\r", ""));
+			Assert.DoesNotContain("VotePopupButton", shown);
+			Assert.DoesNotContain("Exception", p.Log);
+		}
+
 		/// <summary>Job 1: the vote home shows the event, its news, the tickets held and the first-visit tutorials, then the tickets message.</summary>
 		[Fact]
 		public void VoteHomeShowsEventNewsAndTickets()
