@@ -160,6 +160,9 @@ namespace GameServer
 			if (name == "download_api") {
 				DlcList(data, request);
 			}
+			if (name == "get_search_result_api") {
+				Search(data, request);
+			}
 			Console.Error.WriteLine("[GameServer] " + name + " ok (uid " + vars["uid"] + ")");
 			Reply(ctx, 200, "application/json", Envelope.Ok(data));
 		}
@@ -200,6 +203,45 @@ namespace GameServer
 					byte[] bytes = FileBytes(rel);
 					item["hash"] = bytes == null ? string.Empty : Convert.ToHexString(MD5.HashData(bytes));
 				}
+			}
+		}
+
+		/// <summary>
+		/// Fills the search's three lists from top_api.json's master data: a title, story or character is a hit when each
+		/// free word stands in its name (a title's kana and characters' names, a story's character's name count too) and
+		/// each tag is its own or its title's (a character: its route story's). A page is limit_max hits from limit_min.
+		/// </summary>
+		static void Search(JsonNode data, Dictionary<string, string> request)
+		{
+			var master = JsonNode.Parse(LoadApi("top_api", new Dictionary<string, string>()), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true })["common_master_data"];
+			string[] Words(string key) => request.TryGetValue(key, out string v) && v.StartsWith("[") ? JsonNode.Parse(v).AsArray().Select(w => w.ToString()).ToArray() : new string[0];
+			string[] words = Words("free_words"), tags = Words("tags").Select(t => t.TrimStart('#')).ToArray();
+			var tagIds = master["m_tag"].AsArray().Where(t => tags.Contains(t["name"].ToString())).Select(t => (int)t["tag"]).ToList();
+			if (tagIds.Count < tags.Length) tagIds.Add(-1);   // a tag the master does not know matches nothing
+			var titles = master["m_title"].AsArray();
+			var stories = master["m_gstory"].AsObject().Select(kv => kv.Value).ToList();
+			var charas = master["m_chara"].AsArray();
+			IEnumerable<int> TitleTags(int tid) => master["r_title_tag"].AsArray().Where(r => (int)r["tid"] == tid).Select(r => (int)r["tag"]);
+			IEnumerable<int> StoryTags(JsonNode g) => master["r_gstory_tag"].AsArray().Where(r => (int)r["gsid"] == (int)g["gsid"]).Select(r => (int)r["tag"]).Concat(TitleTags((int)g["tid"]));
+			string CharaName(int cid) => charas.FirstOrDefault(c => (int)c["cid"] == cid)?["name"]?.ToString() ?? "";
+			bool Hit(string text, IEnumerable<int> own) => words.All(w => text.Contains(w, StringComparison.OrdinalIgnoreCase)) && tagIds.All(own.Contains);
+			JsonNode TitleOf(JsonNode g) => titles.First(t => (int)t["tid"] == (int)g["tid"]);
+			JsonObject Item(string idKey, int id, string name, string date, string caption, IEnumerable<JsonNode> rated) => new JsonObject {
+				[idKey] = id, ["target_name"] = name, ["target_release_date"] = date, ["caption"] = caption,
+				["total_rating_avg"] = Math.Round(rated.Average(g => (double)g["ra"]), 1), ["total_rating_count"] = rated.Sum(g => (int)g["rc"]) };
+			var hits = new Dictionary<string, List<JsonObject>> {
+				["title_list"] = titles.Where(t => Hit(t["name"] + " " + t["kana"] + " " + string.Join(" ", charas.Where(c => (int)c["tid"] == (int)t["tid"]).Select(c => c["name"])), TitleTags((int)t["tid"])))
+					.Select(t => Item("m_title_id", (int)t["tid"], t["name"].ToString(), t["release_date"].ToString(), t["cptn"].ToString(), stories.Where(g => (int)g["tid"] == (int)t["tid"]))).ToList(),
+				["gstory_list"] = stories.Where(g => Hit(g["name"] + " " + CharaName((int)g["cid"]), StoryTags(g)))
+					.Select(g => Item("m_gstory_id", (int)g["gsid"], g["name"].ToString(), TitleOf(g)["release_date"].ToString(), g["detail"].ToString() != "" ? g["detail"].ToString() : "A route of " + TitleOf(g)["name"] + ".", new[] { g })).ToList(),
+				["chara_list"] = charas.Select(c => (c, g: stories.FirstOrDefault(g => (int)g["cid"] == (int)c["cid"]))).Where(cg => cg.g != null && Hit(cg.c["name"].ToString(), StoryTags(cg.g)))
+					.Select(cg => { var item = Item("m_chara_id", (int)cg.c["cid"], cg.c["name"].ToString(), TitleOf(cg.g)["release_date"].ToString(), "", new[] { cg.g }); item["m_gstory_id"] = (int)cg.g["gsid"]; return item; }).ToList(),
+			};
+			int Number(string key, int none) => request.TryGetValue(key, out string v) ? int.Parse(v) : none;
+			int min = Number("limit_min", 0), max = Number("limit_max", 10);
+			foreach (var kv in hits) {
+				data[kv.Key] = new JsonObject { ["limit_min"] = min, ["limit_max"] = max, ["sort_type"] = Number("sort_type", 1), ["order_type"] = Number("order_type", 0),
+					["list"] = new JsonArray(kv.Value.Skip(min).Take(max).ToArray()) };
 			}
 		}
 

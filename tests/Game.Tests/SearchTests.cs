@@ -57,20 +57,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TagSearchListsTaggedStoriesAndSeeMoreReadsNextPage()
+		public void TagSearchListsTheTaggedStoriesOnly()
 		{
 			using var p = OpenSearchTab();
 			p.Run("call UIController.Tab_SwithToSearch");
 			p.Run("call TagButtonItem.Button_Tap");
 			p.Run("wait");
-			Assert.Contains("get_search_result_api ok", p.Log);
-			Assert.Contains("_SeeMoreButton", p.Run("show"));
-			p.Run("call SearchTopResultListContainer.Button_SeeMore");
-			p.Run("wait");
 			string shown = p.Run("show");
-			Assert.Contains("answers get_search_result_api@tags=[\"#Sweet\"]&limit_min=10.json", p.Log);
+			Assert.Contains("Title [label \"Leon's Route\"]", shown);   // tagged #Sweet itself
+			Assert.Contains("Title [label \"Sota's Route\"]", shown);   // of a #Sweet title
+			Assert.DoesNotContain("Title [label \"Ren's Route\"]", shown);
+		}
+
+		// "r" stands in every story's name: the first page holds 10, See more reads the next 10 into the same list.
+		[Fact]
+		public void SeeMoreReadsTheNextPageInPlace()
+		{
+			using var p = OpenSearchTab();
+			p.Do("call UIController.Tab_SwithToSearch", "type " + Form + "_InputField r", "call SearchFormUI.Button_Search", "wait");
+			Assert.DoesNotContain("Title [label \"Shun's Route\"]", p.Run("show"));
+			p.Do("call SearchTopResultListContainer.Button_SeeMore", "wait");
+			string shown = p.Run("show");
 			Assert.DoesNotContain("SearchResultListPopup", shown);
 			Assert.Contains("Title [label \"Leon's Route\"]", shown);
+			Assert.Contains("Title [label \"Shun's Route\"]", shown);
 		}
 
 		[Fact]
@@ -92,7 +102,6 @@ namespace Game.Tests
 			Assert.Equal("SearchTop", p.Run("scene").Trim());
 			Assert.Matches(@"_Panel_Titles\s+1\s+_root\s+#Mystery[\s\S]*TitleLabel \[label ""Castle of Roses""\]", p.Run("show"));
 			p.Do("tap _Panel_Titles/3/_root/#Sweet/Btn", "wait");
-			Assert.Contains("answers get_search_result_api@tags=[\"#Sweet\"].json", p.Log);
 			Assert.Matches(@"_tab_title\s+container[\s\S]*Title \[label ""Sakura Academy""\]", p.Run("show"));
 		}
 
