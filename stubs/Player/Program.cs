@@ -85,6 +85,7 @@ namespace Player
 			{ "LoginBonusPopup", "LoginBonusPopup+mCellBase:LoginBonusStampCell(backgroundObjList=@mCellBase/Normal|@mCellBase/Special,dayLabelList=@mCellBase/Normal/Day|@mCellBase/Special/Day)" },
 			{ "ComeBackBonusPopup", "ComeBackBonusPopup(cellBase=@CellPoint|@CellItem)" },
 			{ "DaiiyFreeExchangeComfirmPopup", "DailyFreeExchangeComfirmPopup" },
+			{ "SelectPayEffect", "SelectPayEffect+-couponBalloon" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
