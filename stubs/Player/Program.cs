@@ -71,7 +71,7 @@ namespace Player
 			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
 			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)+ImageBase:UIButton(onClick=@ImageBase.OnTitleRecommendQuestionButton)" },
 			{ "CaptionTitle", "CaptionTitleContainer+Texture:UIButton(onClick=@.ShowPopupTitleDetail)+PrologueSprite:UIButton(onClick=@.OnTapPrologue)" },
-			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController+-selectImagePopup/TitleFilter" },
+			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController+-selectImagePopup/TitleFilter+-profilePopup/BirthdayInfo" },
 			{ "MyRoomClosetPopup", "MyRoomClosetPopup" + string.Concat(new[] { "Dress", "CommentPack", "BackGround", "BackGroundMusic" }
 				.Select(c => "+-ScrollPanel/" + c + "Container/ItemBase/Frame+-ScrollPanel/" + c + "Container/ItemBase")) },
 			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment"
