@@ -37,6 +37,15 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] home_caption_api ok", p.Log);
 		}
 
+		/// <summary>The free tab's mini banner (3 banners and their clones) scrolls by itself; its dots stay the 3 of the banners.</summary>
+		[Fact]
+		public void MiniBannerScrollsOverItsOwnDots()
+		{
+			using var p = Home();
+			string shown = p.Do("wait 700", "show").Replace("\r", "");
+			Assert.Matches(@"\n( +)DotGrid\n\1  0\n\1  1\n\1  2\n(?!\1  )", shown);
+		}
+
 		/// <summary>A reader with a past (home=more): after the first-launch tutorial, the login bonus, its sale, the favourites popup,
 		/// the story to continue and the score notice open one after another; the free tab holds the daily-free and bundle layouts.</summary>
 		[Fact]

@@ -71,6 +71,17 @@ namespace Game.Tests
 			Assert.DoesNotContain("profile_edit_api", p.Log);
 		}
 
+		/// <summary>An impossible birthday (February 30) shows the popup's own message and posts nothing.</summary>
+		[Fact]
+		public void ProfileWithImpossibleBirthdayShowsMessage()
+		{
+			using var p = OpenProfileEdit(false);
+			p.Do("type " + Edit + "NickNameInput/LabelNickName Kenji", "type " + Edit + "LastNameInput/LabelLastName Tanaka", "type " + Edit + "FirstNameInput/LabelFirstName Hana");
+			p.Do("type " + Edit + "BirthdayInput/YearInput/LabelYear 2001", "type " + Edit + "BirthdayInput/MonthInput/LabelMonth 2", "type " + Edit + "BirthdayInput/DayInput/LabelDay 30");
+			Assert.Contains("There was a problem with the birthday you entered.", p.Do("call ProfileEditPopup.OnPressOkButton", "wait", "show"));
+			Assert.DoesNotContain("profile_edit_api", p.Log);
+		}
+
 		/// <summary>Job 3: the bookshelf lists by tab, the pull-down re-sorts, and "Continue" reads the story from its saved scenario.</summary>
 		[Fact]
 		public void BookshelfTabsSortAndReadingMovesToTheStory()
@@ -111,6 +122,17 @@ namespace Game.Tests
 			Assert.Contains("[label \"Saved\"]", p.Run("show"));
 			Assert.Contains("get_album_list_by_title_api ok", p.Log);
 			Assert.Contains("file /dlc/album/1/still_1.png", p.Log);
+		}
+
+		/// <summary>The bundle scene (the debug panel's scene button) lists, for a title's button, that title's bundles only.</summary>
+		[Fact]
+		public void BundleSceneListsTheTitlesBundles()
+		{
+			using var p = PlayerSession.StartHome();
+			p.Do("call DebugPanel.TapDebugButton", "call DebugPanel.OnTapSceneChange", "tap DebugPanel/ScenePanel/SceneButton_BundleScene", "wait");
+			string shown = p.Do("tap Controller/scrollPanel/TitleGrid/2/Button", "wait", "show");
+			Assert.Contains("Midnight Detective Route Set", shown);
+			Assert.DoesNotContain("Castle of Roses Route Set", shown);
 		}
 
 		/// <summary>Job 5: a story's set opens the bundle detail with its contents; buying without the coins offers the shop.</summary>
