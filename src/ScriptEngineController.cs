@@ -190,8 +190,11 @@ public class ScriptEngineController : MonoBehaviour, IController
         }
     }
 
+    /// <summary>
+    /// The play scene's shop is the small one (no header here); closed, the selector shows again.
+    /// </summary>
     public void Button_ShowShopDialog() {
-        CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/ShopPopup"));
+        CommonPopupManager.ShowPopup(Resources.Load<GameObject>(PortalConfig.POPUP_SHOP_SMALL), ReDisplaySelector);
     }
 
     public void WebviewClose() {
