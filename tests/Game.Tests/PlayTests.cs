@@ -148,8 +148,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>Normal mode's paid choice (chapter 05, 3 hearts): with the hearts the server holds it answers Success
-		/// and the story goes down that branch; with none (hearts=0) the heart popup opens instead and its close button
-		/// shows the selector again.</summary>
+		/// and the story goes down that branch; with none (hearts=0) the heart popup opens instead; its close button
+		/// shows the selector again, and so does its shop (the play scene's small one) once closed.</summary>
 		[Theory]
 		[InlineData(null, "Roses bloomed all over the square.")]
 		[InlineData("hearts=0", "How should I answer him?")]
@@ -165,6 +165,8 @@ namespace Game.Tests
 			Assert.Contains("HeartPromotionPopup(Clone)", p.Run("show"));
 			p.Do("call HeartPromotionPopup.OnCloseButton", "wait");
 			Assert.Contains("heartLabel [label \"3\"]", p.Run("show"));
+			Assert.Contains("HeartLabel [label \"0 Hearts\"]", p.Do("tap Selector/Choice0", "wait", "call HeartPromotionPopup.OnShopButton", "wait", "show"));
+			Assert.Contains("heartLabel [label \"3\"]", p.Do("call ShopSmallPopup.OnCloseButton", "wait", "show"));
 		}
 
 		/// <summary>With a coupon held (lc_coupon=1) the paid choice opens the coupon list; the coupon chosen and confirmed
