@@ -86,6 +86,9 @@ namespace Player
 			{ "ComeBackBonusPopup", "ComeBackBonusPopup(cellBase=@CellPoint|@CellItem)" },
 			{ "DaiiyFreeExchangeComfirmPopup", "DailyFreeExchangeComfirmPopup" },
 			{ "SelectPayEffect", "SelectPayEffect+-couponBalloon" },
+			{ "ExchangePopup", "ExchangePopup" + string.Concat(new[] { "MessageLabel", "ItemPoint", "OwnPoint", "DiffPoint", "LoveChoiceMessageLabel" }
+				.Select(l => "+ExchangeContainer/" + l + ":UILabel")) + "+-ExchangeContainer/LoveChoiceMessageLabel" },
+			{ "SkipExchangePopup", "SkipExchangePopup+PopupTitleLabel:UILabel+SkipExchangeContainer/MessageLabel:UILabel+SkipExchangeContainer/CoutioinLabel:UILabel" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
