@@ -239,9 +239,10 @@ namespace Game.Tests
 			string s = ReadToClearScene(p, "call HomeSceneController.ShowPopupStoryDetail 103", "wait", "tap StoryGrid/01", "call MessagePopup.OnLeftButton", "wait");
 			Assert.Contains("[localpush] reserve 100103 in 12659 s", s + p.Run("wait"));
 			Assert.Matches("You can read .*Chapter 2.* in 03:29:5\\d", p.Run("show"));
-			p.Do("call MessagePopup.OnLeftButton", "wait", "tap ExchangeContainer/ExchangeButton", "wait");
+			Assert.Contains("100 Coins[0E143AFF] to read \\nChapter 2?", p.Do("call MessagePopup.OnLeftButton", "wait", "show"));
+			p.Do("tap ExchangeContainer/ExchangeButton", "wait");
 			Assert.Contains("[GameServer] post_play_limit_release_api ok", p.Log);
-			Assert.Contains("SkipExchangePopup(Clone)", p.Run("show"));
+			Assert.Contains("PopupTitleLabel [label \"[ce5396]Uninterrupted Play\"]", p.Run("show"));
 		}
 
 		/// <summary>A story end that recommends (recommend=1): the first clear counts, the second shows the recommended stories.</summary>
