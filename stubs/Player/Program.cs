@@ -86,6 +86,7 @@ namespace Player
 			{ "ComeBackBonusPopup", "ComeBackBonusPopup(cellBase=@CellPoint|@CellItem)" },
 			{ "DaiiyFreeExchangeComfirmPopup", "DailyFreeExchangeComfirmPopup" },
 			{ "SelectPayEffect", "SelectPayEffect+-couponBalloon" },
+			{ "StoryTimeSalePopup", "StoryTimeSalePopup(salePopup=@SalePopup,closePopup=@ClosePopup)" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request

@@ -88,6 +88,10 @@ namespace UnityEngine
 							continue;
 						}
 						var target = v.Length > 1 ? go.transform.Find(v.Substring(1)).gameObject : go;
+						// the child the field was filled with stands nowhere in the prefab: it goes
+						var cur = f.GetValue(c);
+						var filled = cur as GameObject ?? (cur as Component)?.gameObject;
+						if (filled != null && filled.floating && filled != target) Object.DestroyImmediate(filled);
 						f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType));
 						continue;
 					}
