@@ -87,6 +87,7 @@ namespace Player
 			{ "DaiiyFreeExchangeComfirmPopup", "DailyFreeExchangeComfirmPopup" },
 			{ "SelectPayEffect", "SelectPayEffect+-couponBalloon" },
 			{ "StoryTimeSalePopup", "StoryTimeSalePopup(salePopup=@SalePopup,closePopup=@ClosePopup)" },
+			{ "CouponDetailPopup", "CouponDetailPopup(titlePanel=@ScrollPanel/TitlePanel)" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request

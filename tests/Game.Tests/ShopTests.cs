@@ -107,6 +107,19 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] post_exchange_item_api answers post_exchange_item_api@m_exchange_item_id=1020&coupon_m_get_item_id=5101.json", p.Log);
 		}
 
+		// From a list's purchase button the coupon list fetches the story's coupons itself (get_coupon_list_api, then the detail).
+		[Fact]
+		public void TitleListPurchaseOffersTheStoryCoupon()
+		{
+			using var p = Home("coupon=1");
+			p.Do("call HomeSceneController.OnNewTab", "wait", "tap TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/1", "wait",
+				"call TitleSceneController.OnTab MAIN", "wait", "tap MainContainer/StoryGrid/001/ExchangeButton", "wait");
+			Assert.Contains("Name [label \"Chapter Coupon\"]", p.Do("call GstoryExchangeCouponPopup.OnTapExchangeButton", "wait", "show"));
+			string shown = p.Do("tap CouponStoryListPopup(Clone)/couponPanel/Grid/0000/TapField", "tap CouponStoryListPopup(Clone)/SelectButton", "wait", "show");
+			Assert.Contains("ItemPoint [label \"0 Coins\"]", shown);
+			Assert.Contains("[GameServer] get_coupon_list_api answers get_coupon_list_api@m_gstory_id=102&coupon=1.json", p.Log);
+		}
+
 		[Fact]
 		public void CouponReceivedAtHomeShowsItsDetail()
 		{
