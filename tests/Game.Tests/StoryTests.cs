@@ -150,6 +150,7 @@ namespace Game.Tests
 			string s = p.Do("tap IconButtonGroup/Grid/SaleButton", "wait", "show");
 			Assert.Contains("TitleLabel [label \"Leon's Route\"]", s);
 			Assert.Matches(@"TimeText \[label ""05:5\d:\d\d""\]", s);
+			Assert.DoesNotContain("Sale has timed out.", s);
 			s = p.Do("call StoryTimeSalePopup.OnStoryPurchaseButton", "wait", "show");
 			Assert.Contains("ItemPoint [label \"200 Coins\"]", s);
 		}
