@@ -89,6 +89,8 @@ namespace Player
 			{ "ExchangePopup", "ExchangePopup" + string.Concat(new[] { "MessageLabel", "ItemPoint", "OwnPoint", "DiffPoint", "LoveChoiceMessageLabel" }
 				.Select(l => "+ExchangeContainer/" + l + ":UILabel")) + "+-ExchangeContainer/LoveChoiceMessageLabel" },
 			{ "SkipExchangePopup", "SkipExchangePopup+PopupTitleLabel:UILabel+SkipExchangeContainer/MessageLabel:UILabel+SkipExchangeContainer/CoutioinLabel:UILabel" },
+			{ "StoryTimeSalePopup", "StoryTimeSalePopup(salePopup=@SalePopup,closePopup=@ClosePopup)" },
+			{ "CouponDetailPopup", "CouponDetailPopup(titlePanel=@ScrollPanel/TitlePanel)" },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
