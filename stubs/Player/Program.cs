@@ -79,7 +79,7 @@ namespace Player
 				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
 				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
 				+ "+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer" },
-			{ "Comment", "SearchCommentControllor" },
+			{ "Comment", "SearchCommentControllor+-+-ReviewBannerTable/BannerPanel/BannerGridPanel/NewGrid" },
 			{ "NameInputPopup", "NameInputPopup+firstNameInput:UIInput(label=@firstName)+lastNameInput:UIInput(label=@lastName)" },
 			{ "SearchResultListPopup", "SearchTop.SearchResultListPopup+_ItemPrefab:SearchTop.SearchResultItemContainer" },
 			{ "LoginBonusPopup", "LoginBonusPopup+mCellBase:LoginBonusStampCell(backgroundObjList=@mCellBase/Normal|@mCellBase/Special,dayLabelList=@mCellBase/Normal/Day|@mCellBase/Special/Day)" },

@@ -21,7 +21,7 @@ namespace UnityEngine
 		// a part may end in "(field=value,field.sub=value)", values the prefab file held (enums, numbers, strings;
 		// "@" the prefab's root, "@a/b" an object of it, "@a|@b" an array of them, "@a/b.Method" in a list of
 		// EventDelegates: a call to Method of that object's component). A part "-child/path" is an object the prefab holds
-		// hidden; "!child/path" a name the prefab does not hold there (Find builds none until the code places one).
+		// hidden ("-" alone: its root); "!child/path" a name the prefab does not hold there (Find builds none until the code places one).
 		public static Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
 
 		internal static Type PrefabComponent(string prefabName)
