@@ -69,7 +69,8 @@ namespace Player
 			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
 			{ "FreeTab", "FreeTabContainer" }, { "NewTab", "NewTabController" }, { "FeatureTab", "FeatureTabContainer" },
 			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
-			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)+ImageBase:UIButton(onClick=@ImageBase.OnTitleRecommendQuestionButton)" },
+			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)+ImageBase:UIButton(onClick=@ImageBase.OnTitleRecommendQuestionButton)"
+				+ "+CntentBody/ContentGrid:UIGrid+CntentBody/DispryLabel:UILabel+-tutorialPanelBase" },
 			{ "CaptionTitle", "CaptionTitleContainer+Texture:UIButton(onClick=@.ShowPopupTitleDetail)+PrologueSprite:UIButton(onClick=@.OnTapPrologue)" },
 			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController+-selectImagePopup/TitleFilter" },
 			{ "MyRoomClosetPopup", "MyRoomClosetPopup" + string.Concat(new[] { "Dress", "CommentPack", "BackGround", "BackGroundMusic" }
