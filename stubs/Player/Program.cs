@@ -87,6 +87,7 @@ namespace Player
 			{ "ComeBackBonusPopup", "ComeBackBonusPopup(cellBase=@CellPoint|@CellItem)" },
 			{ "DaiiyFreeExchangeComfirmPopup", "DailyFreeExchangeComfirmPopup" },
 			{ "SelectPayEffect", "SelectPayEffect+-couponBalloon" },
+			{ "SeeMorePopup", "SeeMorePopup" + string.Concat(new[] { "Texture", "Label", "Story", "Title", "Bundle" }.Select(c => "+-ScrollPanel/Table/" + c)) },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
