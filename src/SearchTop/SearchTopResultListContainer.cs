@@ -388,6 +388,10 @@ namespace SearchTop
             _moreStat = APISTAT.apiComplete;
 
             MoreDisplay();
+            // The See more button goes after the new page, and stays only while the pages come full
+            RemoveSeeMoreButton();
+            if (_ListCount >= _Send.limit_min + SearchResultDao._LIMIT_MAX_DEFAULT) AddSeeMoreButton();
+            _Grid.Reposition();
 
             _moreStat = APISTAT.displayFinish;
             MainScrollObserver.Singleton().CallBackedScrollDown();

@@ -81,6 +81,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("SearchResultListPopup", shown);
 			Assert.Contains("Title [label \"Leon's Route\"]", shown);
 			Assert.Contains("Title [label \"Shun's Route\"]", shown);
+			Assert.Matches(@"Shun's Route""\][\s\S]*_SeeMoreButton", shown);   // after the page read, the button follows it
 		}
 
 		[Fact]
