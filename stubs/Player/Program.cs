@@ -291,7 +291,8 @@ namespace Player
 		static string Prop(object o, string name) { return Prop<object>(o, name)?.ToString() ?? ""; }
 
 		// ---- tap / type: objects by path; "name[n]" is the n-th shown child of that name; a part that the prefab would hold
-		// and the code has not looked up yet is built on demand, as the code's own lookups build it ----
+		// and the code has not looked up yet is built on demand, as the code's own lookups build it (not a name of digits: a row
+		// that the code makes, so a row the data lacks is not found) ----
 		static GameObject Resolve(string path)
 		{
 			var parts = path.Trim('/').Split('/');
@@ -311,7 +312,7 @@ namespace Player
 			int n = 0, br = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
 			if (br > 0 && int.TryParse(part.Substring(br + 1, part.Length - br - 2), out n)) part = part.Substring(0, br);
 			var named = t.Cast<Transform>().Where(ch => ch.name == part).ToList();
-			if (named.Count == 0) return build && n == 0 ? t.Find(part) : null;
+			if (named.Count == 0) return build && n == 0 && !part.All(char.IsDigit) ? t.Find(part) : null;
 			if (n == 0) n = 1;
 			var shown = named.Where(ch => ch.gameObject.activeInHierarchy).ToList();
 			return n >= 1 && n <= shown.Count ? shown[n - 1] : null;
