@@ -102,6 +102,7 @@ namespace Game.Tests
 			string result = p.Run("show");
 			Assert.Contains("ResultDisplay", result);
 			Assert.Contains("A school-days love at Sakura Academy.", result);
+			Assert.DoesNotContain("Which hero makes your heart race?", result);   // the question goes with its answers
 			Assert.Contains("[GameServer] get_title_recommend_api ok", p.Log);
 		}
 

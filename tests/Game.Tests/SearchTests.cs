@@ -28,6 +28,7 @@ namespace Game.Tests
 			Assert.Contains("_label [label \"#Comedy\"]", shown);
 			Assert.Matches(@"_Tab_Title\s+TabActive", shown);
 			Assert.Matches(@"_Tab_Search\s+TabInActive", shown);
+			Assert.DoesNotContain("ReviewComment", shown);   // the comment list waits for its tab
 		}
 
 		[Fact]
