@@ -69,7 +69,8 @@ namespace Player
 			{ "VoteTicketExchangeConfirmPopup", "VoteTicketConfirmPopup" },
 			{ "FreeTab", "FreeTabContainer" }, { "NewTab", "NewTabController" }, { "FeatureTab", "FeatureTabContainer" },
 			{ "RankingTab", "RankingTabController" }, { "Ranking", "RankingContainer" },
-			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)+ImageBase:UIButton(onClick=@ImageBase.OnTitleRecommendQuestionButton)" },
+			{ "TitleRecommendPopup", "TitleRecommendPopup+ImageBase:TitleRecommendQuestion(parentPopup=@)+ImageBase:UIButton(onClick=@ImageBase.OnTitleRecommendQuestionButton)"
+				+ "+CntentBody/ContentGrid:UIGrid+CntentBody/DispryLabel:UILabel+-tutorialPanelBase" },
 			{ "CaptionTitle", "CaptionTitleContainer+Texture:UIButton(onClick=@.ShowPopupTitleDetail)+PrologueSprite:UIButton(onClick=@.OnTapPrologue)" },
 			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController+-selectImagePopup/TitleFilter+-profilePopup/BirthdayInfo" },
 			{ "MyRoomClosetPopup", "MyRoomClosetPopup" + string.Concat(new[] { "Dress", "CommentPack", "BackGround", "BackGroundMusic" }
@@ -79,7 +80,7 @@ namespace Player
 				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
 				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
 				+ "+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer" },
-			{ "Comment", "SearchCommentControllor" },
+			{ "Comment", "SearchCommentControllor+-+-ReviewBannerTable/BannerPanel/BannerGridPanel/NewGrid" },
 			{ "NameInputPopup", "NameInputPopup+firstNameInput:UIInput(label=@firstName)+lastNameInput:UIInput(label=@lastName)" },
 			{ "SearchResultListPopup", "SearchTop.SearchResultListPopup+_ItemPrefab:SearchTop.SearchResultItemContainer" },
 			{ "LoginBonusPopup", "LoginBonusPopup+mCellBase:LoginBonusStampCell(backgroundObjList=@mCellBase/Normal|@mCellBase/Special,dayLabelList=@mCellBase/Normal/Day|@mCellBase/Special/Day)" },
@@ -91,6 +92,7 @@ namespace Player
 			{ "SkipExchangePopup", "SkipExchangePopup+PopupTitleLabel:UILabel+SkipExchangeContainer/MessageLabel:UILabel+SkipExchangeContainer/CoutioinLabel:UILabel" },
 			{ "StoryTimeSalePopup", "StoryTimeSalePopup(salePopup=@SalePopup,closePopup=@ClosePopup)" },
 			{ "CouponDetailPopup", "CouponDetailPopup(titlePanel=@ScrollPanel/TitlePanel)" },
+			{ "SeeMorePopup", "SeeMorePopup" + string.Concat(new[] { "Texture", "Label", "Story", "Title", "Bundle" }.Select(c => "+-ScrollPanel/Table/" + c)) },
 		};
 
 		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
@@ -294,7 +296,8 @@ namespace Player
 		static string Prop(object o, string name) { return Prop<object>(o, name)?.ToString() ?? ""; }
 
 		// ---- tap / type: objects by path; "name[n]" is the n-th shown child of that name; a part that the prefab would hold
-		// and the code has not looked up yet is built on demand, as the code's own lookups build it ----
+		// and the code has not looked up yet is built on demand, as the code's own lookups build it (not a name of digits: a row
+		// that the code makes, so a row the data lacks is not found) ----
 		static GameObject Resolve(string path)
 		{
 			var parts = path.Trim('/').Split('/');
@@ -314,7 +317,7 @@ namespace Player
 			int n = 0, br = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
 			if (br > 0 && int.TryParse(part.Substring(br + 1, part.Length - br - 2), out n)) part = part.Substring(0, br);
 			var named = t.Cast<Transform>().Where(ch => ch.name == part).ToList();
-			if (named.Count == 0) return build && n == 0 ? t.Find(part) : null;
+			if (named.Count == 0) return build && n == 0 && !part.All(char.IsDigit) ? t.Find(part) : null;
 			if (n == 0) n = 1;
 			var shown = named.Where(ch => ch.gameObject.activeInHierarchy).ToList();
 			return n >= 1 && n <= shown.Count ? shown[n - 1] : null;

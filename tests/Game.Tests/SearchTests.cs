@@ -28,6 +28,7 @@ namespace Game.Tests
 			Assert.Contains("_label [label \"#Comedy\"]", shown);
 			Assert.Matches(@"_Tab_Title\s+TabActive", shown);
 			Assert.Matches(@"_Tab_Search\s+TabInActive", shown);
+			Assert.DoesNotContain("ReviewComment", shown);   // the comment list waits for its tab
 		}
 
 		[Fact]
@@ -81,6 +82,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("SearchResultListPopup", shown);
 			Assert.Contains("Title [label \"Leon's Route\"]", shown);
 			Assert.Contains("Title [label \"Shun's Route\"]", shown);
+			Assert.Matches(@"Shun's Route""\][\s\S]*_SeeMoreButton", shown);   // after the page read, the button follows it
 		}
 
 		[Fact]
