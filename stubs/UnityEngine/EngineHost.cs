@@ -340,11 +340,18 @@ namespace UnityEngine
 			foreach (var place in places)
 				foreach (var g in place.SelfAndDescendants(true))
 				{
-					if (!g.floating || g.name != name || parent.tr.IsChildOf(g.tr)) continue;
+					if (!g.floating || g.name != name || parent.tr.IsChildOf(g.tr) || !ReferenceEquals(CopyRoot(g), CopyRoot(parent))) continue;
 					g.floating = false;
 					g.tr.SetParent(parent.tr, false);
 					return g;
 				}
+			return null;
+		}
+
+		// A copy (a popup, a row) holds its own objects: a field child stands inside the same copy as the Find, or both in the scene.
+		static GameObject CopyRoot(GameObject g)
+		{
+			for (var t = g.tr; t != null; t = t.parentTr) if (t.go.instantiated) return t.go;
 			return null;
 		}
 
@@ -385,6 +392,7 @@ namespace UnityEngine
 			GameObject clone = CopyGo(srcGo, null, map);
 			clone.isAsset = true;   // dormant until its fields are copied
 			clone.name = srcGo.name + "(Clone)";
+			clone.instantiated = true;
 			CopyFields(map);
 			if (pos.HasValue) { clone.tr.position = pos.Value; clone.tr.rotation = rot.Value; }
 			if (!Object.IsNull(parent) && !parent.go.IsAssetPart)

@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal bool floating;       // made for a field; a Find(path) of its name may still move it
 		internal List<string> absent; // names of children its prefab does not hold: Find builds none of them
 		internal bool isAsset;        // a Resources prefab template: never awake, never found
+		internal bool instantiated;   // the root of a copy made by Instantiate: its Finds adopt no field child from outside it
 		internal bool dontDestroy;
 		string goTag = "Untagged";
 
