@@ -24,6 +24,8 @@ namespace GameServer
 		static readonly Dictionary<string, (int times, int code)> failures = new Dictionary<string, (int, int)>();
 		/// <summary>Parameters added to every API request (GAME_SERVER_PARAMS = k=v[&amp;k2=v2]), for a test's variant files.</summary>
 		static readonly Dictionary<string, string> extraParams = new Dictionary<string, string>();
+		/// <summary>Users who answered their room's message (post_compel_message_api): myroom_top_api no longer offers it to them.</summary>
+		static readonly HashSet<string> compelAnswered = new HashSet<string>();
 
 		/// <summary>The folder holding api/ and files/.</summary>
 		public static string Root = FindRoot();
@@ -162,6 +164,10 @@ namespace GameServer
 			}
 			if (name == "get_search_result_api") {
 				Search(data, request);
+			}
+			lock (gate) {
+				if (name == "post_compel_message_api") compelAnswered.Add(vars["uid"]);
+				if (name == "myroom_top_api" && compelAnswered.Contains(vars["uid"]) && data?["myroom_data"]?["chara_info"] is JsonObject chara) chara["compel_message_flag"] = false;
 			}
 			Console.Error.WriteLine("[GameServer] " + name + " ok (uid " + vars["uid"] + ")");
 			Reply(ctx, 200, "application/json", Envelope.Ok(data));
