@@ -26,6 +26,9 @@ namespace Game.Tests
 			p.Run("tap Feature/ContentsTable/0001/Table/1/1/BgTexture"); p.Run("wait");
 			Assert.Contains("Claude's Route", p.Run("show"));
 			p.Run("call SeeMorePopup.OnCloseButton"); p.Run("wait");
+			p.Run("tap Feature/ContentsTable/0001/Table/2/4/BgTexture"); p.Run("wait");
+			Assert.Contains("Drake's Route", p.Run("show"));
+			p.Run("call SeeMorePopup.OnCloseButton"); p.Run("wait");
 			p.Run("call HomeSceneController.OnRankingTab"); p.Run("wait");
 			Assert.Contains("Sota's Route", p.Run("show"));
 			Assert.Contains("[GameServer] home_ranking_api ok", p.Log);
@@ -38,7 +41,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>A reader with a past (home=more): after the first-launch tutorial, the login bonus, its sale, the favourites popup,
-		/// the story to continue and the score notice open one after another; the free tab holds the daily-free and bundle layouts.</summary>
+		/// the story to continue and the score notice open one after another; the free tab holds the daily-free and bundle layouts;
+		/// the title screen offers the story to continue.</summary>
 		[Fact]
 		public void ReturningReaderSeesHomePopupsInTurn()
 		{
@@ -55,6 +59,8 @@ namespace Game.Tests
 			Assert.Contains("Leon's Route: Chapter 2", p.Run("show"));
 			p.Do("call ContinueStoryPanel.OnCloseButton", "wait");
 			Assert.Contains("Leon's Affection Pts.(80)", p.Run("show"));
+			p.Do("call ScoreClearStoryPanel.OnFinished", "wait", "call HomeSceneController.OnNewTab", "wait", "tap TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/1", "wait");
+			Assert.Contains("ContinueTitleLabel [label \"[6B1F3A][b]Leon's Route: Chapter 2[/b]\"]", p.Run("show"));
 		}
 
 		[Fact]

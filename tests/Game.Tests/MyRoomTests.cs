@@ -114,7 +114,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>After a trial (myroom=more): the status popup tells of its end; the next visit shows Leon's message, whose
-		/// close is posted; with no room key left, releasing Ren offers the key for coins.</summary>
+		/// close is posted and ends it; with no room key left, releasing Ren offers the key for coins.</summary>
 		[Fact]
 		public void TrialEndMessageAndKeyPurchasePopupsShow()
 		{
@@ -129,6 +129,7 @@ namespace Game.Tests
 				"call MyRoomCharaReleasePopup.OnTapUseButton", "wait", "show");
 			Assert.Contains("Would you like to purchase a room key for 300 Coins?", shown);
 			Assert.Contains("You do not have enough Coins.", shown);
+			Assert.DoesNotContain("MyRoomCompelMessagePopup(Clone)", shown);
 		}
 
 		/// <summary>Job 4: the closet lists the outfits, the "Acquired" filter hides the unowned one, and a chosen outfit is saved.</summary>
