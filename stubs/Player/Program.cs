@@ -39,12 +39,7 @@ namespace Player
 			{ "MyRoomScene", "MyRoomSceneController" },
 			{ "SkinScene", "SkinSceneController+UIRoot/WindowMargin:WindowMargin" },
 			{ "AlbumListScene", "AlbumListSceneController" },
-			{ "SearchTop", "SearchTop.SearchTopSceneController"
-				+ "+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)"
-				+ "+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)"
-				+ "+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)"
-				+ "+_Panel_Search:SearchTop.SearchFormUI(_CurrentCategory=title,_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
-				+ "+HomeSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment" },
+			{ "SearchTop", "SearchTop.SearchTopSceneController" + SearchParts + "+HomeSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment" },
 			{ "SearchResultScene", "SearchResultSceneController" },
 			{ "BundleScene", "BundleSceneController" },
 			{ "CampaignScene", "CampaignSceneController" },
@@ -58,6 +53,13 @@ namespace Player
 			{ "VoteOfficeScene", "VoteOfficeSceneController" },
 			{ "VoteRankingScene", "VoteRankingSceneController" },
 		};
+
+		// The search top's lists and form, held by the SearchTop scene and by the home's search tab (item templates first:
+		// the scene's parts are built in turn).
+		const string SearchParts = "+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)"
+			+ "+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)"
+			+ "+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)"
+			+ "+_Panel_Search:SearchTop.SearchFormUI(_CurrentCategory=title,_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)";
 
 		// Prefabs whose component is named otherwise than the prefab ("A+B+child/path:C(field=value,...)", see EngineHost.PrefabComponents).
 		static readonly Dictionary<string, string> PrefabTable = new Dictionary<string, string>
@@ -75,11 +77,7 @@ namespace Player
 			{ "ProfileEditPopup", "ProfileEditPopup+selectImagePopup/TitleFilter:ProfileIconTitleFilterController+-selectImagePopup/TitleFilter+-profilePopup/BirthdayInfo" },
 			{ "MyRoomClosetPopup", "MyRoomClosetPopup" + string.Concat(new[] { "Dress", "CommentPack", "BackGround", "BackGroundMusic" }
 				.Select(c => "+-ScrollPanel/" + c + "Container/ItemBase/Frame+-ScrollPanel/" + c + "Container/ItemBase")) },
-			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment"
-				+ "+_Panel_Search:SearchTop.SearchFormUI(_CurrentCategory=title,_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)"
-				+ "+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
-				+ "+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer"
-				+ "+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer" },
+			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment" + SearchParts },
 			{ "Comment", "SearchCommentControllor+-+-ReviewBannerTable/BannerPanel/BannerGridPanel/NewGrid" },
 			{ "NameInputPopup", "NameInputPopup+firstNameInput:UIInput(label=@firstName)+lastNameInput:UIInput(label=@lastName)" },
 			{ "SearchResultListPopup", "SearchTop.SearchResultListPopup+_ItemPrefab:SearchTop.SearchResultItemContainer" },
