@@ -26,20 +26,23 @@ public class UIGrid : MonoBehaviour
 	/// <summary>The children to lay out (active ones only when hideInactive), in the grid's sort order.</summary>
 	public List<Transform> GetChildList ()
 	{
-		Transform myTrans = transform;
+		return SortedChildren(transform, hideInactive, (int)sorting, onCustomSort);
+	}
+
+	/// <summary>A grid's or table's children to lay out (active ones only when hideInactive), sorted by the Sorting value
+	/// that both name alike (None, Alphabetic, Horizontal, Vertical, Custom).</summary>
+	internal static List<Transform> SortedChildren (Transform myTrans, bool hideInactive, int sorting, System.Comparison<Transform> onCustomSort)
+	{
 		List<Transform> list = new List<Transform>();
 		for (int i = 0; i < myTrans.childCount; ++i)
 		{
 			Transform t = myTrans.GetChild(i);
 			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
 		}
-		if (sorting != Sorting.None)
-		{
-			if (sorting == Sorting.Alphabetic) StableSort(list, (a, b) => string.CompareOrdinal(a.name, b.name));
-			else if (sorting == Sorting.Horizontal) StableSort(list, (a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-			else if (sorting == Sorting.Vertical) StableSort(list, (a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-			else if (onCustomSort != null) StableSort(list, onCustomSort);
-		}
+		if (sorting == (int)Sorting.Alphabetic) StableSort(list, (a, b) => string.CompareOrdinal(a.name, b.name));
+		else if (sorting == (int)Sorting.Horizontal) StableSort(list, (a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
+		else if (sorting == (int)Sorting.Vertical) StableSort(list, (a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
+		else if (sorting == (int)Sorting.Custom && onCustomSort != null) StableSort(list, onCustomSort);
 		return list;
 	}
 
@@ -116,18 +119,7 @@ public class UITable : MonoBehaviour
 
 	public List<Transform> GetChildList ()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
-		}
-		if (sorting == Sorting.Alphabetic) UIGrid.StableSort(list, (a, b) => string.CompareOrdinal(a.name, b.name));
-		else if (sorting == Sorting.Horizontal) UIGrid.StableSort(list, (a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-		else if (sorting == Sorting.Vertical) UIGrid.StableSort(list, (a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-		else if (sorting == Sorting.Custom && onCustomSort != null) UIGrid.StableSort(list, onCustomSort);
-		return list;
+		return UIGrid.SortedChildren(transform, hideInactive, (int)sorting, onCustomSort);
 	}
 
 	protected virtual void Start () { Reposition(); }
