@@ -165,7 +165,6 @@ public static class HierarchyBuilder
             });
             b.GetComponentInChildren<UILabel>(true).color = SelectorConfig.Instance.TextColor;
             if (pay != null) {
-                selector.Style = SelectorStyleType.PAY;
                 GameObject effect = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/ScriptEngine/SelectPayEffect"), b.transform);
                 effect.GetComponent<SelectPayEffect>().Show(consumed, heart, ScriptEngineController.CouponInfoList.Count > 0);
             }

@@ -18,7 +18,7 @@ namespace Player
 		// Each scene and the controller its scene file held (type names, resolved at run time). "A+B+Name:C": the scene's
 		// other components, B on the controller object, C on a child object called Name (or at "UIRoot/..." under the canvas);
 		// "C(field=value,field.sub=value,...)" also sets the values the scene file held for C (enums by name); "-UIRoot/..."
-		// is an object it held hidden, "!Name" a child of the controller object that it did not hold.
+		// is an object it held hidden, "!Name" a child of the controller object that it did not hold, "~Name" a prefab it referenced.
 		static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>
 		{
 			{ "TopScene", "TopSceneController" },
@@ -55,10 +55,10 @@ namespace Player
 		};
 
 		// The search top's lists and form, held by the SearchTop scene and by the home's search tab (item templates first:
-		// the scene's parts are built in turn).
-		const string SearchParts = "+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)"
-			+ "+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)"
-			+ "+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)"
+		// the scene's parts are built in turn; then each is the prefab its list referenced, out of the scene).
+		const string SearchParts = "+_Panel_Search/_tab_title/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_title/container:SearchTop.SearchTopResultListContainer(_category=title)+~_Panel_Search/_tab_title/container/_ItemPrefab"
+			+ "+_Panel_Search/_tab_story/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_story/container:SearchTop.SearchTopResultListContainer(_category=gstory)+~_Panel_Search/_tab_story/container/_ItemPrefab"
+			+ "+_Panel_Search/_tab_chara/container/_ItemPrefab:SearchTop.SearchResultItemContainer+_Panel_Search/_tab_chara/container:SearchTop.SearchTopResultListContainer(_category=chara)+~_Panel_Search/_tab_chara/container/_ItemPrefab"
 			+ "+_Panel_Search:SearchTop.SearchFormUI(_CurrentCategory=title,_tab_title.category=title,_tab_story.category=gstory,_tab_chara.category=chara)";
 
 		// Prefabs whose component is named otherwise than the prefab ("A+B+child/path:C(field=value,...)", see EngineHost.PrefabComponents).
@@ -80,7 +80,6 @@ namespace Player
 			{ "SearchTab", "SearchTop.SearchTopSceneController+SearchTop.UIController+ReviewTab+SearchTop.MainScrollObserver+!Comment" + SearchParts },
 			{ "Comment", "SearchCommentControllor+-+-ReviewBannerTable/BannerPanel/BannerGridPanel/NewGrid" },
 			{ "NameInputPopup", "NameInputPopup+firstNameInput:UIInput(label=@firstName)+lastNameInput:UIInput(label=@lastName)" },
-			{ "SearchResultListPopup", "SearchTop.SearchResultListPopup+_ItemPrefab:SearchTop.SearchResultItemContainer" },
 			{ "LoginBonusPopup", "LoginBonusPopup+mCellBase:LoginBonusStampCell(backgroundObjList=@mCellBase/Normal|@mCellBase/Special,dayLabelList=@mCellBase/Normal/Day|@mCellBase/Special/Day)" },
 			{ "ComeBackBonusPopup", "ComeBackBonusPopup(cellBase=@CellPoint|@CellItem)" },
 			{ "DaiiyFreeExchangeComfirmPopup", "DailyFreeExchangeComfirmPopup" },
@@ -90,6 +89,8 @@ namespace Player
 			{ "SkipExchangePopup", "SkipExchangePopup+PopupTitleLabel:UILabel+SkipExchangeContainer/MessageLabel:UILabel+SkipExchangeContainer/CoutioinLabel:UILabel" },
 			{ "StoryTimeSalePopup", "StoryTimeSalePopup(salePopup=@SalePopup,closePopup=@ClosePopup)" },
 			{ "CouponDetailPopup", "CouponDetailPopup(titlePanel=@ScrollPanel/TitlePanel)" },
+			{ "StoryClearPopup", "StoryClearPopup" + string.Concat(new[] { "followBoth", "followExchange", "followItem", "NotFollow" }
+				.Select(f => "+-GStoryPopup/" + f + "+-GStoryPopup/" + f + "/ButtonObject/StoryPurchaseButton/SaleObject+-GStoryPopup/" + f + "/ButtonObject/StoryPurchaseButton/CouponBallon")) },
 			{ "SeeMorePopup", "SeeMorePopup" + string.Concat(new[] { "Texture", "Label", "Story", "Title", "Bundle" }.Select(c => "+-ScrollPanel/Table/" + c)) },
 		};
 
@@ -197,15 +198,14 @@ namespace Player
 		// ---- scene set-up ----
 		static void OnSceneBuilt(string scene, GameObject root)
 		{
+			Func<string, GameObject> find = path => path.StartsWith("UIRoot/") ? GameObject.Find(path) : root.transform.Find(path).gameObject;
 			if (SceneTable.TryGetValue(scene, out var parts))
 				foreach (var part in parts.Split('+').Skip(1))
 				{
-					if (part.StartsWith("-")) { GameObject.Find(part.Substring(1)).SetActive(false); continue; }
-					if (part.StartsWith("!")) { (root.absent ??= new List<string>()).Add(part.Substring(1)); continue; }
+					if (EngineHost.HeldApart(root, part, find)) continue;
 					int colon = part.IndexOf(':'), paren = part.IndexOf('(');
 					var t = FindType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
-					string path = colon < 0 ? null : part.Substring(0, colon);
-					var host = path == null ? root : path.StartsWith("UIRoot/") ? GameObject.Find(path) : root.transform.Find(path).gameObject;
+					var host = colon < 0 ? root : find(part.Substring(0, colon));
 					if (t == null) continue;
 					var c = host.GetComponent(t) ?? host.AddComponent(t);
 					// "(field=value,...)": values the scene file held for that component

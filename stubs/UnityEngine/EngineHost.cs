@@ -21,7 +21,8 @@ namespace UnityEngine
 		// a part may end in "(field=value,field.sub=value)", values the prefab file held (enums, numbers, strings;
 		// "@" the prefab's root, "@a/b" an object of it, "@a|@b" an array of them, "@a/b.Method" in a list of
 		// EventDelegates: a call to Method of that object's component). A part "-child/path" is an object the prefab holds
-		// hidden ("-" alone: its root); "!child/path" a name the prefab does not hold there (Find builds none until the code places one).
+		// hidden ("-" alone: its root); "!child/path" a name the prefab does not hold there (Find builds none until the code places one);
+		// "~child/path" another prefab that it referenced (a template out of it).
 		public static Dictionary<string, string> PrefabComponents = new Dictionary<string, string>();
 
 		internal static Type PrefabComponent(string prefabName)
@@ -36,14 +37,7 @@ namespace UnityEngine
 			if (!PrefabComponents.TryGetValue(prefabName, out var spec)) { var t = PrefabComponent(prefabName); if (t != null) go.AddComponent(t); return; }
 			foreach (var part in spec.Split('+'))
 			{
-				if (part.StartsWith("-")) { go.transform.Find(part.Substring(1)).gameObject.activeFlag = false; continue; }
-				if (part.StartsWith("!"))
-				{
-					int cut = part.LastIndexOf('/');
-					var on = cut < 0 ? go : go.transform.Find(part.Substring(1, cut - 1)).gameObject;
-					(on.absent ??= new List<string>()).Add(part.Substring(cut + 1).TrimStart('!'));
-					continue;
-				}
+				if (HeldApart(go, part, path => go.transform.Find(path).gameObject)) continue;
 				int paren = part.IndexOf('('), colon = part.LastIndexOf(':', paren < 0 ? part.Length - 1 : paren);
 				var t = GameType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
 				var host = colon < 0 ? go : go.transform.Find(part.Substring(0, colon)).gameObject;
@@ -98,6 +92,19 @@ namespace UnityEngine
 					SetPath(c, set.Substring(0, eq).Split('.'), 0, v);
 				}
 			}
+		}
+
+		// A part "-path" (held hidden), "!path" (a name not held there) or "~path" (a prefab the file referenced: a template
+		// out of the scene) of a prefab's or scene's table entry, its objects found by find; false for any other part.
+		internal static bool HeldApart(GameObject go, string part, Func<string, GameObject> find)
+		{
+			if (part.StartsWith("-")) { find(part.Substring(1)).SetActive(false); return true; }
+			if (part.StartsWith("~")) { var t = find(part.Substring(1)); t.isAsset = true; t.transform.SetParent(null); return true; }
+			if (!part.StartsWith("!")) return false;
+			int cut = part.LastIndexOf('/');
+			var on = cut < 0 ? go : find(part.Substring(1, cut - 1));
+			(on.absent ??= new List<string>()).Add(part.Substring(cut + 1).TrimStart('!'));
+			return true;
 		}
 
 		internal static object SetPath(object o, string[] names, int i, string value)

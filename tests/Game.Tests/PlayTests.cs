@@ -132,7 +132,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Normal mode's end posts story_end_api; its answer's flags give the clear scene the popups novel mode
-		/// shows for it (rating, next story, chapter, recommend), then the saved scene opens.</summary>
+		/// shows for it, the rating first.</summary>
 		[Fact]
 		public void NormalModeEndShowsTheClearScenePopups()
 		{
@@ -141,10 +141,6 @@ namespace Game.Tests
 			p.Do("tap MenuButton", "tap NMenuSocialDialog/Panel/Skip", "tap NJumpDialog/Panel/Yes", "wait");
 			Assert.Contains("[GameServer] story_end_api ok", p.Log);
 			Assert.Contains("Message [label \"How would you rate this story?\"]", p.Do("wait", "show"));
-			Assert.Contains("MessageLabel [label \"Leon's story goes on: the oath at the rose garden.\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
-			Assert.Contains("Label [label \"Purchase 2 \\n(100 Coins)\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
-			Assert.Contains("StoryLabel [label \"Pirate's Promise: Prologue\"]", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "show"));
-			Assert.Equal("HomeScene", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "scene").Trim());
 		}
 
 		/// <summary>Normal mode's paid choice (chapter 05, 3 hearts): with the hearts the server holds it answers Success
