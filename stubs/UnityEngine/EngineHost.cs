@@ -35,12 +35,13 @@ namespace UnityEngine
 		internal static void AddPrefabComponents(GameObject go, string prefabName)
 		{
 			if (!PrefabComponents.TryGetValue(prefabName, out var spec)) { var t = PrefabComponent(prefabName); if (t != null) go.AddComponent(t); return; }
+			Func<string, GameObject> find = path => go.transform.Find(path).gameObject;
 			foreach (var part in spec.Split('+'))
 			{
-				if (HeldApart(go, part, path => go.transform.Find(path).gameObject)) continue;
+				if (HeldApart(go, part, find)) continue;
 				int paren = part.IndexOf('('), colon = part.LastIndexOf(':', paren < 0 ? part.Length - 1 : paren);
 				var t = GameType(part.Substring(colon + 1, (paren < 0 ? part.Length : paren) - colon - 1));
-				var host = colon < 0 ? go : go.transform.Find(part.Substring(0, colon)).gameObject;
+				var host = colon < 0 ? go : find(part.Substring(0, colon));
 				if (t == null) continue;
 				host.autoDepth = 0;   // an object the table names is filled as a prefab's root is
 				var c = host.GetComponent(t) ?? host.AddComponent(t);
