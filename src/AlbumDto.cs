@@ -65,7 +65,7 @@ public class AlbumDto
 		// Without touch_voice_info the list stays null rather than empty; callers must check for
 		// null.
 		if (data.ContainsKey ("touch_voice_info")) {
-			var touchVoiceInfoDic = data ["touch_voice_info"] as Dictionary<string, object>;
+			var touchVoiceInfoDic = data ["touch_voice_info"] as Dictionary<string, object> ?? new Dictionary<string, object> ();
 
 			touchVoiceInfoList = new List<TouchVoiceInfoDto> (touchVoiceInfoDic.Count);
 			foreach (KeyValuePair<string, object> dic in touchVoiceInfoDic) {
