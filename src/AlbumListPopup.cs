@@ -496,10 +496,10 @@ public class AlbumListPopup : MonoBehaviour
 	}
 
     /// <summary>
-    /// The finalizer runs on the garbage collector's schedule, not when the popup closes. The close
+    /// This runs on the main thread when the popup object is destroyed. The close
     /// and story paths reset AlbumDao themselves.
     /// </summary>
-    ~AlbumListPopup() {
+    private void OnDestroy() {
         AlbumDao.Reset();
     }
 
