@@ -195,6 +195,10 @@ public class AlbumListSceneController : MonoBehaviour
 
     private void CreateTitleButton(MTitleDto titleDto, MTitleIntroductionLabelDto titleLabelDto)
     {
+        if (titleDto == null)
+        {
+            return;
+        }
         var titleButtonBase = scrollPanel.Find("TitleButtonBase").gameObject;
         var titleObject = Instantiate(titleButtonBase, titleGrid);
         // Naming the button after its title id keeps grid children identifiable by title.
@@ -274,10 +278,10 @@ public class AlbumListSceneController : MonoBehaviour
 
         OpenAlbumListPopup(titleId);
     }
-    ~AlbumListSceneController()
+    private void OnDestroy()
     {
-        // Runs on garbage collection, not on scene unload, so the reset timing is not tied to
-        // leaving the scene.
+        // Runs on the main thread when the scene unloads, so the reset is tied to leaving the
+        // scene.
         AlbumTitleDao.Reset();
     }
 }
