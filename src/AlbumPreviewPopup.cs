@@ -377,6 +377,10 @@ public class AlbumPreviewPopup : MonoBehaviour
     /// </summary>
     public void SetTouchVoiceInfoDto(IList<TouchVoiceInfoDto> touchVoiceInfoList)
     {
+        foreach (UIEventTrigger trigger in transform.Find("PopupBackGround/TouchVoiceGrid").GetComponentsInChildren<UIEventTrigger>(true))
+        {
+            trigger.onClick.Clear();
+        }
         foreach (TouchVoiceInfoDto touchVoice in touchVoiceInfoList)
         {
             // NGUI fills the delegate's parameters from OnTouchVoiceButton's signature: index 0 is
@@ -390,8 +394,8 @@ public class AlbumPreviewPopup : MonoBehaviour
             // example TouchVoiceButton3.
             var obj = transform.Find(string.Format("PopupBackGround/TouchVoiceGrid/TouchVoiceButton{0}", touchVoice.TouchPosition)).gameObject;
             var eventTrigger = obj.GetComponent<UIEventTrigger>();
-            // Handlers are added, never cleared, so each time this picture is shown again another
-            // handler is added to the same buttons.
+            // The grid buttons' handlers are cleared above, so each button holds only this
+            // picture's voice.
             eventTrigger.onClick.Add(eventDelegate);
         }
     }
@@ -498,9 +502,9 @@ public class AlbumPreviewPopup : MonoBehaviour
             // path, so each voice is fetched from the server only once.
             using (var www = new WWW("file:" + filePath))
             {
-                yield return null;
-                // The clip is read only one frame after the request starts, and PlayAudio drops it
-                // when LoadAudioData returns false.
+                yield return www;
+                // The clip is read once the request completes, and PlayAudio drops it when
+                // LoadAudioData returns false.
                 callback.Invoke(www.GetAudioClipCompressed());
             }
         }
