@@ -30,7 +30,7 @@ public class AlbumTitleDao : MonoBehaviour
 		if (titleList == null) {
 			titleList = new List<int> ();
 		}
-		titleList.Clear ();
+		titleList = new List<int> ();
 
 		string responseData = string.Empty;
 
