@@ -471,7 +471,7 @@ public class AnnounceContainer : IHomeBanner{
 				return;
 			}
 			// This first count covers every entry, including those for other layouts. It is
-			// replaced by the created banner count further down.
+			// replaced by this layout's banner count (the dots, not the ghosts) further down.
 			mBannerDotNum = AnnounceBannerDtoList.Count;
 			if(mBannerDotNum == 0){
 				return;
@@ -488,8 +488,9 @@ public class AnnounceContainer : IHomeBanner{
 			}
 			
 			//バナースクロール時のゴースト用にバナーを2つ生成
+			int dotNum = index;
 			index = 0;
-			if(mBannerDotNum == 2){
+			if(dotNum == 2){
 				for(int i = 0;i < mBannerDotNum;i++){
 					if(AnnounceBannerDtoList[i].HomeLayoutId == home_layout_id) {
 						mBannerList.Add(CreateBanner(index+2, AnnounceBannerDtoList[i], false));
@@ -510,7 +511,7 @@ public class AnnounceContainer : IHomeBanner{
 			uiWidget.ResetAnchors();
 			uiWidget.UpdateAnchors();
 
-			mBannerDotNum = mBannerList.Count;
+			mBannerDotNum = dotNum;
 			// The templates are moved out from under the grids and hidden so they are not shown as
 			// a banner or dot.
 			mBannerBase.transform.parent = transform;
