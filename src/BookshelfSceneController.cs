@@ -414,7 +414,7 @@ public class BookshelfSceneController : MonoBehaviour
 		foreach (int storyId in storyIdList) {
 			MGstoryDto dto = MasterDao.MGstoryDao.GetDto(storyId);
 			if (dto == null) {
-				return;
+				continue;
 			}
 			// 読んでいるは「試し読み」以外のストーリーは非表示にする
 			if (currentTabId == READING_TAB && dto != null && dto.StoryType == (int)MGstoryDao.StoryType.NORMAL) {
@@ -781,6 +781,9 @@ public class BookshelfSceneController : MonoBehaviour
 				story.transform.Find("ExchangeButton").gameObject.SetActive(false);
 				story.transform.Find("ReadButton").gameObject.SetActive(true);
 				story.transform.Find("ReadButton/Label").GetComponent<UILabel>().text = Message.Read;
+				EventDelegate readButtonEvent = new EventDelegate(this, "OnReadStory");
+				readButtonEvent.parameters[0].value = gstoryId;
+				EventDelegate.Set(story.transform.Find("ReadButton").GetComponent<UIEventTrigger>().onClick, readButtonEvent);
 			}
 		});
 		exchangePopup.GetComponent<GstoryExchangePopup>().SetData(gstoryId);
