@@ -82,6 +82,7 @@ public class BulkStoryDownloadPanel : MonoBehaviour
         }
 
         var dlCount = 0;
+        var failed = false;
         foreach (var scriptId in scriptList.Values)
         {
             // Cancel is checked only between files, so the download in flight still completes.
@@ -102,6 +103,7 @@ public class BulkStoryDownloadPanel : MonoBehaviour
             {
                 if (!result)
                 {
+                    failed = true;
                     // When a file fails, this returns to the scene stored in session data, or to
                     // HomeScene when none is stored.
                     StartCoroutine(CommonSceneManager.LoadScene(SessionData.Get<SceneName>(SessionDataKey.SCENE_NAME, SceneName.HomeScene)));
@@ -125,6 +127,11 @@ public class BulkStoryDownloadPanel : MonoBehaviour
                     }
                 }
             }, true));
+
+            if (failed)
+            {
+                yield break;
+            }
         }
     }
 
