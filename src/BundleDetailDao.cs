@@ -34,6 +34,8 @@ public class BundleDetailDao {
 	public static  IEnumerator Using(Dictionary<string, object> sendDic = null) {
 
 		//データ受け取り用変数初期化
+		bundleItemInfo = null;
+		bundleItemList = new List<BundleItemDto>();
 		getItemGstoryDic = new Dictionary<int,int>();
 		dressDic = new Dictionary<int,ClosetItemDto>();
 		commentPackDic = new Dictionary<int,ClosetItemDto>();
@@ -54,13 +56,13 @@ public class BundleDetailDao {
 			yield return null;
 		}
 		// An empty or failed reply ends the call with the collections already reset to empty,
-		// while bundleItemInfo and bundleItemList still hold the previous bundle's data.
+		// and bundleItemInfo reset to null.
 		if (string.IsNullOrEmpty(responseData)) {
 			//webAPIにてエラーが返ってきた場合の処理は戻り値処理などで対応してください
 			yield break;
 		}
 		// Any reply that is not a JSON object leaves every collection in its reset state, and
-		// bundleItemInfo and bundleItemList keep whatever an earlier call stored.
+		// bundleItemInfo null.
 		IDictionary<string, object>		responseDataDic			= MiniJson.Deserialize(responseData)	as IDictionary<string, object>;
 		try{
 			if (responseDataDic != null) {

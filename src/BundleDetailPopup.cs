@@ -144,9 +144,9 @@ public class BundleDetailPopup : MonoBehaviour
         this.transform.Find("PopupPanel").gameObject.SetActive(true);
         this.transform.Find("PopupBackGround").gameObject.SetActive(true);
 
-        // A ResultStatus of 0 is the failure case here; any other value fills the panel and list
-        // from the freshly loaded BundleDetailDao data.
-        if (BundleDetailDao.BundleItemInfo.ResultStatus != 0)
+        // A ResultStatus of 0, or no bundle info after a failed fetch, is the failure case here;
+        // any other value fills the panel and list from the freshly loaded BundleDetailDao data.
+        if (BundleDetailDao.BundleItemInfo != null && BundleDetailDao.BundleItemInfo.ResultStatus != 0)
         {
             SetInformationPanel(this.bundle);
             SetBundleItemList(this.bundle);
