@@ -484,9 +484,12 @@ public class BundleDetailPopup : MonoBehaviour
         UILabel warningLabel = warningPanel.Find("WarningLabel")
                                            .GetComponent<UILabel>();
         warningLabel.text = Message.BundleWarningLabel;
-        // The warning panel is placed 0.25 world units below the last grid child, so the grid
-        // needs at least one child when this runs. Only its world y changes.
-        this.SetPosition(warningPanel, warningPanel.position.x, grid.GetChild(storyCount - 1).position.y - 0.25f);
+        // The warning panel is placed 0.25 world units below the last grid child; when the grid
+        // has no child, the panel stays where it is. Only its world y changes.
+        if (storyCount > 0)
+        {
+            this.SetPosition(warningPanel, warningPanel.position.x, grid.GetChild(storyCount - 1).position.y - 0.25f);
+        }
 
         // ポジション再設定
         this.scrollPanel.GetComponent<UIScrollView>().ResetPosition();
@@ -611,7 +614,7 @@ public class BundleDetailPopup : MonoBehaviour
         else
         {
             closetObject.transform.Find("NoLabel")
-                                  .gameObject.SetActive(false);
+                                  .gameObject.SetActive(true);
 
             // 交換可能
             if (createItemData.ExchangeFlag == FLAG_ON)
