@@ -141,7 +141,12 @@ public class BundleSceneController : MonoBehaviour
         foreach (KeyValuePair<int, string> pairs in dic)
         {
             // タイトルボタンを動的に生成する
-            CreateTitleButton(MasterDao.MTitleDao.GetDto(pairs.Key), MasterDao.MTitleIntroductionLabelDao.GetDto(pairs.Key));
+            MTitleDto titleDto = MasterDao.MTitleDao.GetDto(pairs.Key);
+            if (titleDto == null)
+            {
+                continue;
+            }
+            CreateTitleButton(titleDto, MasterDao.MTitleIntroductionLabelDao.GetDto(pairs.Key));
         }
 
         // 生成したタイトルボタンを現ソートでグリッドする
