@@ -43,8 +43,8 @@ public class CampaignSceneController : MonoBehaviour {
 	Dictionary<int, int> newArrivalSortIndex;
 
 	/// <summary>
-	/// With the loto flag set, only the loto panel is opened, and LotoOpen builds the list later.
-	/// Otherwise the pull-down handler is registered and StartTask builds the main list.
+	/// The pull-down handler is registered either way. With the loto flag set, only the loto panel
+	/// is opened, and LotoOpen builds the list later. Otherwise StartTask builds the main list.
 	/// </summary>
 	private void Awake() {
 		CommonSceneManager.AwakeScene( Message.CampaignSceneName, SelectedFooterButtonType.NONE );
@@ -60,6 +60,7 @@ public class CampaignSceneController : MonoBehaviour {
 
 		if (SessionData.Get<bool>(SessionDataKey.CAMPAIGNLOTO_OPEN_FLAG)) {
 			OntapLotoButton();
+			EventDelegate.Add( sortPullDown.GetComponent<UIPopupList>().onChange, OnChangePullDown );
 
 			if( SessionData.Get<int>( SessionDataKey.WEBVIEW_POPUP_FLAG, 0 ) == 1 ) {
 				SessionData.Set<int>( SessionDataKey.WEBVIEW_POPUP_FLAG, 0 );
@@ -124,7 +125,11 @@ public class CampaignSceneController : MonoBehaviour {
 
 		// キャンペーンが配布されている作品数分ボタンを作成する
 		foreach (var item in dic) {
-			CreateTitleButton( MasterDao.MTitleDao.GetDto( item.Key ), MasterDao.MTitleIntroductionLabelDao.GetDto( item.Key ), item.Value );
+			MTitleDto titleDto = MasterDao.MTitleDao.GetDto( item.Key );
+			if (titleDto == null) {
+				continue;
+			}
+			CreateTitleButton( titleDto, MasterDao.MTitleIntroductionLabelDao.GetDto( item.Key ), item.Value );
 		}
 
 		// 初期ソート
