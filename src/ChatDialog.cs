@@ -103,6 +103,8 @@ public class ChatDialog : MonoBehaviour
 		// to the top over the following frames.
 		NGUITools.DestroyChildren ( _ChildRoot );
 		_count = 0;
+		_Y = COMMENT_INIT_Y;
+		isSpace = false;
 		yield return null;
 		
 		_ScrollBar.value = 1;
@@ -321,7 +323,7 @@ public class ChatDialog : MonoBehaviour
 	public const int COMMENT_INIT_Y = -60;
 
 	/// <summary>
-	/// Static and shared, it starts at -60 and only decreases as items are added.
+	/// Static and shared, it starts at -60, decreases as items are added and returns to -60 on Clear.
 	/// </summary>
 	public static float _Y = COMMENT_INIT_Y;
 }
