@@ -230,8 +230,9 @@ public class ChatStoryDownloadController : MonoBehaviour {
 			});
 			while(process.MoveNext()) yield return null;
 		}
-		// This enables OnTapBackground, even after a failed download.
-		isTap = true;
+		// This enables OnTapBackground only when the reader would be loaded directly below.
+		isTap = !isStoryDlError && UserDao.FirstName != string.Empty
+			&& VCPermanentData.GetData ("CHAT_STORY_SCENARIO_ID") != SessionData.Get<int>(SessionDataKey.SCENARIO_ID).ToString ();
 
 		yield return new WaitForSeconds (0.5f);
 		if(!isStoryDlError)
