@@ -16,12 +16,19 @@ public class ComicPage : MonoBehaviour
 	[SerializeField]
 	private GameObject _PageBase;
 
+	private Texture _loadedTexture;
+
 	public float _Height {
 		get { return _Page.height; }
 	}
 
 	void Awake()
 	{
+	}
+
+	void OnDestroy()
+	{
+		if (_loadedTexture != null) Destroy (_loadedTexture);
 	}
 
 	/// <summary>
@@ -34,7 +41,8 @@ public class ComicPage : MonoBehaviour
 		// title folder.
 		page_path = path + string.Format("{0}_page.png", pageNumber);
 
-		_Page.mainTexture = FileUtility.Texture2DFromFile (page_path, 0, 0);
+		_loadedTexture = FileUtility.Texture2DFromFile (page_path, 0, 0);
+		_Page.mainTexture = _loadedTexture;
 		// If no texture loads, the base is shown and the page keeps its prefab size.
 		if (_Page.mainTexture == null){
 			_PageBase.SetActive(true);
