@@ -618,7 +618,7 @@ public class DebugPanelRe : MonoBehaviour
         {
             "OnTapAllRest",
             "OnTapFileRest",
-            "OnTapPrefs"
+            "OnTapPrefsRest"
         };
         CreateMenu(DebugButtonType.RESET.ToString(), (int)DebugButtonType.RESET, childItemDic, childItemButtonActionList);
     }
