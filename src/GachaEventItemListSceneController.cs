@@ -199,7 +199,7 @@ public class GachaEventItemListSceneController : MonoBehaviour {
 		
 		// 全体画像
 		maskContainer = completePanel.Find("Container/Mask");
-		// The odds area starts hidden; SetOddsButton only positions it and does not show it.
+		// The odds area starts hidden; SetOddsButton positions it and then shows it.
 		oddsObject.gameObject.SetActive(false);
 		
 		// 最終解放順
@@ -298,6 +298,7 @@ public class GachaEventItemListSceneController : MonoBehaviour {
 		float oddsPosY = gridPosY - (cellHeight / 2.0f) - (cellHeight * (columnNum - 1)) - (oddsHeight / 2.0f); // 排出確率オブジェクトのyポジション
 		// 排出確率オブジェクトを所定の位置に移動する
 		oddsObject.transform.localPosition = new Vector3(oddsObject.transform.localPosition.x, oddsPosY, oddsObject.transform.localPosition.z);
+		oddsObject.gameObject.SetActive(true);
 		
 		GameObject oddsButton = oddsObject.Find("Button").gameObject;
 		EventDelegate eventDelegate = new EventDelegate(this, "OnOddsButton");
