@@ -231,10 +231,11 @@ public class GachaItemDetailPopup : MonoBehaviour
 		// popup.
 		SessionData.Set(SessionDataKey.GACHA_ITEM_DETAIL_STORY_PLAY_FLAG, FLAG_ON);
 		SessionData.Set(SessionDataKey.STORY_GSTORY_ID, gstoryId);
-		// Novel stories only set the play mode here and do not load StoryScene.
+		// Novel stories set the novel play mode before loading StoryScene.
 		if (MasterDao.MNovelDao != null && MasterDao.MNovelDao.isNovel(gstoryId))
 		{
 			SessionData.Set(SessionDataKey.PLAY_MODE, ScriptEngine.PlaySetting.E_PlayMode.novel);
+			base.StartCoroutine(CommonSceneManager.LoadScene(SceneName.StoryScene));
 		}
 		else
 		{
