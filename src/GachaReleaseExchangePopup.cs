@@ -83,6 +83,10 @@ public class GachaReleaseExchangePopup : MonoBehaviour
 		}
 
 		var responseDataDic = MiniJson.Deserialize(responseData) as Dictionary<string, object>;
+		if (responseDataDic == null)
+		{
+			yield break;
+		}
 
 		try
 		{
