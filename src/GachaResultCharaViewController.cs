@@ -87,15 +87,17 @@ public class GachaResultCharaViewController : MonoBehaviour
         if (getItemInfo.Rate == 2)//RARE
         {
             itemDisplayObject.Find("Thumbnail/RareFrame").gameObject.SetActive(true);
+            itemDisplayObject.Find("Thumbnail/SuperRareFrame").gameObject.SetActive(false);
         }
         else if (getItemInfo.Rate == 3)//SUPERRARE
         {
             itemDisplayObject.Find("Thumbnail/SuperRareFrame").gameObject.SetActive(true);
+            itemDisplayObject.Find("Thumbnail/RareFrame").gameObject.SetActive(false);
         }
         else
         {
             // Both frames are turned off only for rates other than 2 and 3; a rare or super-rare
-            // result turns on its own frame and leaves the other as it was.
+            // result turns on its own frame and turns the other off.
             itemDisplayObject.Find("Thumbnail/RareFrame").gameObject.SetActive(false);
             itemDisplayObject.Find("Thumbnail/SuperRareFrame").gameObject.SetActive(false);
         }
