@@ -38,7 +38,7 @@ public class GiftBoxPopupDto
             // Empty paths and the "UNKNOWN" marker come back unchanged. Anything else becomes a
             // full URL. For example, "icon/a.png" gives SRC_DOMAIN + "icon/a.png?" +
             // MCacheTypeParamName + "=" + the integer of CACHE_TYPE.Persistent.
-            if (0 < iconFilePath.Length && iconFilePath != "UNKNOWN")
+            if (!string.IsNullOrEmpty(iconFilePath) && iconFilePath != "UNKNOWN")
             {
                 return MasterDao.SRC_DOMAIN + iconFilePath + "?" + MasterDao.MCacheTypeParamName + "=" + Convert.ToInt32(FileUtility.CACHE_TYPE.Persistent).ToString();
             }
