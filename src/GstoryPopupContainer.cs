@@ -131,6 +131,8 @@ public class GstoryPopupContainer : MonoBehaviour
 			//follow初回
 			displayPanel = followItem;
 			ChangeFollowBackGroundSize();
+			followItem.Find("FollowTexture/RewardTexture").gameObject.SetActive(false);
+			followItem.Find("FollowTexture/BeginnerItemTexture").gameObject.SetActive(true);
 		}else{
 			//follow出ない
 			displayPanel = NotFollow;
