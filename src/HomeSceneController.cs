@@ -1033,7 +1033,7 @@ public class HomeSceneController : MonoBehaviour {
 
 		if (nextTab == TAB.RANKING)
 		{
-			if (announcePanel.localPosition.y > announcePosittionMoveLimit) {
+			if (announcePanel.localPosition.y >= announcePosittionMoveLimit) {
 				contentsPanel.GetComponent<UIScrollView>().verticalScrollBar = scrollBarSmall.GetComponent<UIScrollBar>();
 			}
 			else{
@@ -1270,7 +1270,7 @@ public class HomeSceneController : MonoBehaviour {
 			param1 = GetParam1( itemData );
 		}
 
-		if(homeLayoutDto != null && itemData._layoutType!= E_HomeLayoutType.rankingLayoutType && param1 != null ) {
+		if(homeLayoutDto != null && itemData._layoutType!= E_HomeLayoutType.rankingLayoutType && param1 != null && param1.ContainsKey("idKey") ) {
 			int tabId = SessionData.Get( SessionDataKey.TAPLOG_HOME_TAB_ID, 0 );
 			TAB selectTab = ( TAB )Enum.ToObject( typeof( TAB ), tabId );
 			// Announce banner taps are logged with tab ID 0 instead of the current tab.
