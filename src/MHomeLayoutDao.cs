@@ -185,7 +185,7 @@ public class MHomeLayoutDto
 
     public int PopupId { get { return popupId; } }
 
-    public string BannerImagePath { get { return string.Empty == bannerImagePath ? string.Empty : (MasterDao.SRC_DOMAIN + MasterDao.GetSrcFilePath(MasterDao.KEY.m_home_announce_banner, MasterDao.SUB_KEY.image_file_name, 0, 0) + MasterDao.SetCacheType(MasterDao.KEY.m_home_announce_banner, MasterDao.SUB_KEY.image_file_name, bannerImagePath)); } }
+    public string BannerImagePath { get { return string.IsNullOrEmpty(bannerImagePath) ? string.Empty : (MasterDao.SRC_DOMAIN + MasterDao.GetSrcFilePath(MasterDao.KEY.m_home_announce_banner, MasterDao.SUB_KEY.image_file_name, 0, 0) + MasterDao.SetCacheType(MasterDao.KEY.m_home_announce_banner, MasterDao.SUB_KEY.image_file_name, bannerImagePath)); } }
 
     /// <summary>
     /// コンストラクタ.
