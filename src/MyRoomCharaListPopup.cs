@@ -79,9 +79,13 @@ public class MyRoomCharaListPopup : MonoBehaviour {
             count++;
         }
 
-        // This assumes CreateItem set OnTapObject. If the list is empty, or every entry is skipped
-        // for missing master data, this dereferences null.
-        OnTapObject.transform.Find("Frame").gameObject.SetActive(true);
+        // CreateItem leaves OnTapObject null when no cell is built (the list is empty or every
+        // entry is skipped for missing master data), or when the first entry is skipped and none
+        // is active; then no frame is shown.
+        if (OnTapObject != null)
+        {
+            OnTapObject.transform.Find("Frame").gameObject.SetActive(true);
+        }
         GameObject dummyObj = scrollPanel.Find("DummySprite").gameObject;
         // Pads the last row of the 3-column grid with dummy cells. For example, 7 items get 2
         // dummies and 9 get none. count includes skipped entries, so the padding can be off when
@@ -321,6 +325,10 @@ public class MyRoomCharaListPopup : MonoBehaviour {
     // 決定ボタン
     private void OnTapSubmitCharaButton()
     {
+        if (OnTapObject == null)
+        {
+            return;
+        }
         string charaName = OnTapObject.transform.Find("CharaLabel").GetComponent<UILabel>().text;
         // Status 0 confirms directly. Any other status goes through the story check and uses the
         // first-time confirmation text.
