@@ -958,8 +958,8 @@ public class MyRoomClosetPopup : MonoBehaviour
 
         // Clearing the built flags forces every tab to be rebuilt under the new filter.
         // isShowPopupFirst makes ChangeTab re-open the current tab without the same-tab early exit
-        // and without the slide animation. The notice texts are reset as well. The selected ids
-        // are kept, and comment pack ids are appended again when the tab is rebuilt.
+        // and without the slide animation. The notice texts are reset as well. The other selected
+        // ids are kept; comment pack ids are cleared, since they are added again when the tab is rebuilt.
         isCreatedDressTab = false;
         isCreatedCommentPackTab = false;
         isCreatedBackgroundTab = false;
@@ -969,6 +969,7 @@ public class MyRoomClosetPopup : MonoBehaviour
 
         nowSelectItemDressName = string.Empty;
         nowSelectItemCommentPackName = new List<string>();
+        nowSelectItemCommentPack = new List<int>();
         nowSelectItemBgImageName = string.Empty;
         nowSelectItemBgmName = string.Empty;
 
