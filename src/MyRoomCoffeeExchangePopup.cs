@@ -143,7 +143,8 @@ public class MyRoomCoffeeExchangePopup : MonoBehaviour {
             return false;
         }
         // ③0の場合の判定チェック
-        if (Convert.ToInt32(text) <= 0) {
+        int count;
+        if (!int.TryParse(text, out count) || count <= 0) {
             Debug.Log ("0個以下です : " + text);
             return false;
         }
