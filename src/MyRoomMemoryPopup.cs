@@ -708,7 +708,7 @@ public class MyRoomMemoryPopup : MonoBehaviour
             MGstoryDto masterStory = MasterDao.MGstoryDao.GetDto(memoryStoryDto.GstoryId);
 
             //裏話のみを表示
-            if (masterStory.GenreId != 9) {
+            if (masterStory == null || masterStory.GenreId != 9) {
                 cnt++;
                 if (memoryStoryDto.ReleaseFlag == FLAG_ON) {
                     releaseCount++;
