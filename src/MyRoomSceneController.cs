@@ -108,6 +108,11 @@ public class MyRoomSceneController : MonoBehaviour
         EventDelegate.Set(randomCommentObject.GetComponent<TweenAlpha>().onFinished, CommentFinish);
     }
 
+    private void OnDestroy()
+    {
+        isLoad = false;
+    }
+
     private void Start()
     {
         StartCoroutine(StartTask());
@@ -1267,6 +1272,7 @@ public class MyRoomSceneController : MonoBehaviour
         }
         else
         {
+            isLoad = false;
             return;
         }
         StartCoroutine(Checking (() => 
