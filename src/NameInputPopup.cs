@@ -100,8 +100,8 @@ public class NameInputPopup : MonoBehaviour
             return;
         }
 
-        // Blocks repeat presses while a popup or request is pending. Only the error popup
-        // callbacks clear it; the success path leaves it set so the name is not sent twice.
+        // Blocks repeat presses while a popup or request is pending. The error popup callbacks
+        // and an empty response clear it; the success path leaves it set so the name is not sent twice.
         this.isRoll = true;
         this.isNameRegistSuccess = true;
         // checkName compares against this field, which is 0 until set here; any non-empty name
@@ -191,7 +191,11 @@ public class NameInputPopup : MonoBehaviour
         while(process.MoveNext()) yield return null;
 
         // Empty or missing response ends here, leaving the popup open and no scene change.
-        if(string.IsNullOrEmpty(responseData)) yield break;
+        if(string.IsNullOrEmpty(responseData))
+        {
+            this.isRoll = false;
+            yield break;
+        }
 
         CommonPopupManager.ClosePopup();
         CommonSceneManager.GotoPlayScene(this);
