@@ -247,7 +247,7 @@ public class NewTabController : MonoBehaviour
 
 			// Scenario-choice banners are passed through so the result list can show them with the
 			// matching stories.
-			IList<MHomeLayoutBannerDto> mHomeLayoutBannerDtoList = NewTabDao.MHomeScenarioChoiceBannerDao.GetDtoList();
+			IList<MHomeLayoutBannerDto> mHomeLayoutBannerDtoList = NewTabDao.MHomeScenarioChoiceBannerDao != null ? NewTabDao.MHomeScenarioChoiceBannerDao.GetDtoList() : new List<MHomeLayoutBannerDto>();
 
 			if (displayGstoryList != null && displayGstoryList.Count > 0)
 			{
