@@ -302,6 +302,9 @@ public class NewTabTitleFilterController : MonoBehaviour
 
 		// The content scroll is reset because the table's children have just been replaced.
 		HomeContentsPanel.GetComponent<UIScrollView>().ResetPosition();
+
+		//ハンガーメニューを表示
+		HomeSceneController.Singleton().ShowButtonGroupAndHideTopLink();
 		
 		//矢印を回転(逆)
 		arrowTween.PlayForward();
