@@ -219,6 +219,8 @@ public class PopupPanel : MonoBehaviour
             TweenAlpha alpha = instance.GetComponent<TweenAlpha>();
             alpha.from = 0.0f;
             alpha.to = 0.0f;
+
+            StartCoroutine(ReleaseGuard(delay + time));
         }
 
         return instance;
@@ -354,6 +356,13 @@ public class PopupPanel : MonoBehaviour
         tween.duration = time;
 
         tween.PlayForward();
+    }
+
+    IEnumerator ReleaseGuard(float wait)
+    {
+        yield return new WaitForSeconds(wait);
+
+        mGuardObject.SetActive(false);
     }
 
     void ChangeLayersRecursively(Transform t, string name)
