@@ -54,7 +54,7 @@ public static class PrefsSaveJsonData
         // Reading happens before the key check, so a rejected key still costs a file read. A
         // missing or unparsable file gives null, and the save then starts from an empty dictionary
         // that overwrites the file.
-        Dictionary<string, object> loadFileDic = Load(fileName, encodeFlag);
+        Dictionary<string, object> loadFileDic = Load(fileName, encodeFlag, saveDirectry);
         // Only keys in PrefsDataKey.SavePrefsKeyList are written; any other key returns without
         // touching the file.
         if (!PrefsDataKey.SavePrefsKeyList.Contains(key))
