@@ -586,22 +586,22 @@ public class ProfileEditPopup : MonoBehaviour {
 		mUnacquiredButtonLabel.text = Message.IconNotGetButton;
 
 		// Both tab buttons get references to both buttons, so each handler can restyle the two
-		// tabs together. A handler is added on every call.
+		// tabs together. A handler already in the list is not added again.
 		EventDelegate action4 = new EventDelegate(this, "OnAcquiredButton");
 		action4.parameters[0].value = mAcquiredButton;
 		action4.parameters[1].value = mUnacquiredButton;
-		mAcquiredButton.GetComponent<UIEventTrigger>().onClick.Add(action4);
+		EventDelegate.Add(mAcquiredButton.GetComponent<UIEventTrigger>().onClick, action4);
 
 		EventDelegate action5 = new EventDelegate(this, "OnUnAcquiredButton");
 		action5.parameters[0].value = mAcquiredButton;
 		action5.parameters[1].value = mUnacquiredButton;
-		mUnacquiredButton.GetComponent<UIEventTrigger>().onClick.Add(action5);
+		EventDelegate.Add(mUnacquiredButton.GetComponent<UIEventTrigger>().onClick, action5);
 
 		IconPullDown = selectImagePopup.transform.Find("SortPullDown").gameObject;
 		IconPullDownLabel = IconPullDown.transform.Find("Label").GetComponent<UILabel>();
 		IconPullDownLabel.text = Message.IconTitleSort;
 		EventDelegate action6 = new EventDelegate(this, "OnTapPullDown");
-		IconPullDown.GetComponent<UIEventTrigger>().onClick.Add(action6);
+		EventDelegate.Add(IconPullDown.GetComponent<UIEventTrigger>().onClick, action6);
 
 		if(HomeDao.ProfileImageBallonFlag == 1){
 			mUnacquiredButton.transform.Find("Badge").gameObject.SetActive(true);

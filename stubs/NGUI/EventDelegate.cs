@@ -184,9 +184,11 @@ public class EventDelegate
 		return del;
 	}
 
+	/// <summary>Adds the delegate unless the list already holds one for the same target and method (as NGUI compares them).</summary>
 	public static void Add (List<EventDelegate> list, EventDelegate ev)
 	{
 		if (list == null || ev == null || list.Contains(ev)) return;
+		if (ev.mTarget != null) foreach (EventDelegate d in list) if (d != null && d.mTarget == ev.mTarget && d.mMethodName == ev.mMethodName) return;
 		list.Add(ev);
 	}
 }
