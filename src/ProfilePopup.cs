@@ -169,11 +169,8 @@ public class ProfilePopup : MonoBehaviour {
 				isRoll = false;
 			}, 20, null, false, false, "[0e1438]");
 		}else{
-			// The button stays disabled until the completion popup's callback re-enables it.
+			// The button stays disabled until the request fails or the completion popup's callback re-enables it.
 			buttonOk.isEnabled = false;
-			UserDao.nickName = nickName.text;
-			UserDao.lastName = lastName.text;
-			UserDao.firstName = firstName.text;
 			
 			//10より小さい値を判定
 			//YYYYMMDDの表記で登録動作 
@@ -185,21 +182,15 @@ public class ProfilePopup : MonoBehaviour {
 			// The zero padding keeps the value at eight digits, e.g. 1985/7/4 becomes
 			// "1985"+"07"+"04" = 19850704. Start only restores a stored birthday when it has
 			// exactly eight digits.
-			UserDao.birthDay = int.Parse(joinBirthDay);//確認用
 			Dictionary<string, object> sendDic = new Dictionary<string, object>();
-			sendDic.Add("nickname",UserDao.NickName);
-			sendDic.Add("first_name",UserDao.FirstName);
-			sendDic.Add("last_name",UserDao.LastName);
-			sendDic.Add("birthday",UserDao.BirthDay);
+			sendDic.Add("nickname",nickName.text);
+			sendDic.Add("first_name",firstName.text);
+			sendDic.Add("last_name",lastName.text);
+			sendDic.Add("birthday",int.Parse(joinBirthDay));
 			
-			// The request runs as a coroutine. The completion popup below opens at once and does
-			// not wait for the server.
+			// The request runs as a coroutine. The profile is stored and the completion popup
+			// opens only after the server responds.
 			StartCoroutine(Using(sendDic));
-			
-			CommonPopupManager.ShowSmallPopupMessage(Message.NamePostComp, () => {
-				isRoll = false;
-				buttonOk.isEnabled = true;
-			}, 20, null, false, false, "[0e1438]");
 		}
 	}
 
@@ -284,8 +275,18 @@ public class ProfilePopup : MonoBehaviour {
 		}
 		
 		if (string.IsNullOrEmpty(responseData)) {
+			isRoll = false;
+			buttonOk.isEnabled = true;
 			yield break;
 		}
+		UserDao.nickName = (string)sendDic["nickname"];
+		UserDao.lastName = (string)sendDic["last_name"];
+		UserDao.firstName = (string)sendDic["first_name"];
+		UserDao.birthDay = (int)sendDic["birthday"];//確認用
+		CommonPopupManager.ShowSmallPopupMessage(Message.NamePostComp, () => {
+			isRoll = false;
+			buttonOk.isEnabled = true;
+		}, 20, null, false, false, "[0e1438]");
 	}
 
 	//ポップアップを閉じる
