@@ -72,6 +72,8 @@ public class RankingContainer : IHomeBanner
     SCROLL_STATUS moreStart = SCROLL_STATUS.none;
     bool displayAnnounce;
     float announceBannerMoveLimit;
+    bool isGridCleared;
+    int reloadRequestCount;
 
 
     /// <summary>
@@ -352,6 +354,7 @@ public class RankingContainer : IHomeBanner
         GameObject bannerTitle = mTitleGrid.transform.Find("BannerBase").gameObject;
         GameObject bannerStory = mStoryGrid.transform.Find("BannerBase").gameObject;
         GameObject bannerChara = mCharaGrid.transform.Find("BannerBase").gameObject;
+        isGridCleared = false;
         bannerTitle.transform.parent = this.transform;
         bannerStory.transform.parent = this.transform;
         bannerChara.transform.parent = this.transform;
@@ -373,6 +376,11 @@ public class RankingContainer : IHomeBanner
     /// </summary>
     void ClearGrid()
     {
+        if (isGridCleared)
+        {
+            return;
+        }
+        isGridCleared = true;
         DestroyGridChildren(mTitleGrid);
         DestroyGridChildren(mStoryGrid);
         DestroyGridChildren(mCharaGrid);
@@ -550,11 +558,12 @@ public class RankingContainer : IHomeBanner
         {
             selectRangeTab = 1;
             resetMoreDisplayCount(selectRangeTab);
+            int request = ++reloadRequestCount;
             ClearGrid();
             // The wait lets the deferred Destroy from ClearGrid remove the old banners before
             // SetRanking fills and repositions the grids.
             yield return new WaitForSeconds(0.3f);
-            SetRanking();
+            if (request == reloadRequestCount) SetRanking();
             // Pink is the week colour. It tints both range tabs and the active summary tab's label
             // and line. Inactive summary labels stay gray.
             selectColor = "#CE5296FF";
@@ -605,9 +614,10 @@ public class RankingContainer : IHomeBanner
         {
             selectRangeTab = 2;
             resetMoreDisplayCount(selectRangeTab);
+            int request = ++reloadRequestCount;
             ClearGrid();
             yield return new WaitForSeconds(0.3f);
-            SetRanking();
+            if (request == reloadRequestCount) SetRanking();
             // Purple is the month colour, applied the same way as the week colour in
             // OnWeekTabDelay.
             selectColor = "#8D6DBFFF";
@@ -1010,9 +1020,10 @@ public class RankingContainer : IHomeBanner
         {
             selectSort = SORT.COUNT;
         }
+        int request = ++reloadRequestCount;
         ClearGrid();
         yield return new WaitForSeconds(0.3f);
-        SetRanking();
+        if (request == reloadRequestCount) SetRanking();
     }
 
     void SortList()
