@@ -96,6 +96,9 @@ public class RoulettePopup : MonoBehaviour {
   // 報酬ステータス
   private IronSourceManager.REWARD_STATUS rewardStatus = IronSourceManager.REWARD_STATUS.NONE;
 
+  // ルーレット結果取得済みフラグ
+  private bool resultReceived = false;
+
   void Awake() {
     // Any existing NendRewardController is removed so only this popup's reward flow stays active.
     var nendController = GameObject.Find("NendRewardController");
@@ -159,7 +162,7 @@ public class RoulettePopup : MonoBehaviour {
       boardWrap.transform.localRotation = Quaternion.Euler(0f, 0f, zAngle);
     }
     // 停止
-    if(isStopped) {
+    if(isStopped && resultReceived) {
       if(popupWait > 0) {
         // While the speed is above 64, it drops by 3 for each 0.1 s elapsed (about 30 degrees/s
         // per second). It is clamped to exactly 64 so the equality checks below can match.
@@ -438,6 +441,9 @@ public class RoulettePopup : MonoBehaviour {
   public void OnTapSkip() {
     // Setting popupWait to 0 here matches the state Update reaches after the wheel stops, so the
     // result is not shown a second time.
+    if (!resultReceived) {
+      return;
+    }
     popupWait = 0;
     isStarted = false;
     isStopped = false;
@@ -448,10 +454,12 @@ public class RoulettePopup : MonoBehaviour {
 
   // ログインボーナスロテーション処理
   IEnumerator LoginBonusLotteryTask() {
+    resultReceived = false;
     Dictionary<string, object> sendParam = new Dictionary<string, object> (){
       {"m_roulette_id", RouletteDao.RouletteId }
     };
     yield return StartCoroutine(RouletterResultDao.Using(sendParam));
+    resultReceived = true;
     VCPermanentData.SetData("REWARD_ROULETTE_DATE" , RouletterResultDao.PlayDate);
     VCPermanentData.SetData("REWARD_ROULETTE_POPUP_FLAG" , FLAG_OFF.ToString());
   }
