@@ -80,6 +80,7 @@ public class ArticleChoice : Article
             { PARTICLE_KEY, Particle },
             { POINT_KEY, Point },
             { SHEET_KEY, ToSheet },
+            { NEXT_SHEET_KEY, ToNextSheet },
             { LABEL_KEY, ToLabel }
         };
 
