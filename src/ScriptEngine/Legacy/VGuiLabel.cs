@@ -28,7 +28,7 @@ namespace ScriptEngine.Legacy
 			float y = startRect.y;
 			// This is characters per line, not a line count. For example, width 300 and fontSize
 			// 20 give 15, so a 40-character string gives lastLine = 40 / 15 + 1 = 3.
-			int lines = (int)(startRect.width / chH);
+			int lines = Math.Max(1, (int)(startRect.width / chH));
 			int lastLine = str.Length / lines + 1;
 			int line = 0;
 			float wide = 0;
@@ -44,11 +44,11 @@ namespace ScriptEngine.Legacy
 			}
 			else if (style.alignment == TextAnchor.MiddleLeft)
 			{
-				y -=  (startRect.height - lineHeight * lastLine) /2;
+				y +=  (startRect.height - lineHeight * lastLine) /2;
 			}
 			else if (style.alignment == TextAnchor.LowerLeft)
 			{
-				y -=  (startRect.height - lineHeight * lastLine);
+				y +=  (startRect.height - lineHeight * lastLine);
 			}
 			
 			GUIStyle ws = new GUIStyle(style);
