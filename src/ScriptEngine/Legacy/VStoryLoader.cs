@@ -95,6 +95,7 @@ namespace ScriptEngine.Legacy
         {
             ByteReader reader = new ByteReader(bytes);
             VStory calbezoData = null;
+            this.Resources = new Dictionary<string, VStory.Resource>();
 
             // The version byte is skipped without checking. Save always writes 1.
             try
@@ -131,7 +132,7 @@ namespace ScriptEngine.Legacy
                 return null;
             }
 
-            FileStream fs = new FileStream(path, FileMode.Open);
+            FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             byte[] bytes = new byte[fs.Length];
             fs.Read(bytes, 0, (int)fs.Length);
             fs.Close();
@@ -258,7 +259,10 @@ namespace ScriptEngine.Legacy
             try
             {
                 string dir = Path.GetDirectoryName(path);
-                Directory.CreateDirectory(dir);
+                if (string.IsNullOrEmpty(dir) == false)
+                {
+                    Directory.CreateDirectory(dir);
+                }
 
                 ByteWriter writer = new ByteWriter(this.Charset, new BinaryWriter(File.Open(path, FileMode.Create)));
 
