@@ -35,6 +35,7 @@ public class SearchCommentControllor : MonoBehaviour
 
     private int displayLimitCount = 100;
     private bool isOnChangeFirst = true;
+    private bool isChangingTab = false;
     private SORT selectSort = SORT.COUNT;
     private const int DEFAULT_COMMENT_LINE = 4;
     private const int DEFAULT_COMMENT_SIZE = 72;
@@ -110,6 +111,12 @@ public class SearchCommentControllor : MonoBehaviour
 
     void Update()
     {
+    }
+
+    void OnDisable()
+    {
+        // Hiding the comment tab stops a tab change part-way, so the taps are let through again.
+        isChangingTab = false;
     }
 
     /// <summary>
@@ -314,8 +321,9 @@ public class SearchCommentControllor : MonoBehaviour
     /// </summary>
     private IEnumerator OnNewTabDelay()
     {
-        if (selectTab != 1)
+        if (selectTab != 1 && !isChangingTab)
         {
+            isChangingTab = true;
             selectTab = 1;
             mScrollPanel.GetComponent<UIPanel>().alpha =0;
             mNewGrid.gameObject.SetActive(true);
@@ -331,6 +339,7 @@ public class SearchCommentControllor : MonoBehaviour
             // grid is simply inactive.
             SetComment();
             mScrollPanel.GetComponent<UIPanel>().alpha = 1;
+            isChangingTab = false;
 
             selectColor = "#CE5296FF"; //pink
             colorWhite = PortalConfig.COLOR_WHITE;
@@ -359,8 +368,9 @@ public class SearchCommentControllor : MonoBehaviour
 
     private IEnumerator OnRecommendTabDelay()
     {
-        if (selectTab != 2)
+        if (selectTab != 2 && !isChangingTab)
         {
+            isChangingTab = true;
             selectTab = 2;
             mScrollPanel.GetComponent<UIPanel>().alpha = 0;
             mNewGrid.gameObject.SetActive(false);
@@ -372,6 +382,7 @@ public class SearchCommentControllor : MonoBehaviour
             yield return new WaitForSeconds(0.2f); // 0.2wait
             SetComment();
             mScrollPanel.GetComponent<UIPanel>().alpha = 1;
+            isChangingTab = false;
 
             selectColor = "#CE5296FF"; //pink
             colorWhite = PortalConfig.COLOR_WHITE;
