@@ -266,8 +266,8 @@ namespace SearchTop {
 		public StockData() {}
 
 		/// <summary>
-		/// Start offset of the last full page held. Examples: 0 to 10 items gives 0, 25 items gives
-		/// (2-1)*10 = 10, 30 items gives 20.
+		/// Start offset of the last page held, full or not. Examples: 0 to 10 items gives 0, 25 items
+		/// gives (24/10)*10 = 20, 30 items gives 20.
 		/// </summary>
 		public int limit_min_current {
 			get {
@@ -278,11 +278,11 @@ namespace SearchTop {
 				if(this.list_count <= 10) {
 					return 0;
 				}
-				return ((this.list_count / 10) - 1) * 10;
+				return ((this.list_count - 1) / 10) * 10;
 			}
 		}
 		public int limit_max_current { get { return 10; } }
-		public int limit_min_next { get { return (this.limit_max_current + 10); } }
+		public int limit_min_next { get { return (this.limit_min_current + 10); } }
 		public int limit_max_next { get { return 10; } }
 		public virtual int list_count { get { return 0; } }
 
