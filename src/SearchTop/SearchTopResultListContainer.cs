@@ -373,6 +373,11 @@ namespace SearchTop
                 yield break;
             }
 
+            if (_Send == null)
+            {
+                yield break;
+            }
+
             _moreStat = APISTAT.apiStart;
 
             _Send.category = _category;
