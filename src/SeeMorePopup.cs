@@ -487,6 +487,8 @@ public class SeeMorePopup : MonoBehaviour
 			CreateBanner3(index, int.Parse(contentBanner.ActionData));
 			index++;
 		}
+		// バナーの数を格納する
+		baneerCount = index;
 		
 		// 整列
 		mStoryGrid.GetComponent<UIGrid>().Reposition();
