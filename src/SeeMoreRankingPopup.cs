@@ -81,11 +81,25 @@ public class SeeMoreRankingPopup : MonoBehaviour
 		foreach (RankingDto rank in rankingList)
 		{
 
-			// Every entry is looked up as a story, whatever the tab. It is skipped when no story,
-			// or no title for that story, is found.
-			if(MasterDao.MGstoryDao.GetDto(rank.Id) == null) continue;
+			// Each entry is looked up by the kind of id its tab holds. It is skipped when that record,
+			// or its title, is not found.
+			int entryTitleId;
+			if (selectTab == 1)
+			{
+				entryTitleId = rank.Id;
+			}
+			else if (selectTab == 2)
+			{
+				if(MasterDao.MCharaDao.GetDto(rank.Id) == null) continue;
+				entryTitleId = MasterDao.MCharaDao.GetDto(rank.Id).TitleId;
+			}
+			else
+			{
+				if(MasterDao.MGstoryDao.GetDto(rank.Id) == null) continue;
+				entryTitleId = MasterDao.MGstoryDao.GetDto(rank.Id).TitleId;
+			}
 			// ギャラリーに登録されているか
-			if(MasterDao.MTitleDao.GetDto(MasterDao.MGstoryDao.GetDto(rank.Id).TitleId) == null) continue;
+			if(MasterDao.MTitleDao.GetDto(entryTitleId) == null) continue;
 			// The limit check comes after the filters, so skipped entries do not use up any of the
 			// ten slots. Later entries still run the lookups but create nothing.
 			if (count >= limit) continue; // 10件分しか生成しない
