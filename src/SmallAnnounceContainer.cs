@@ -436,10 +436,11 @@ public class SmallAnnounceContainer : IHomeBanner
                 num++;
             }
         }
+        mBannerDotNum = num;
         num = 0;
         if (mBannerDotNum == 2)
         {
-            for (int j = 0; j < mBannerDotNum; j++)
+            for (int j = 0; j < bannerList2.Count; j++)
             {
                 if (bannerList2[j].HomeLayoutId == home_layout_id)
                 {
@@ -447,7 +448,6 @@ public class SmallAnnounceContainer : IHomeBanner
                 }
             }
         }
-        mBannerDotNum = mBannerList.Count;
         // Moving the templates out of the grids leaves only the clones there, and hiding them
         // keeps them off screen.
         mBannerBase.transform.parent = base.transform;
