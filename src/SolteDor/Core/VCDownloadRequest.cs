@@ -112,7 +112,6 @@ namespace SolteDor.Core
                 }
                 downloaderList.Clear();
             }
-            RequestList.Clear();
         }
 
         /// <summary>
