@@ -240,7 +240,7 @@ namespace SolteDor
                 {
                     if (this.regex.IsMatch(data))
                     {
-                        responseInfo = MiniJson.Deserialize(data) as Dictionary<string, object>;
+                        responseInfo = MiniJson.Deserialize(data) as Dictionary<string, object> ?? new Dictionary<string, object>();
                     }
                     else
                     {
