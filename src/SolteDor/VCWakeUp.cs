@@ -44,7 +44,7 @@ namespace SolteDor
 				Debug.Log("【SOLTEDOR】[VCWakeUp]User Registering...");
 				
 				// ユーザー登録未完了なら先に登録
-				installFlag = false;
+				installFlag = true;
 				for (IEnumerator req = VCUserRegisterUtility.StartRegister((bool result, string data, ApiErrorInfo errorInfo) => {
 					userRegistrationApiResult(result, data, errorInfo);
 				});

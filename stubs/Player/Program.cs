@@ -94,7 +94,7 @@ namespace Player
 			{ "SeeMorePopup", "SeeMorePopup" + string.Concat(new[] { "Texture", "Label", "Story", "Title", "Bundle" }.Select(c => "+-ScrollPanel/Table/" + c)) },
 		};
 
-		const int QuietFrames = 60;           // 2 s of simulated time after the last HTTP request
+		const int QuietFrames = 65;           // over 2 s of simulated time after the last HTTP request, so a 2 s pause between requests is bridged
 		const double WaitCapSeconds = 30;     // real-time cap of a default wait
 
 		public static int Main(string[] args)
