@@ -29,6 +29,8 @@ public class StoryDetailPopup : MonoBehaviour {
 	private GameObject endSetPanelBase;
 	private GameObject reviewBase;
 	private GameObject SNSBase;
+	private Vector3 loveChoiceIconDefaultPosition;
+	private int loveChoiceIconDefaultWidth;
 
 	private Transform buttonBestStory;
 	private Transform bestStoryPanel;
@@ -136,6 +138,9 @@ public class StoryDetailPopup : MonoBehaviour {
 		endSetPanelBase = storyTab.Find ("EndSetPanel").gameObject;
 		reviewBase = reviewTab.Find ("ReviewBase").gameObject;
 		SNSBase = scrollPanel.Find ("SNSPanel").gameObject;
+		Transform loveChoiceIcon = informationPanel.Find ("Chapter");
+		loveChoiceIconDefaultPosition = loveChoiceIcon.localPosition;
+		loveChoiceIconDefaultWidth = loveChoiceIcon.GetComponent<UISprite> ().width;
 
 		// コールバック設定
 		EventDelegate.Set(popupPanel.gameObject.GetComponent<TweenAlpha> ().onFinished,
@@ -736,8 +741,8 @@ public class StoryDetailPopup : MonoBehaviour {
 			UILabel loveChoiceLabel = loveChoiceCustumIcon.Find ("Label").GetComponent<UILabel>();
 			loveChoiceBackGround.color = mTitleDto.TextColor1;
 			loveChoiceLabel.text = mTitleDto.TextColor1Str + Message.ChoicePossession;
-			loveChoiceCustumIcon.localPosition = new Vector2 (loveChoiceCustumIcon.localPosition.x - 30, loveChoiceCustumIcon.localPosition.y);
-			loveChoiceBackGround.width = loveChoiceBackGround.width + 60;
+			loveChoiceCustumIcon.localPosition = new Vector2 (loveChoiceIconDefaultPosition.x - 30, loveChoiceIconDefaultPosition.y);
+			loveChoiceBackGround.width = loveChoiceIconDefaultWidth + 60;
 			informationPanel.Find ("Chapter").gameObject.SetActive (true);
 		} else if (StoryDetailDao.CouponLcFlag == FLAG_ON) {      //ラブチョイスギフトクーポン付きストーリー制御
 			loveChoiceCouponBalloon.Find ("Label").GetComponent<UILabel> ().text = Message.LoveChoiceCoupon;
@@ -1792,7 +1797,8 @@ public class StoryDetailPopup : MonoBehaviour {
 			// and the current chapter are active. All others are greyed without a handler.
 			if (chapterInfo.ChapterNo == StoryDetailDao.PlayLimitInfo.NowChapterNo || chapterInfo.ChapterNo == FLAG_ON) {
 
-				DateTime releaseDate = DateTime.Parse (StoryDetailDao.PlayLimitInfo.NextReleaseTime);
+				DateTime releaseDate = StoryDetailDao.PlayLimitInfo.NextReleaseTime == DEFAULT_DATE ?
+					DateTime.MaxValue : DateTime.Parse (StoryDetailDao.PlayLimitInfo.NextReleaseTime);
 				DateTime nowDate = DateTime.Parse (StoryDetailDao.PlayLimitInfo.NowTime);
 
 				// 次エピソード解放時間よりサーバー時間が大きい場合
