@@ -85,9 +85,12 @@ public class StoryEndNextDetailDao
         {
             if (data.Value != null)
             {
-                // Values that are not JSON objects reach Set as null.
+                // Values that are not JSON objects are skipped.
                 var dic = data.Value as IDictionary<string, object>;
-                addDic.Set(dic);
+                if (dic != null)
+                {
+                    addDic.Set(dic);
+                }
             }
         }
 
