@@ -399,6 +399,7 @@ public class StoryReviewEditPopup : MonoBehaviour {
 
             commentScrollPanel.localPosition = scrollPanelInitalPosition;
             panel.clipOffset = Vector2.zero;
+            scrollPanelBottomY = scrollPanelInitalPosition.y;
         } else {
             // Taller text stretches the collider to the full height; for example, a height of 240
             // gives center -120 and size 240.
