@@ -100,6 +100,11 @@ public class TimeReleaseCountDown : MonoBehaviour {
             // apart and the display can lag slightly behind real time.
             this._Timer = 0f;
             _Span = _Span.Subtract(System.TimeSpan.FromSeconds(1));
+            if (_Span <= TimeSpan.Zero)
+            {
+                _Span = TimeSpan.Zero;
+                _isStart = false;
+            }
             this._formartArgs[this._timeStrIndex] = string.Format("{0:D2}", _Span.Hours) + ":" + string.Format("{0:D2}", _Span.Minutes) + ":" + string.Format("{0:D2}", _Span.Seconds);
             this._targetLabel.text = string.Format(this._formatStr, _formartArgs);
 
