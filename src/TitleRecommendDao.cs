@@ -40,6 +40,7 @@ public class TitleRecommendDao
 			yield break;
 		}
 		
+		TitleRecommendDao.questionId = questionId;
 		// 送信データ作成
 		Dictionary<string, object> sendDic = new Dictionary<string, object>();
 
