@@ -377,7 +377,9 @@ public class TopSceneController : MonoBehaviour {
 				// the year changes. That difference is what reschedules the notices each year.
 				string mixJsonBirthday = year + "-" + birthdayMonth + "-" + birthdayDay;
 
-				DateTime birthDate = DateTime.Parse(mixJsonBirthday);
+				int birthYearNum = int.Parse(year);
+				int birthMonthNum = int.Parse(birthdayMonth);
+				DateTime birthDate = new DateTime(birthYearNum, birthMonthNum, Math.Min(int.Parse(birthdayDay), DateTime.DaysInMonth(birthYearNum, birthMonthNum)));
 	
 				int lastBirthday = 0;
 
@@ -709,8 +711,9 @@ public class TopSceneController : MonoBehaviour {
 	/// DeepLink設定
 	/// </summary>
 	public void CreateDeepLinkObject() {
-		// DeepLink is only assigned when this instance creates the object.
-		if(GameObject.Find("DeepLink") == null) {
+		// DeepLink refers to the existing object, or to the one this instance creates.
+		DeepLink = GameObject.Find("DeepLink");
+		if(DeepLink == null) {
 			DeepLink =new GameObject("DeepLink");
 			DontDestroyOnLoad(DeepLink);
 			DeepLink.AddComponent<DeepLinkController>();
