@@ -204,7 +204,7 @@ public class TouchVoicePopup : MonoBehaviour
 		{
 			using (WWW www = new WWW("file:" + path))
 			{
-				yield return null;
+				yield return www;
 				callback(www.GetAudioClipCompressed());
 			}
 		}
