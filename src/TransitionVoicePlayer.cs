@@ -375,11 +375,12 @@ public class TransitionVoicePlayer : MonoBehaviour {
 	public IEnumerator LoadClip() {
 		var path = string.Format("{0}/{1}/{2}/{3}", VCPlugin.GetPersistentDataPath(), "Audio", RESOURCE_DIR, resourceName);
 		if (File.Exists(path) == false) {
-			yield return null;
+			this.audioClip = null;
+			yield break;
 		}
 		// The "file:" prefix makes WWW read the local file.
 		using (WWW www = new WWW("file:" + path)) {
-			yield return null;
+			yield return www;
 			this.audioClip = www.GetAudioClipCompressed();
 			audioClip.name = resourceName;
 		}
