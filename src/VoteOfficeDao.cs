@@ -143,7 +143,7 @@ public class VoteOfficeDao
                 if (pair.Value != null)
                 {
                     var dataList = pair.Value as Dictionary<string, object>;
-                    foreach (KeyValuePair<string, object> inPair in dataList)
+                    foreach (KeyValuePair<string, object> inPair in dataList ?? new Dictionary<string, object>())
                     {
                         var data = inPair.Value as IDictionary<string, object>;
                         var voteTitleDto = new MVoteTitleDto(data);
