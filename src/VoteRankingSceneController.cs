@@ -775,6 +775,7 @@ public class VoteRankingSceneController : MonoBehaviour
         // The icon is sized from the image's width-to-height ratio. A 200×100 image gives u = 2,
         // so it is drawn at 95×95. An 80×120 image gives u ≈ 0.667, so it is drawn 80 wide and 80
         // / 0.667 = 120 high.
+        if (charaDto != null)
         lazyLoadTexture.SetUrl(charaDto.ImgUrl, (Texture2D texture) =>
         {
             float u = 1.0f * texture.width / texture.height;
@@ -797,7 +798,7 @@ public class VoteRankingSceneController : MonoBehaviour
         // parameters[0] is the character ID and [1] the group ID of OnTapHeartSend. The total tab
         // always passes group 0.
         EventDelegate voteEventDelegate = new EventDelegate(this, "OnTapHeartSend");
-        voteEventDelegate.parameters[0].value = charaDto.VoteCharaId;
+        voteEventDelegate.parameters[0].value = charaDto != null ? charaDto.VoteCharaId : rankingDto.MVoteCharaId;
         if (currentTabId == (int)TAB.MULTI)
         {
             voteEventDelegate.parameters[1].value = 0;
