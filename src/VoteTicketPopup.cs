@@ -221,7 +221,7 @@ public class VoteTicketPopup : MonoBehaviour {
         }
 
         // 入力された文字に禁止文字が含まれているかどうか
-        if(Regex.IsMatch(text, PATTERN_SPECIAL)) {
+        if(Regex.IsMatch(text, PATTERN_SPECIAL) || !Regex.IsMatch(text, @"^[0-9]+\z")) {
             Debug.Log("不正です : " + text);
             return false;
         }
