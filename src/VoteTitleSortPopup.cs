@@ -227,6 +227,9 @@ public class VoteTitleSortPopup : MonoBehaviour {
                     VCPermanentData.Delete("VOTEOFFICE_POPUP_TITLE_SORT_GROUP");
                     break;
             }
+
+            // 選択中タイトルのリストを初期化
+            titleIdList = new List<int>();
         }
     }
 
