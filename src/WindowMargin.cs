@@ -103,10 +103,10 @@ public class WindowMargin : MonoBehaviour {
         this.SetPosition(maskTop, localPosTop.x, moveHalf * -1, localPosTop.z);
         this.SetPosition(maskBottom, localPosBottom.x, moveHalf, localPosBottom.z);
 
-        // Width takes the margin thickness and height takes the manual width, so with the example
-        // numbers the top mask becomes 284 by 640.
-        this.SetSize(maskTop, overSize, uiRoot.manualWidth, 1.0f);
-        this.SetSize(maskBottom, overSize, uiRoot.manualWidth, 1.0f);
+        // Width takes the manual width and height takes the margin thickness, so each mask is a
+        // full-width strip over its margin.
+        this.SetSize(maskTop, uiRoot.manualWidth, overSize, 1.0f);
+        this.SetSize(maskBottom, uiRoot.manualWidth, overSize, 1.0f);
     }
 
     /// <summary>
