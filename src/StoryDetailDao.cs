@@ -1051,8 +1051,8 @@ public class AlbumInfoDto
         if (data.ContainsKey("touch_voice_info"))
         {
             // When the key is absent the list stays null, so callers must handle null. A value
-            // that is present but null or not an object throws at Count.
-            var touchVoiceInfos = data["touch_voice_info"] as Dictionary<string, object>;
+            // that is present but null or not an object (an empty map sent as []) gives an empty list.
+            var touchVoiceInfos = data["touch_voice_info"] as Dictionary<string, object> ?? new Dictionary<string, object>();
 
             touchVoiceInfoList = new List<TouchVoiceInfoDto>(touchVoiceInfos.Count);
             foreach (var tmp in touchVoiceInfos)
