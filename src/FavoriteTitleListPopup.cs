@@ -47,6 +47,10 @@ public class FavoriteTitleListPopup : MonoBehaviour
 	public void SetFavoriteLayout(int dicId)
 	{
 		mTitle = MasterDao.MTitleDao.GetDto(dicId);
+		if(mTitle == null)
+		{
+			return;
+		}
 		GameObject panel = Instantiate(panelBase , grid) as GameObject;
 		// Names are zero-padded so the grid's name-sorted order follows the id, e.g. 7 becomes
 		// "007" and sorts before "012".
