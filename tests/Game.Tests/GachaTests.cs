@@ -87,7 +87,7 @@ namespace Game.Tests
 			Assert.Contains("3 more times", shown);
 		}
 
-		/// <summary>Job 3: the item list shows owned and missing items; an item's detail popup opens.</summary>
+		/// <summary>Job 3: the item list shows owned and missing items; an item's detail popup opens; the odds button opens the odds web view.</summary>
 		[Fact]
 		public void ItemListShowsItemsAndDetail()
 		{
@@ -101,6 +101,8 @@ namespace Game.Tests
 			shown = p.Do("tap Grid/001", "wait", "show");
 			Assert.Contains("GachaItemDetailPopup(Clone)", shown);
 			Assert.Contains("A secret story: Leon's letter under the roses.", shown);
+			shown = p.Do("call GachaItemDetailPopup.OnCloseButton", "wait", "tap Odds/Button", "wait", "show");
+			Assert.Contains("WebViewPopup(Clone)", shown);
 		}
 
 		/// <summary>Job 4: a past event is unlocked for its coins through gacha_back_number_release; the coins drop.</summary>
@@ -129,6 +131,17 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] get_roulette_result_api ok", p.Log);
 			Assert.Contains("PrizeLabel [label \"50 Coins\"]", shown);
 			Assert.Contains("paramLabel [label \"200\"]", shown);
+		}
+
+		/// <summary>Stop and skip tapped before the spin's result call has answered: the result still shows the server's prize.</summary>
+		[Fact]
+		public void RouletteSkippedBeforeResultShowsServersPrize()
+		{
+			using var p = PlayerSession.StartHome();
+			p.Do("call HeaderFooterPanel.OnChallengeButton", "wait", "call ChallengePopup.OnRewardButton", "wait");
+			string shown = p.Do("call RoulettePopup.OnClickStart", "call RoulettePopup.OnClickStop", "call RoulettePopup.OnTapSkip", "wait 900", "show");
+			Assert.Contains("[GameServer] get_roulette_result_api ok", p.Log);
+			Assert.Contains("PrizeLabel [label \"50 Coins\"]", shown);
 		}
 	}
 }

@@ -24,7 +24,9 @@ namespace Game.Tests
 			p.Run("call HomeSceneController.OnFeatureTab"); p.Run("wait");
 			Assert.Contains("Sweet Romance", p.Run("show"));
 			p.Run("tap Feature/ContentsTable/0001/Table/1/1/BgTexture"); p.Run("wait");
-			Assert.Contains("Claude's Route", p.Run("show"));
+			string feature = p.Run("show");
+			Assert.Contains("Claude's Route", feature);
+			Assert.Contains("CaptionLabel [label \"New chapter of Claude's Route\"]", feature);   // the caption fetched for the story
 			p.Run("call SeeMorePopup.OnCloseButton"); p.Run("wait");
 			p.Run("tap Feature/ContentsTable/0001/Table/2/4/BgTexture"); p.Run("wait");
 			Assert.Contains("Drake's Route", p.Run("show"));
@@ -32,6 +34,8 @@ namespace Game.Tests
 			p.Run("call HomeSceneController.OnRankingTab"); p.Run("wait");
 			Assert.Contains("Sota's Route", p.Run("show"));
 			Assert.Contains("[GameServer] home_ranking_api ok", p.Log);
+			p.Do("call RankingContainer.OnMonthTab", "call RankingContainer.OnWeekTab", "wait");   // the other range and back within 0.3 s
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(p.Run("show"), "Sota's Route"));
 			p.Run("call HomeSceneController.OnFreeTab"); p.Run("wait");
 			p.Run("tap Free/contentsTable/0001/MoreStory/Label"); p.Run("wait");
 			string more = p.Run("show");
@@ -40,13 +44,16 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] home_caption_api ok", p.Log);
 		}
 
-		/// <summary>The free tab's mini banner (3 banners and their clones) scrolls by itself; its dots stay the 3 of the banners.</summary>
+		/// <summary>The free tab's mini banner (3 banners and their clones) scrolls by itself; its dots stay the 3 of the banners.
+		/// So do the new tab's small banners (2 banners and their clones) over their 2 dots.</summary>
 		[Fact]
 		public void MiniBannerScrollsOverItsOwnDots()
 		{
 			using var p = Home();
 			string shown = p.Do("wait 700", "show").Replace("\r", "");
 			Assert.Matches(@"\n( +)DotGrid\n\1  0\n\1  1\n\1  2\n(?!\1  )", shown);
+			shown = p.Do("call HomeSceneController.OnNewTab", "wait", "wait 400", "show").Replace("\r", "");
+			Assert.Matches(@"\n( +)DotGrid\n\1  0\n\1  1\n(?!\1  )", shown);
 		}
 
 		/// <summary>A reader with a past (home=more): after the first-launch tutorial, the login bonus, its sale, the favourites popup,

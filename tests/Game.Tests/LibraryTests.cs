@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -60,6 +61,16 @@ namespace Game.Tests
 			Assert.Contains("profile_edit_api ok", p.Log);
 		}
 
+		/// <summary>The image selection opened a second time lists the unclaimed icons once.</summary>
+		[Fact]
+		public void ProfileIconListReopenedShowsEachIconOnce()
+		{
+			using var p = OpenProfileEdit(true);
+			p.Do("call ProfileEditPopup.OnCloseIconList", "call ProfileEditPopup.ShowSelectImagePopup", "wait");
+			string shown = p.Do("tap ProfileEditPopup(Clone)/selectImagePopup/SelectTab/UnAcquiredButton", "wait", "show");
+			Assert.Single(Regex.Matches(shown, @"\b007003\b"));
+		}
+
 		/// <summary>Saving with no nickname shows the popup's own message and posts nothing.</summary>
 		[Fact]
 		public void ProfileWithEmptyNicknameShowsMessage()
@@ -102,6 +113,26 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Equal("StoryScene", p.Run("scene").Trim());
 			Assert.Contains("scripts/1012.bytes", p.Log);
+		}
+
+		/// <summary>A favourite with no master record (bookshelf=more: story 999) is skipped: the rows after it show and the tabs still switch.</summary>
+		[Fact]
+		public void BookshelfSkipsAStoryWithoutMasterData()
+		{
+			using var p = OpenBookshelf(MoreShelf);
+			Assert.Contains("Castle of Roses: Side Story", p.Do("call BookshelfSceneController.OnTapFavoriteTab", "wait", "show"));
+			Assert.Contains("TitleText [label \"Midnight Detective\"]", p.Do("call BookshelfSceneController.OnTapPurchasedTab", "wait", "show"));
+		}
+
+		/// <summary>A favourite without a free chapter (bookshelf=more: story 104), exchanged for coins, reads from its row's read button.</summary>
+		[Fact]
+		public void BookshelfExchangedStoryReadsFromItsRow()
+		{
+			using var p = OpenBookshelf(MoreShelf);
+			p.Do("call BookshelfSceneController.OnTapFavoriteTab", "wait", "tap Controller/scrollPanel/StoryGrid/0002/ExchangeButton", "wait");
+			p.Do("call GstoryExchangePopup.OnPointButton", "wait", "call ExchangePopup.OnExchangeButton", "wait", "call ExchangePopup.OnCloseButton", "wait");
+			Assert.Contains("post_exchange_item_api ok", p.Log);
+			Assert.Equal("StoryScene", p.Do("tap Controller/scrollPanel/StoryGrid/0002/ReadButton", "wait", "scene").Trim());
 		}
 
 		/// <summary>Job 4: the album scene lists the titles, a still opens in the preview and is saved.</summary>
@@ -185,9 +216,11 @@ namespace Game.Tests
 			Assert.Contains("push_regist_api ok", p.Log);
 		}
 
-		static PlayerSession OpenMyPage()
+		static readonly Dictionary<string, string> MoreShelf = new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "bookshelf=more" } };
+
+		static PlayerSession OpenMyPage(IDictionary<string, string> env = null)
 		{
-			var p = PlayerSession.StartHome(null, "call PolicyAgreePopup.OnAgreeButton");
+			var p = PlayerSession.StartHome(env, "call PolicyAgreePopup.OnAgreeButton");
 			p.Run("call HeaderFooterPanel.OnMypageButton");
 			p.Run("wait");
 			p.Run("call WebViewPopup.OnCloseButton");
@@ -218,9 +251,9 @@ namespace Game.Tests
 			return p;
 		}
 
-		static PlayerSession OpenBookshelf()
+		static PlayerSession OpenBookshelf(IDictionary<string, string> env = null)
 		{
-			var p = OpenMyPage();
+			var p = OpenMyPage(env);
 			p.Run("call HeaderFooterPanel.OnBookshelfButton");
 			p.Run("wait");
 			p.Run("call WebViewPopup.OnCloseButton");

@@ -27,6 +27,17 @@ namespace Game.Tests
 			Assert.Matches(@"file /img/myroom/chara/11_[23]\.png", p.Log);
 		}
 
+		/// <summary>Leaving the room while a tap's voice (voice=1) is still loading: on the next visit a tap on him still shows a comment.</summary>
+		[Fact]
+		public void TapAfterLeavingDuringVoiceShowsComment()
+		{
+			using var p = OpenMyRoom(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "voice=1" } });
+			p.Do("tap " + Room + "CharaTexture", "call HeaderFooterPanel.OnHomeButton", "wait", "call HeaderFooterPanel.OnVipButton", "wait");
+			Assert.Contains("file /voice/11_1.mp3", p.Log);
+			p.Do("tap " + Room + "CharaTexture", "wait 5");
+			Assert.Matches("RandomComment \\[label \"(Welcome back, \\.|The roses bloomed just for you\\.)\"\\]", p.Run("show"));
+		}
+
 		/// <summary>Job 2: the coffee popup shows the check's counts, serving one posts its use and ends the break; the buy button offers the exchange.</summary>
 		[Fact]
 		public void CoffeeIsServedAndExchangeOffersMore()

@@ -82,6 +82,19 @@ namespace Game.Tests
 			Assert.Matches(@"Shun's Route""\][\s\S]*_SeeMoreButton", shown);   // after the page read, the button follows it
 		}
 
+		// "ro" stands in 17 stories' names: See more shows the short second page of 7, and no button after it.
+		[Fact]
+		public void SeeMoreShowsAShortLastPage()
+		{
+			using var p = OpenSearchTab();
+			p.Do("call UIController.Tab_SwithToSearch", "type " + Form + "_InputField ro", "call SearchFormUI.Button_Search", "wait");
+			p.Do("call SearchTopResultListContainer.Button_SeeMore", "wait");
+			string shown = p.Run("show");
+			Assert.Contains("Title [label \"Shun's Route\"]", shown);
+			Assert.Equal(17, System.Text.RegularExpressions.Regex.Matches(shown, @"_ItemPrefab\(Clone\)").Count);
+			Assert.DoesNotContain("_SeeMoreButton", shown);
+		}
+
 		[Fact]
 		public void SearchTopFromFooterShowsTagsAndKeywordResults()
 		{
@@ -116,6 +129,18 @@ namespace Game.Tests
 			string shown = p.Run("show");
 			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(p.Log, "review_search_api ok").Count);
 			Assert.DoesNotContain("RecommendGrid", shown);
+			Assert.Matches(@"NewGrid\s+1\s+ReviewComment \[label ""The festival chapter", shown);
+		}
+
+		// A second tab tapped while the first tab's list loads: one list is built, not two.
+		[Fact]
+		public void CommentTabsTappedTogetherBuildOneList()
+		{
+			using var p = OpenSearchTab();
+			p.Do("call UIController.Tab_SwithToComment", "wait");
+			p.Do("tap Comment/ReviewBannerTable/Tab/NewTab", "tap Comment/ReviewBannerTable/Tab/RecommendTab", "wait");
+			string shown = p.Run("show");
+			Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(shown, "ReviewComment \\[label").Count);
 			Assert.Matches(@"NewGrid\s+1\s+ReviewComment \[label ""The festival chapter", shown);
 		}
 

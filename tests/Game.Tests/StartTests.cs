@@ -144,6 +144,26 @@ namespace Game.Tests
 			Assert.Equal("MyPageScene", p.Run("scene").Trim());
 		}
 
+		/// <summary>A subscribed user born on 29 February, in a year without one: the start sets the birthday notices and still shows the policy popup.</summary>
+		[Fact]
+		public void LeapDayBirthdayInAnOrdinaryYearStillReachesThePolicy()
+		{
+			var env = new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "leap_birthday=1" } };
+			using var p = PlayerSession.StartTopScene(env: env);
+			Assert.Contains("PolicyAgreePopup", p.Run("show"));
+		}
+
+		/// <summary>A deep link that arrives on TopScene loaded a second time (as after an hour away) is followed.</summary>
+		[Fact]
+		public void DeepLinkOnTopSceneLoadedAgainIsFollowed()
+		{
+			using var p = PlayerSession.StartAgreed();
+			p.Do("call DebugPanel.OnTapSceneTop", "wait");
+			Assert.Equal("TopScene", p.Run("scene").Trim());
+			p.Do("call DeepLinkController.Receive game://home/3", "wait");
+			Assert.Equal("HomeScene", p.Run("scene").Trim());
+		}
+
 		/// <summary>Facebook transfer: a Facebook account without data is linked (complete popup); one holding other data
 		/// (fb_registered=1) asks first, and its OK moves to that account.</summary>
 		[Fact]

@@ -68,6 +68,16 @@ namespace Game.Tests
 			Assert.Equal("StoryScene", p.Run("scene").Trim());
 		}
 
+		// A time release not yet started (play_limit=new: next_release_time is the all-zero default) still lists its chapters.
+		[Fact]
+		public void UnstartedTimeReleaseListsItsChapters()
+		{
+			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "play_limit=new" } });
+			string s = p.Do("call HomeSceneController.ShowPopupStoryDetail 103", "wait", "show");
+			Assert.Contains("Label [label \"Chapter 1\\n(Free)\"]", s);
+			Assert.Contains("ReviewTitle [label \"Not for me\"]", s);
+		}
+
 		[Fact]
 		public void FreeChapterDownloadsAndGoesToThePlayScene()
 		{
@@ -140,6 +150,17 @@ namespace Game.Tests
 			Assert.Equal("TitleScene", p.Do("call StoryClearPopup.OnTapCloseutton", "wait", "scene").Trim());
 			Assert.Contains("[GameServer] story_rating_regist_api answers story_rating_regist_api@gstory_id=101&rating_number=4.json", p.Log);
 			Assert.Contains("[GameServer] story_end_next_detail_api ok", p.Log);
+		}
+
+		// A story end whose reply also carries the common renew_data_flag (renew=0) still offers the next story.
+		[Fact]
+		public void ClearSceneOffersTheNextStoryBesideTheRenewFlag()
+		{
+			using var p = ClearScene("renew=0");
+			string s = p.Do("wait", "call ReviewPopupContainer.OnTapReviewButton4", "call ReviewPopupContainer.OnOkButton", "wait",
+				"call MessagePopup.OnCenterButton", "wait", "call StoryClearPopup.OnTapCloseutton", "wait", "show");
+			Assert.Contains("Label [label \"Purchase 2 \\n(100 Coins)\"]", s);
+			Assert.Contains("[GameServer] story_end_next_detail_api answers story_end_next_detail_api@renew=0.json", p.Log);
 		}
 
 		// A time sale (time_sale=1): the home's sale button opens the sale popup, whose purchase asks the sale price.
@@ -226,6 +247,15 @@ namespace Game.Tests
 			p.Run("wait");
 			Assert.Contains("[GameServer] post_play_limit_reset_api ok", p.Log);
 			Assert.Equal("StoryScene", p.Run("scene").Trim());
+		}
+
+		// A release 10 s away (release=soon): the countdown stops at zero.
+		[Fact]
+		public void TimeReleaseCountdownStopsAtZero()
+		{
+			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "release=soon" } });
+			Assert.Contains("Remaining: 00:00:08", p.Do("call HomeSceneController.ShowPopupStoryDetail 103", "wait", "show"));
+			Assert.Contains("Remaining: 00:00:00", p.Do("wait 360", "show"));
 		}
 
 		// The love-choice notice turned on (off, then on), then chapter 1 of story 103 read to its end: chapter 2 waits

@@ -121,6 +121,16 @@ namespace Game.Tests
 			Assert.DoesNotContain("\"Ren\"", shown);
 		}
 
+		/// <summary>A ranked character with no master entry gets a row without name or icon, and the rows after it still build.</summary>
+		[Fact]
+		public void RankingRowWithoutCharacterMasterKeepsTheList()
+		{
+			using var p = PlayerSession.StartHome(new System.Collections.Generic.Dictionary<string, string> { { "GAME_SERVER_PARAMS", "chara=missing" } });
+			p.Do("call HomeSceneController.TapVoteHomeButton", "wait", "tap " + Home + "003/VoteRankingButton", "wait");
+			Assert.Contains("get_vote_ranking_api answers get_vote_ranking_api@chara=missing.json", p.Log);
+			Assert.Contains("Votes [label \"[E52A90FF]6,300 Votes\"]", p.Run("show"));
+		}
+
 		/// <summary>Job 4: the ticket popup exchanges 5 hearts for 50 tickets through its DAO.</summary>
 		[Fact]
 		public void TicketPopupExchangesHearts()
@@ -138,6 +148,17 @@ namespace Game.Tests
 			string shown = p.Run("show");
 			Assert.Contains("[E52A90]50[-][212D7C] Votes.", shown);
 			Assert.Contains("HeartLabel [label \"15\"]", shown);
+		}
+
+		/// <summary>Letters in the amount get the popup's input message, not an exception.</summary>
+		[Fact]
+		public void TicketPopupRejectsLetters()
+		{
+			using var p = OpenVoteHome();
+			p.Do("tap " + Home + "003/TicketExchangeButton", "wait");
+			p.Do("type VoteTicketExchangePopup(Clone)/Panel/HeartNum/Label ab", "tap VoteTicketExchangePopup(Clone)/Panel/ExchangeButton", "wait");
+			Assert.Contains("There was a problem", p.Run("show"));
+			Assert.DoesNotContain("FormatException", p.Log);
 		}
 
 		/// <summary>Job 5: the comment popup shows each voted character's comment, addressed to the player.</summary>
