@@ -14,7 +14,7 @@ namespace Game.Tests
 			return p;
 		}
 
-		/// <summary>Job 1: the list shows the running events from gacha_list_api; tapping one opens its top.</summary>
+		/// <summary>The list shows the running events from gacha_list_api; tapping one opens its top.</summary>
 		[Fact]
 		public void EventListShowsEventsAndOpensTop()
 		{
@@ -31,7 +31,7 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] gacha_top_api ok", p.Log);
 		}
 
-		/// <summary>Job 2: one play posts gacha_play_api, the effect runs and the result scene shows the prize won.</summary>
+		/// <summary>One play posts gacha_play_api, the effect runs and the result scene shows the prize won.</summary>
 		[Fact]
 		public void PlayShowsEffectThenResult()
 		{
@@ -87,7 +87,7 @@ namespace Game.Tests
 			Assert.Contains("3 more times", shown);
 		}
 
-		/// <summary>Job 3: the item list shows owned and missing items; an item's detail popup opens; the odds button opens the odds web view.</summary>
+		/// <summary>The item list shows owned and missing items; an item's detail popup opens; the odds button opens the odds web view.</summary>
 		[Fact]
 		public void ItemListShowsItemsAndDetail()
 		{
@@ -105,7 +105,7 @@ namespace Game.Tests
 			Assert.Contains("WebViewPopup(Clone)", shown);
 		}
 
-		/// <summary>Job 4: a past event is unlocked for its coins through gacha_back_number_release; the coins drop.</summary>
+		/// <summary>A past event is unlocked for its coins through gacha_back_number_release; the coins drop.</summary>
 		[Fact]
 		public void PastEventReleaseSpendsCoins()
 		{
@@ -119,7 +119,7 @@ namespace Game.Tests
 			Assert.Contains("PointLabel [label \"50\"]", shown);
 		}
 
-		/// <summary>Job 5: the roulette from ChallengePopup spins after the ad, posts its result call and shows the prize.</summary>
+		/// <summary>The roulette from ChallengePopup spins after the ad, posts its result call and shows the prize.</summary>
 		[Fact]
 		public void RouletteSpinsAndShowsPrize()
 		{

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Part home: home tabs, footer, title screen, title recommend, tutorial intro (issue 7).</summary>
+	/// <summary>Part home: home tabs, footer, title screen, title recommend, tutorial intro.</summary>
 	public class HomeTests
 	{
 		// A new user's first start: agree to the policy through its popup's buttons, tap the top screen, reach HomeScene.

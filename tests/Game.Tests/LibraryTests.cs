@@ -9,7 +9,7 @@ namespace Game.Tests
 	{
 		const string Edit = "ProfileEditPopup(Clone)/profilePopup/";
 
-		/// <summary>Job 1: my page opens from the footer with the user's balance and support id; its buttons open the web view and the campaign list.</summary>
+		/// <summary>My page opens from the footer with the user's balance and support id; its buttons open the web view and the campaign list.</summary>
 		[Fact]
 		public void MyPageShowsUserDataAndItsButtonsOpenTheirScreens()
 		{
@@ -37,7 +37,7 @@ namespace Game.Tests
 			Assert.Contains("[GameServer] get_campaign_title_api ok", p.Log);
 		}
 
-		/// <summary>Job 2: the profile's name and icon are saved through the profile DAOs.</summary>
+		/// <summary>The profile's name and icon are saved through the profile DAOs.</summary>
 		[Fact]
 		public void ProfileEditSavesNameAndIcon()
 		{
@@ -93,7 +93,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("profile_edit_api", p.Log);
 		}
 
-		/// <summary>Job 3: the bookshelf lists by tab, the pull-down re-sorts, and "Continue" reads the story from its saved scenario.</summary>
+		/// <summary>The bookshelf lists by tab, the pull-down re-sorts, and "Continue" reads the story from its saved scenario.</summary>
 		[Fact]
 		public void BookshelfTabsSortAndReadingMovesToTheStory()
 		{
@@ -135,7 +135,7 @@ namespace Game.Tests
 			Assert.Equal("StoryScene", p.Do("tap Controller/scrollPanel/StoryGrid/0002/ReadButton", "wait", "scene").Trim());
 		}
 
-		/// <summary>Job 4: the album scene lists the titles, a still opens in the preview and is saved.</summary>
+		/// <summary>The album scene lists the titles, a still opens in the preview and is saved.</summary>
 		[Fact]
 		public void AlbumPreviewShowsAndSavesAStill()
 		{
@@ -166,7 +166,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Castle of Roses Route Set", shown);
 		}
 
-		/// <summary>Job 5: a story's set opens the bundle detail with its contents; buying without the coins offers the shop.</summary>
+		/// <summary>A story's set opens the bundle detail with its contents; buying without the coins offers the shop.</summary>
 		[Fact]
 		public void BundleDetailListsItsContentsAndBuyingOffersTheShop()
 		{
@@ -186,7 +186,7 @@ namespace Game.Tests
 			Assert.Contains("get_shop_api ok", p.Log);
 		}
 
-		/// <summary>Job 6: a story's detail shares through the share plug-in; its album still opens and is saved.</summary>
+		/// <summary>A story's detail shares through the share plug-in; its album still opens and is saved.</summary>
 		[Fact]
 		public void StoryDetailSharesAndSavesItsAlbumStill()
 		{
@@ -202,7 +202,7 @@ namespace Game.Tests
 			Assert.NotEmpty(System.IO.Directory.GetFiles(p.DataDir, "still_1.png", System.IO.SearchOption.AllDirectories));
 		}
 
-		/// <summary>Job 6: a notification switch is saved to the server.</summary>
+		/// <summary>A notification switch is saved to the server.</summary>
 		[Fact]
 		public void NotificationSettingSavesTheChoice()
 		{

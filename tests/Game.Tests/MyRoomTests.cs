@@ -9,7 +9,7 @@ namespace Game.Tests
 	{
 		const string Room = "UIRoot/MainCamera/ScrollPanel/";
 
-		/// <summary>Job 1: the room shows the server's character, level, score and hearts; a tap on him shows a comment and his face.</summary>
+		/// <summary>The room shows the server's character, level, score and hearts; a tap on him shows a comment and his face.</summary>
 		[Fact]
 		public void RoomShowsCharaAndTapPlaysReaction()
 		{
@@ -38,7 +38,7 @@ namespace Game.Tests
 			Assert.Matches("RandomComment \\[label \"(Welcome back, \\.|The roses bloomed just for you\\.)\"\\]", p.Run("show"));
 		}
 
-		/// <summary>Job 2: the coffee popup shows the check's counts, serving one posts its use and ends the break; the buy button offers the exchange.</summary>
+		/// <summary>The coffee popup shows the check's counts, serving one posts its use and ends the break; the buy button offers the exchange.</summary>
 		[Fact]
 		public void CoffeeIsServedAndExchangeOffersMore()
 		{
@@ -97,7 +97,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("get_exchange_item_api", p.Log);
 		}
 
-		/// <summary>Job 3: the chara list lists the characters; changing one saves it and reloads the room; a key releases another and shows the success popup.</summary>
+		/// <summary>The chara list lists the characters; changing one saves it and reloads the room; a key releases another and shows the success popup.</summary>
 		[Fact]
 		public void CharaListChangesAndReleasesCharacters()
 		{
@@ -143,7 +143,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("MyRoomCompelMessagePopup(Clone)", shown);
 		}
 
-		/// <summary>Job 4: the closet lists the outfits, the "Acquired" filter hides the unowned one, and a chosen outfit is saved.</summary>
+		/// <summary>The closet lists the outfits, the "Acquired" filter hides the unowned one, and a chosen outfit is saved.</summary>
 		[Fact]
 		public void ClosetFiltersAndSavesItem()
 		{
@@ -168,7 +168,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("MyRoomClosetPopup", p.Run("show"));
 		}
 
-		/// <summary>Job 5: the memory popup's album lists stills and voices; "Acquired" hides the locked one.</summary>
+		/// <summary>The memory popup's album lists stills and voices; "Acquired" hides the locked one.</summary>
 		[Fact]
 		public void MemoryAlbumListsAndFilters()
 		{
@@ -190,7 +190,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Moonlit Balcony Still", shown);
 		}
 
-		/// <summary>Job 6: the trial notice shows from the entrance data; a scoring tap levels up and the level-up popup lists the rewards; the notice popup posts a push setting.</summary>
+		/// <summary>The trial notice shows from the entrance data; a scoring tap levels up and the level-up popup lists the rewards; the notice popup posts a push setting.</summary>
 		[Fact]
 		public void LevelUpAndNoticePopupsShow()
 		{
@@ -215,7 +215,7 @@ namespace Game.Tests
 			Assert.Contains("push_regist_api ok", p.Log);
 		}
 
-		/// <summary>Job 7: SkinScene (from My Page) lists the server's skins; applying one recolours the header and masks and keeps it.</summary>
+		/// <summary>SkinScene (from My Page) lists the server's skins; applying one recolours the header and masks and keeps it.</summary>
 		[Fact]
 		public void SkinSceneListsAndAppliesSkin()
 		{

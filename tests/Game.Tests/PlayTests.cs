@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Part play (issue 9): the script engine's novel, chat and comic modes, reached from the story detail popup.
+	// Part play: the script engine's novel, chat and comic modes, reached from the story detail popup.
 	public class PlayTests
 	{
 		// TopScene on a fresh data folder -> policy -> HomeScene -> detail of gstory 101 -> chapter (01 novel, 03 comic,

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The search tab of the home screen and the SearchTop scene (issues 14, 20), on the server stand-in's data.</summary>
+	/// <summary>The search tab of the home screen and the SearchTop scene, on the server stand-in's data.</summary>
 	public class SearchTests
 	{
 		// A data folder where TopScene has run once (registration done); each test gets its own copy.

@@ -6,7 +6,7 @@ namespace Game.Tests
 {
 	public class StartTests
 	{
-		/// <summary>Job 1: a new user registers, agrees to the policy and goes home; the next start skips both.</summary>
+		/// <summary>A new user registers, agrees to the policy and goes home; the next start skips both.</summary>
 		[Fact]
 		public void FirstStartAgreesToPolicyAndReachesHome()
 		{
@@ -33,7 +33,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Job 2: the transfer popup posts mail and password; the server's account replaces this one and TopScene starts with it.</summary>
+		/// <summary>The transfer popup posts mail and password; the server's account replaces this one and TopScene starts with it.</summary>
 		[Fact]
 		public void TransferPopupMovesToTheTransferredAccount()
 		{
@@ -81,7 +81,7 @@ namespace Game.Tests
 			Assert.Contains(uid + "_", shown);
 		}
 
-		/// <summary>Job 2: a deleted account (error 1004) opens UserRestoreScene; restoring shows the names and returns to TopScene.</summary>
+		/// <summary>A deleted account (error 1004) opens UserRestoreScene; restoring shows the names and returns to TopScene.</summary>
 		[Fact]
 		public void DeletedAccountRunsTheRestoreFlow()
 		{
@@ -100,7 +100,7 @@ namespace Game.Tests
 			Assert.Equal("TopScene", p.Run("scene").Trim());
 		}
 
-		/// <summary>Job 3: an error on a start call (not registration) shows the error popup; Retry sends it again and the start goes on.</summary>
+		/// <summary>An error on a start call (not registration) shows the error popup; Retry sends it again and the start goes on.</summary>
 		[Fact]
 		public void StartCallErrorRetriesAndGoesOn()
 		{
@@ -127,7 +127,7 @@ namespace Game.Tests
 			Assert.Contains("user_api ok", p.Log);
 		}
 
-		/// <summary>Job 4: the debug panel opens on the device view (uid decoded), its server button reaches the server (which grants nothing), its scene button changes scene.</summary>
+		/// <summary>The debug panel opens on the device view (uid decoded), its server button reaches the server (which grants nothing), its scene button changes scene.</summary>
 		[Fact]
 		public void DebugPanelOpensAndItsButtonsRun()
 		{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Part story (issue 8): story detail, unlocking, time release, download, reviews, reward story.
+	// Part story: story detail, unlocking, time release, download, reviews, reward story.
 	public class StoryTests
 	{
 		// TopScene on a fresh data folder, through the policy agreement, to HomeScene; then the story's detail popup.

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The vote event (issue 13): vote home, office, ranking, ticket exchange and comments, on the server stand-in's data.</summary>
+	/// <summary>The vote event: vote home, office, ranking, ticket exchange and comments, on the server stand-in's data.</summary>
 	public class VoteTests
 	{
 		// A data folder where TopScene has run once and the policy is agreed; each test gets its own copy.
@@ -39,7 +39,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", p.Log);
 		}
 
-		/// <summary>Job 1: the vote home shows the event, its news, the tickets held and the first-visit tutorials, then the tickets message.</summary>
+		/// <summary>The vote home shows the event, its news, the tickets held and the first-visit tutorials, then the tickets message.</summary>
 		[Fact]
 		public void VoteHomeShowsEventNewsAndTickets()
 		{
@@ -57,7 +57,7 @@ namespace Game.Tests
 			Assert.Contains("5 Votes has been sent.", p.Run("show"));
 		}
 
-		/// <summary>Job 2: the office lists the characters; a vote of 5 tickets posts and opens the thanks popup.</summary>
+		/// <summary>The office lists the characters; a vote of 5 tickets posts and opens the thanks popup.</summary>
 		[Fact]
 		public void OfficeVotePostsAndShowsThanks()
 		{
@@ -104,7 +104,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Leon", group);
 		}
 
-		/// <summary>Job 3: the ranking lists the overall standings, and its group tab the group's.</summary>
+		/// <summary>The ranking lists the overall standings, and its group tab the group's.</summary>
 		[Fact]
 		public void RankingListsOverallThenGroup()
 		{
@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.Contains("Votes [label \"[E52A90FF]6,300 Votes\"]", p.Run("show"));
 		}
 
-		/// <summary>Job 4: the ticket popup exchanges 5 hearts for 50 tickets through its DAO.</summary>
+		/// <summary>The ticket popup exchanges 5 hearts for 50 tickets through its DAO.</summary>
 		[Fact]
 		public void TicketPopupExchangesHearts()
 		{
@@ -161,7 +161,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("FormatException", p.Log);
 		}
 
-		/// <summary>Job 5: the comment popup shows each voted character's comment, addressed to the player.</summary>
+		/// <summary>The comment popup shows each voted character's comment, addressed to the player.</summary>
 		[Fact]
 		public void CommentPopupShowsCharacterComments()
 		{
