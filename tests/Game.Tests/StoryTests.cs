@@ -8,9 +8,9 @@ namespace Game.Tests
 	public class StoryTests
 	{
 		// TopScene on a fresh data folder, through the policy agreement, to HomeScene; then the story's detail popup.
-		static PlayerSession OpenDetail(int gstoryId)
+		static PlayerSession OpenDetail(int gstoryId, string serverParams = null)
 		{
-			var p = PlayerSession.StartHome();
+			var p = PlayerSession.StartHome(serverParams == null ? null : new Dictionary<string, string> { { "GAME_SERVER_PARAMS", serverParams } });
 			p.Run("call HomeSceneController.ShowPopupStoryDetail " + gstoryId);
 			p.Run("wait");
 			return p;
@@ -72,8 +72,8 @@ namespace Game.Tests
 		[Fact]
 		public void UnstartedTimeReleaseListsItsChapters()
 		{
-			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "play_limit=new" } });
-			string s = p.Do("call HomeSceneController.ShowPopupStoryDetail 103", "wait", "show");
+			using var p = OpenDetail(103, "play_limit=new");
+			string s = p.Run("show");
 			Assert.Contains("Label [label \"Chapter 1\\n(Free)\"]", s);
 			Assert.Contains("ReviewTitle [label \"Not for me\"]", s);
 		}
@@ -253,8 +253,8 @@ namespace Game.Tests
 		[Fact]
 		public void TimeReleaseCountdownStopsAtZero()
 		{
-			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "release=soon" } });
-			Assert.Contains("Remaining: 00:00:08", p.Do("call HomeSceneController.ShowPopupStoryDetail 103", "wait", "show"));
+			using var p = OpenDetail(103, "release=soon");
+			Assert.Contains("Remaining: 00:00:08", p.Run("show"));
 			Assert.Contains("Remaining: 00:00:00", p.Do("wait 360", "show"));
 		}
 
