@@ -40,11 +40,11 @@ public class MTitleSubCategoryDao
     /// <returns>データセット</returns>
     public MTitleSubCategoryDto GetDto(int subCategoryId)
     {
-        // Compares the argument with each entry's CategoryId property and returns the first hit,
+        // Compares the argument with each entry's SubCategoryId property and returns the first hit,
         // or null.
         foreach (MTitleSubCategoryDto dto in mDtoList)
         {
-            if(dto.CategoryId == subCategoryId)
+            if(dto.SubCategoryId == subCategoryId)
             {
                 return dto;
             }
