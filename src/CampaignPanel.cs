@@ -637,7 +637,8 @@ public class CampaignPanel : MonoBehaviour {
         {
             ShowAcquiredMessagePopup(GiftDao.GiftsAcquiredStatus);
         }
-        // The grid is rebuilt from GiftDao's list after every request, including claims.
+        // The grid is cleared and rebuilt from GiftDao's list after every request, including claims.
+        NGUITools.DestroyChildren(giftgrid);
         SetGiftList();
     }
 
@@ -889,7 +890,7 @@ public class CampaignPanel : MonoBehaviour {
                 break;
 
             case (int)ReturnStatus.NOT_ACQUIRED_AMOUNT_LIMIT:
-                // At the amount limit, the rows are kept as they are.
+                // At the amount limit, the rows are rebuilt from the list the server sends back.
                 CommonPopupManager.ShowSmallPopupMessage(Message.NotAcquiredAmountLimitMessage, null, 20, null, false, false, "[0e1438]");
                 break;
 

@@ -76,6 +76,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void GiftRefusedAtTheAmountLimitStaysListedOnce()
+		{
+			// The server refuses the claim (amount limit) and sends the same three gifts back.
+			using var p = Home("gift=limit");
+			string shown = p.Do("call CampaignPanel.OntapCampaignButton", "wait", "call CampaignPanel.OnTapGiftTab", "wait",
+				"tap GiftGrid/5001/GetButton", "wait", "show");
+			Assert.Contains("Not acquired due to\\namount limit reached.", shown);
+			Assert.Equal(1, shown.Split("GiftLabel [label \"New Year Present\"]").Length - 1);
+			Assert.Equal(1, shown.Split("GiftLabel [label \"Maintenance Apology\"]").Length - 1);
+		}
+
+		[Fact]
 		public void CouponListOpensADetailWithItsStories()
 		{
 			using var p = Home();
