@@ -86,9 +86,9 @@ public class PostVoteTicketDao {
 					groupId    = Convert.ToInt32(responseDataDic["group_id"]);
 				if (responseDataDic.ContainsKey("group_name"))
 					groupName  = Convert.ToString(responseDataDic["group_name"]);
-			}
 
-			isDone = true;
+				isDone = true;
+			}
 		}
 		catch (KeyNotFoundException e) {
 			// 指定したキーがDictionary内に存在しない場合に例外
@@ -98,8 +98,8 @@ public class PostVoteTicketDao {
 
 		// isDone falseならネットワークなどのエラー
 		if (isDone == false) {
-			// Only a parse failure reaches here. An empty response has already returned without
-			// showing the error scene.
+			// A response that is not a JSON object reaches here. An empty response has already
+			// returned without showing the error scene.
 			IEnumerator errorProcess = CommonSceneManager.ErrorScene();
 			while (errorProcess.MoveNext ())
 				yield return null;

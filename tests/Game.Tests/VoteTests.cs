@@ -82,6 +82,22 @@ namespace Game.Tests
 			Assert.Contains("VoteThanksPopup(Clone)", p.Run("show"));
 		}
 
+		/// <summary>A vote whose reply data is a list, not an object, shows the data error popup (back to the top), not the shortage message.</summary>
+		[Fact]
+		public void VoteReplyThatIsNotAnObjectShowsTheErrorPopup()
+		{
+			using var p = OpenVoteHome();
+			p.Do("tap " + Home + "003/VotePopupButton", "wait", "tap UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/11/Button", "wait");
+			p.Do("call VotePopup.OnTapRange VotePopup(Clone)/drumRollObject/RangeList/ScrollView/Grid/10", "tap VotePopup(Clone)/buttonSprite", "wait");
+			p.Do("tap VoteConfirmPopup(Clone)/buttonTrigger", "wait");
+			Assert.Contains("post_vote_ticket_api answers post_vote_ticket_api@use_ticket=10.json", p.Log);
+			string shown = p.Run("show");
+			Assert.Contains("Unable to get file.", shown);
+			Assert.DoesNotContain("You don't have enough Votes.", shown);
+			p.Do("call MessagePopup.OnCenterButton", "wait");
+			Assert.Equal("TopScene", p.Run("scene").Trim());
+		}
+
 		/// <summary>The office's group tab lists only the chosen group's characters; the release sort puts the oldest first.</summary>
 		[Fact]
 		public void OfficeGroupTabFiltersAndSortReorders()
