@@ -5,8 +5,8 @@ using SolteDor;
 using UnityEngine;
 
 /// <summary>
-/// Static result of the key-use request; both values keep their previous contents when the reply
-/// omits them.
+/// Static result of the key-use request; the key count keeps its previous contents when the reply
+/// omits it, while Reset clears the result.
 /// </summary>
 public class MyRoomCharaReleaseDao
 {
@@ -72,8 +72,8 @@ public class MyRoomCharaReleaseDao
         //カラの場合は終わり
         if (string.IsNullOrEmpty(responseData))
         {
-            // On an empty reply isDone stays false, so UseResult and MyroomKeyCount still hold the
-            // previous request's values.
+            // On an empty reply isDone stays false, so UseResult keeps what Reset left and
+            // MyroomKeyCount the previous request's value.
             yield break;
         }
         
@@ -112,6 +112,7 @@ public class MyRoomCharaReleaseDao
     public static void Reset()
     {
         isDone = false;
+        useResult = 0;
     }
     #endregion Static Methods
 }

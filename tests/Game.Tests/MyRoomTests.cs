@@ -124,6 +124,20 @@ namespace Game.Tests
 			Assert.Equal(2, Regex.Matches(p.Log, "myroom_top_api ok").Count);
 		}
 
+		/// <summary>With two keys (keys=2): Ren's release succeeds; a second release, of Haruto, answered without a result shows the error, not the success popup.</summary>
+		[Fact]
+		public void SecondReleaseWithoutResultShowsError()
+		{
+			using var p = OpenMyRoom(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "keys=2" } });
+			Assert.Contains("You can now visit this character!", p.Do("call MyRoomSceneController.OnTapCharaChangeButton", "wait",
+				"tap MyRoomCharaListPopup(Clone)/mItemGrid/002", "wait", "call MyRoomCharaReleasePopup.OnTapUseButton", "wait", "show"));
+			string shown = p.Do("call MyRoomCharaReleaseSuccessPopup.OnCloseButton", "wait", "tap MyRoomCharaListPopup(Clone)/mItemGrid/003", "wait",
+				"call MessagePopup.OnCenterButton", "wait", "call MyRoomCharaReleasePopup.OnTapUseButton", "wait", "show");
+			Assert.Contains("myroom_chara_release_api answers myroom_chara_release_api@m_get_item_id=9231.json", p.Log);
+			Assert.Contains("An unexpected error has occurred.", shown);
+			Assert.DoesNotContain("MyRoomCharaReleaseSuccessPopup(Clone)", shown);
+		}
+
 		/// <summary>After a trial (myroom=more): the status popup tells of its end; the next visit shows Leon's message, whose
 		/// close is posted and ends it; with no room key left, releasing Ren offers the key for coins.</summary>
 		[Fact]
