@@ -96,9 +96,9 @@ public class SkinSceneController : MonoBehaviour {
 	void CreateSkinButton(SkinDto skinData){
 		// スキンコンテンツの作成
 		GameObject skinObject = Instantiate (mSkinsButtonBase, mGrid);
-		// The name is the sort number, which GridSort's alphabetic order goes by. Names compare as
-		// text, so "10" sorts before "9".
-		skinObject.name = skinData.SortNo.ToString();
+		// The name is the zero-padded sort number, which GridSort's alphabetic order goes by, so
+		// "0009" sorts before "0010".
+		skinObject.name = skinData.SortNo.ToString("0000");
 		skinObject.transform.localScale = new Vector3 (1f, 1f, 1f);
 
 		// テンプレートを表示する

@@ -229,11 +229,11 @@ namespace Game.Tests
 			Assert.Contains("push_regist_api ok", p.Log);
 		}
 
-		/// <summary>SkinScene (from My Page) lists the server's skins; applying one recolours the header and masks and keeps it.</summary>
+		/// <summary>SkinScene (from My Page) lists the server's skins (skins=more), a two-digit sort number last; applying one recolours the header and masks and keeps it.</summary>
 		[Fact]
 		public void SkinSceneListsAndAppliesSkin()
 		{
-			using var p = PlayerSession.StartHome();
+			using var p = PlayerSession.StartHome(new Dictionary<string, string> { { "GAME_SERVER_PARAMS", "skins=more" } });
 			p.Run("call HeaderFooterPanel.OnMypageButton");
 			p.Run("wait");
 			p.Run("call MyPageSceneController.OnSkinButton");
@@ -242,7 +242,8 @@ namespace Game.Tests
 			string shown = p.Run("show");
 			Assert.Contains("Label [label \"Rose Pink\"]", shown);
 			Assert.Contains("Label [label \"Midnight Blue\"]", shown);
-			p.Run("tap Controller/mScrollPanel/Grid/2/ApplyButton");
+			Assert.Contains("-> 0010 ", p.Run("call Controller/mScrollPanel/Grid/UIGrid.GetChild 3"));
+			p.Run("tap Controller/mScrollPanel/Grid/0002/ApplyButton");
 			p.Run("wait");
 			shown = p.Run("show");
 			Assert.Contains("Footer [texture header_footer_bg_2]", shown);
